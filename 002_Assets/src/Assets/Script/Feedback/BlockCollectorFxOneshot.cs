@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BlockCollectorFxOneshot : CustomOneshot
+{
+    public BtmBlockCollectorFX prefab; 
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FeedbackLoop : Feedback
+{
+    public AudioNodesBase audio;
+    public ParticleLoop particle;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ParticleLoop : ScriptableObject
+{
+    public ParticleSystem particleSystem;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MenuMemoryBar : BaseMonoBehaviour
+{
+    public bool visible {
+        get { return gameObject.activeSelf; }
+        set { gameObject.SetActive(value); }
+    }
+}

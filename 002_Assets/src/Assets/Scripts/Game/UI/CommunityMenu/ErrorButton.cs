@@ -1,0 +1,7 @@
+public class ErrorButton : BaseMonoBehaviour {
+    public UIButton button;
+
+    public void hide() {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,4 @@
+public class MenuPageCommunityError : CommunityMenuPage {
+    public UILabel labelMessage;
+    public UILabel labelResult;
+}

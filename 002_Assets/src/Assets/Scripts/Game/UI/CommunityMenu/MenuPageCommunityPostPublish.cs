@@ -1,0 +1,4 @@
+public class MenuPageCommunityPostPublish : CommunityMenuPage {
+    public UIButton buttonView;
+    public UIButton buttonCancel;
+}

@@ -1,0 +1,10 @@
+public class MenuPageCommunityWorkshop : CommunityMenuPage {
+    public UILevelList levelList;
+    public UIButton buttonRefresh;
+    public UILabel labelPageCount;
+    public UIButton buttonPreviousPage;
+    public UIButton buttonNextPage;
+    public UIButton buttonReturn;
+    
+    public int itemsPerPage = 9;
+}

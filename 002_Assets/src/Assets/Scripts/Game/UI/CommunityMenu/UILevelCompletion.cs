@@ -1,0 +1,4 @@
+public class UILevelCompletion : BaseMonoBehaviour {
+    public UISprite[] uiSprites;
+    public UISprite uiSpriteBar;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UILevelList : BaseMonoBehaviour {
+    public Transform uiRoot;
+    public UILevel uiLevelPrefab;
+    public float uiSpacing = 100;
+}

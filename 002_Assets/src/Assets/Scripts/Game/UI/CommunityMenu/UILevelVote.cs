@@ -1,0 +1,5 @@
+public class UILevelVote : BaseMonoBehaviour {
+    public UILabel uiStatus;
+    public UIToggle uiVoteUp;
+    public UIToggle uiVoteDown;
+}

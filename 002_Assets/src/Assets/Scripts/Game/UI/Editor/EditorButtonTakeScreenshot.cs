@@ -1,0 +1,5 @@
+public class EditorButtonTakeScreenshot : IngameButton {
+    protected override void onButtonClicked() {
+        Manager.screenshot.TakeLevelScreenshot(false, false);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class MenuChapterRobotBroken : MenuChapter {
+    public AnimationGroup fadeIn;
+
+    public override void fadeInAfterUnlock() {
+        fadeIn.play();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FaceblockFullPageButtons : BaseScreenButtonBehavior
+{
+	public ScreenButton buttonClose;
+
+	protected void Awake()
+	{
+		initButton(buttonClose);
+	}
+}

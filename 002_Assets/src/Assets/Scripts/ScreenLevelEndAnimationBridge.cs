@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScreenLevelEndAnimationBridge : MenuAnimationBridge
+{
+  protected void playFeedbackMemoryBlock()
+  {
+    Manager.feedback.play(ScreenLevelEnd.feedbackMemoryBlock);
+  }
+}

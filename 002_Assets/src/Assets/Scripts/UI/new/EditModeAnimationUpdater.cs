@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EditModeAnimationUpdater : MonoBehaviour
+{
+	private void Start() {}
+	private void Update() {}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ExitPortalAnimationPlayer : AnimationPlayerBase
+{
+    public AnimationNode nodeIdle;
+    public AnimationNode nodeExit;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IngameButtonScreenshot : IngameButton
+{
+  protected override void onButtonClicked()
+  {
+    Manager.screenshot.TakeLevelScreenshot(false, false);
+  }
+}

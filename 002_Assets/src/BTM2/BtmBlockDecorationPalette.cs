@@ -1,0 +1,7 @@
+using UnityEngine;
+using System;
+using Object = UnityEngine.Object;
+
+public class BtmBlockDecorationPalette : PaletteTemplate<GameObject, eDecorationSlot>
+{
+}

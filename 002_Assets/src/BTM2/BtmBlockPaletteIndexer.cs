@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BtmBlockPaletteIndexer : ScriptableObject 
+{
+	public int[] indexer; 
+    public BtmLayerPalette visibilityHelper; 
+}

@@ -1,0 +1,40 @@
+using Boomlagoon.Json;
+using UnityEngine;
+
+namespace Factory.Data
+{
+    public static class BtmBlockMemory
+    {
+        public static JsonObject save( global::BtmBlockMemory _actor, global::BtmBlockMemory _prefab )
+        {
+            JsonObject data = new JsonObject();
+            
+            if ( _actor.Material != _prefab.Material )
+                data.Add("Material", _actor.Material );
+            if ( _actor.StickN != _prefab.StickN )
+                data.Add("StickN", _actor.StickN );
+            if ( _actor.StickS != _prefab.StickS )
+                data.Add("StickS", _actor.StickS );
+            if ( _actor.StickE != _prefab.StickE )
+                data.Add("StickE", _actor.StickE );
+            if ( _actor.StickW != _prefab.StickW )
+                data.Add("StickW", _actor.StickW );
+            return data;
+        }
+
+        public static void load( global::BtmBlockMemory _actor, JsonObject _json )
+        {
+            JsonValue jValue;
+            if ( _json.TryGetValue("Material", out jValue) )
+                _actor.Material = (eMaterial)(int)jValue;
+            if ( _json.TryGetValue("StickN", out jValue) )
+                _actor.StickN = (bool)jValue;
+            if ( _json.TryGetValue("StickS", out jValue) )
+                _actor.StickS = (bool)jValue;
+            if ( _json.TryGetValue("StickE", out jValue) )
+                _actor.StickE = (bool)jValue;
+            if ( _json.TryGetValue("StickW", out jValue) )
+                _actor.StickW = (bool)jValue;
+        }
+    }
+}

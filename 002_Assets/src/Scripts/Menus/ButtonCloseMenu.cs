@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonCloseMenu : BaseMonoBehaviour {
+	protected void OnClick() {
+		Manager.communityMenu.hide();
+	}
+}

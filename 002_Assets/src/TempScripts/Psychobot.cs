@@ -1,0 +1,73 @@
+using UnityEngine; // @SEE BtmLevelDataGenTool::Header
+using Boomlagoon.Json;
+
+namespace Factory.Data
+{
+    /// <summary>
+    /// Utility class for converting an instance of `Psychobot` to/from JSON.
+    /// </summary>
+    public static class Psychobot
+    {
+        public static JsonObject save(global::Psychobot _actor,
+                                      global::Psychobot _prefab)
+        {
+            var json = new JsonObject();
+
+            if (_actor.StartLeft != _prefab.StartLeft) {
+                json.Add("StartLeft", _actor.StartLeft);
+            }
+
+            if (_actor.Material != _prefab.Material) {
+                json.Add("Material", _actor.Material);
+            }
+
+            if (_actor.StickN != _prefab.StickN) {
+                json.Add("StickN", _actor.StickN);
+            }
+
+            if (_actor.StickS != _prefab.StickS) {
+                json.Add("StickS", _actor.StickS);
+            }
+
+            if (_actor.StickE != _prefab.StickE) {
+                json.Add("StickE", _actor.StickE);
+            }
+
+            if (_actor.StickW != _prefab.StickW) {
+                json.Add("StickW", _actor.StickW);
+            }
+
+            return json;
+        }
+
+        public static void load(global::Psychobot _actor,
+                                JsonObject _json)
+        {
+            JsonValue value;
+
+            if (_json.TryGetValue("StartLeft", out value)) {
+                _actor.StartLeft = (bool)value;
+            }
+
+            if (_json.TryGetValue("Material", out value)) {
+                _actor.Material = (eMaterial)(int)value;
+            }
+
+            if (_json.TryGetValue("StickN", out value)) {
+                _actor.StickN = (bool)value;
+            }
+
+            if (_json.TryGetValue("StickS", out value)) {
+                _actor.StickS = (bool)value;
+            }
+
+            if (_json.TryGetValue("StickE", out value)) {
+                _actor.StickE = (bool)value;
+            }
+
+            if (_json.TryGetValue("StickW", out value)) {
+                _actor.StickW = (bool)value;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public partial class AuthoredLevelButtons : UILevelDetailsButtons {
+	public UIButton buttonEdit;
+	public UIButton buttonPublish;
+	public MenuPageCommunityDialog dialogPublish;
+	public UIButton buttonDelete;
+}

@@ -1,0 +1,4 @@
+public class WorkshopFile {
+	public void setUserVote(bool _voteUp) {
+	}
+}

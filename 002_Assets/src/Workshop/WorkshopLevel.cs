@@ -1,0 +1,6 @@
+using Boomlagoon.Json;
+using ManagedSteam.BTM;
+using UnityEngine;
+
+public class CommunityLevel : WorkshopFile {
+}

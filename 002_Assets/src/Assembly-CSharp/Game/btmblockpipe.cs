@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SELREFEN.BlocksEditor;
+
 
 public class BtmBlockPipe : BtmBlockBase
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Mivomex.Serialization;
+
 
 public class BtmBorderGrid {
 }

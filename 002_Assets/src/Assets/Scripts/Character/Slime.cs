@@ -615,7 +615,7 @@ public class Slime : Character, IBlockMoveHandler, IArchivable
 			ActorBase actor = m_contactThisFrame[i];
 			if(actor.y < y)
 			{
-				if(actor.Material != ActorBase.eMaterial.Pipe)
+				if(actor.Material != eMaterial.Pipe)
 				{
 					bSickAllPipe = false;
 				}

@@ -52,14 +52,14 @@ public class Psychobot : Character, IAttractor, IArchivable
     #endregion
     #region camera_sight
 
-    [SerializeField, HideInInspector] protected ZenritroCamera.eFollowType m_camFollow = ZenritroCamera.eFollowType.CAM_NORMAL;
+    [SerializeField, HideInInspector] protected BtmCamera.eFollowType m_camFollow = BtmCamera.eFollowType.GlobalBoundsOrNulScreens;
     public float CamFollowSpeed {
         get {
-            return ZenritroMain.Instance.GameplayTable.CameraScreenSpeedTransition;
+            return BtmMain.Instance.GameplayTable.CameraScreenSpeedTransition;
         }
     }
-    [ZenritroEditorLiveTweakData("CamFollow")]
-    public ZenritroCamera.eFollowType CamFollow {
+    [BtmEditorLiveTweakData("CamFollow")]
+    public BtmCamera.eFollowType CamFollow {
         get {
             return this.m_camFollow;
         }
@@ -84,15 +84,15 @@ public class Psychobot : Character, IAttractor, IArchivable
 
     #region move
 
-    protected ZenritroMovesHandler m_moveHandler;
+    protected BtmMovesHandler m_moveHandler;
 
-    [ZenritroEditorLiveDebugViewData("Move State")]
-    public ZenritroMovesHandler.MovesHandlerState MovesHandlerState {
+    [BtmEditorLiveDebugViewData("Move State")]
+    public BtmMovesHandler.MovesHandlerState MovesHandlerState {
         get {
             if (m_moveHandler != null) {
                 return m_moveHandler.State;
             }
-            return ZenritroMovesHandler.MovesHandlerState.eMHS_Empty;
+            return BtmMovesHandler.MovesHandlerState.eMHS_Empty;
         }
     }
 
@@ -101,7 +101,7 @@ public class Psychobot : Character, IAttractor, IArchivable
             return m_shieldInstance;
         }
     }
-    public ZenritroMovesHandler MoveHandler {
+    public BtmMovesHandler MoveHandler {
         get {
             return m_moveHandler;
         }
@@ -109,25 +109,25 @@ public class Psychobot : Character, IAttractor, IArchivable
 
     public float MoveConsumeTime {
         get {
-            return ZenritroMain.Instance.GameplayTable.PsychobotMoveConsumeTime;
+            return BtmMain.Instance.GameplayTable.PsychobotMoveConsumeTime;
         }
     }
 
     public int MoveCellDecelThreshold {
         get {
-            return ZenritroMain.Instance.GameplayTable.PsychobotMoveCellDecelThreshold;
+            return BtmMain.Instance.GameplayTable.PsychobotMoveCellDecelThreshold;
         }
     }
 
     public float MoveCellDecelFactor {
         get {
-            return ZenritroMain.Instance.GameplayTable.PsychobotMoveCellDecelFactor;
+            return BtmMain.Instance.GameplayTable.PsychobotMoveCellDecelFactor;
         }
     }
 
     public float CanonTimeReject {
         get {
-            return ZenritroMain.Instance.GameplayTable.CanonTimeReject;
+            return BtmMain.Instance.GameplayTable.CanonTimeReject;
         }
     }
 
@@ -149,7 +149,7 @@ public class Psychobot : Character, IAttractor, IArchivable
     public bool BlockStick = true;
     public int ManualCollectRange {
         get {
-            return ZenritroMain.Instance.GameplayTable.PsychobotManualCollectRange;
+            return BtmMain.Instance.GameplayTable.PsychobotManualCollectRange;
         }
     }
     public bool AdaptativeCollectRange = true;
@@ -162,10 +162,10 @@ public class Psychobot : Character, IAttractor, IArchivable
     }
 
     #region inventory
-    protected static ZenritroBlockInventory m_inventory = null;
-    protected static ZenritroAlimentaryStack m_alimentaryStack = null;
-    protected static ZenritroHudAlimentaryStack m_alimentaryStackHUD = null;
-    public  ZenritroAlimentaryStack Inventory {
+    protected static BtmBlockInventory m_inventory = null;
+    protected static BtmAlimentaryStack m_alimentaryStack = null;
+    protected static BtmHudAlimentaryStack m_alimentaryStackHUD = null;
+    public  BtmAlimentaryStack Inventory {
         get {
             if (m_alimentaryStack == null) {
                 _createCommon();
@@ -206,22 +206,22 @@ public class Psychobot : Character, IAttractor, IArchivable
         base._register();
 
         if (bCallPropagate) {
-            PropagateContactBeginMessage(ZenritroLayer.eZenritroLayerType.BLT_Physics);
+            PropagateContactBeginMessage(BtmLayer.eBtmLayerType.BLT_Physics);
 
             if (Level != null) {
-                Level.AddActorGridAlignedThisFrame(this, 0, 0, ZenritroBlockBase.eBlockState.BS_Unkown);
+                Level.AddActorGridAlignedThisFrame(this, 0, 0, BtmBlockBase.eBlockState.BS_Unkown);
             }
         }
     }
 
-    protected ZenritroCellID m_hackMoveDelta = ZenritroCellID.zero;
+    protected BtmCellID m_hackMoveDelta = BtmCellID.zero;
     protected override void _unregister()
     {
         if (!m_bAllowRegister || !m_bRegistered) {
             return;
         }
 
-        ZenritroGridUtil.GetCellID(m_position.x, m_position.y, out m_hackMoveDelta);
+        BtmGridUtil.GetCellID(m_position.x, m_position.y, out m_hackMoveDelta);
         if (m_globalCellID != m_hackMoveDelta) {
             m_moveDx = m_hackMoveDelta.x - m_globalCellID.x;
             m_moveDy = m_hackMoveDelta.y - m_globalCellID.y;
@@ -230,7 +230,7 @@ public class Psychobot : Character, IAttractor, IArchivable
         base._unregister();
 
         if (PropagateUnregisterContactEnd) {
-            PropagateContactEndMessage(ZenritroLayer.eZenritroLayerType.BLT_Physics);
+            PropagateContactEndMessage(BtmLayer.eBtmLayerType.BLT_Physics);
         }
     }
 
@@ -254,7 +254,7 @@ public class Psychobot : Character, IAttractor, IArchivable
     {
         _createCommon();
 
-        m_moveHandler = new ZenritroMovesHandler(this);
+        m_moveHandler = new BtmMovesHandler(this);
         m_moveHandler.Start();
 
         if (m_bNeedCameraUpdate) {
@@ -278,7 +278,7 @@ public class Psychobot : Character, IAttractor, IArchivable
     protected void _createCommon()
     {
         if (m_inventory == null) {
-            m_inventory = new ZenritroBlockInventory(this);
+            m_inventory = new BtmBlockInventory(this);
             _createAlimentaryStack();         // HUD must be created
         }
     }
@@ -296,8 +296,8 @@ public class Psychobot : Character, IAttractor, IArchivable
 
     protected void _createAlimentaryStack()
     {
-        m_alimentaryStackHUD = new ZenritroHudAlimentaryStack(ZenritroMain.Instance.Hud, MaxItemInInventory);
-        m_alimentaryStack = new ZenritroAlimentaryStack(this, m_inventory, m_alimentaryStackHUD);
+        m_alimentaryStackHUD = new BtmHudAlimentaryStack(BtmMain.Instance.Hud, MaxItemInInventory);
+        m_alimentaryStack = new BtmAlimentaryStack(this, m_inventory, m_alimentaryStackHUD);
     }
 
     #endregion
@@ -314,11 +314,11 @@ public class Psychobot : Character, IAttractor, IArchivable
     public void LevelLoaded() {
 
         m_inventoryCleanDone = false;
-        m_level = ZenritroMain.Instance.Level;
+        m_level = BtmMain.Instance.Level;
 
         registerTacUpdate();
 
-        if (m_level.Mode == ZenritroLevel.LevelMode.Test) {
+        if (m_level.Mode == BtmLevel.LevelMode.Test) {
             if (!Visible && m_level.Player == this) {      // Auto appear
                 Visible = true;
                 MakePoseT();
@@ -449,11 +449,11 @@ public class Psychobot : Character, IAttractor, IArchivable
         return m_moveHandler.DirectAttrack(_attractor);
     }
 
-    public override void OnStopBlock(ZenritroBlockBase _block, int _dirx, int _diry)
+    public override void OnStopBlock(BtmBlockBase _block, int _dirx, int _diry)
     {
         m_moveHandler.OnStopBlock(_block, _dirx, _diry);
 
-        bool isInCanon = ZenritroBlockBase.IsCanonState(_block.State) && _dirx != 0;
+        bool isInCanon = BtmBlockBase.IsCanonState(_block.State) && _dirx != 0;
 
         Shield.Impulse(_block, isInCanon);
     }
@@ -477,7 +477,7 @@ public class Psychobot : Character, IAttractor, IArchivable
                 resetTimeLeftUntilNextItem = 0.0f;
                 m_inventoryState = InventoryResetState.Cleaning;
                 float lastX, lastY;
-                ZenritroGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out lastX, out lastY);
+                BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out lastX, out lastY);
                 this.x = lastX;
                 this.y = lastY;
                 m_moveHandler.PauseCurrentMove();
@@ -490,7 +490,7 @@ public class Psychobot : Character, IAttractor, IArchivable
             if (m_alimentaryStack.HasVisibleItem()) {
                 if (resetTimeLeftUntilNextItem <= 0.0f) {
                     m_alimentaryStack.HideNextVisibleSlotWithFx(FeedbackBank.block.cleanerBlockConsume);
-                    resetTimeLeftUntilNextItem = ZenritroGameplayTable.Current.CleanerInventorySlotCleanTime;
+                    resetTimeLeftUntilNextItem = BtmGameplayTable.Current.CleanerInventorySlotCleanTime;
                 }
             }
             else {
@@ -511,7 +511,7 @@ public class Psychobot : Character, IAttractor, IArchivable
     private void _handleResetBeam(ActorBase _sourceOrNil, int _dirx, int _diry)
     {
         bool consume = false;
-        if (_sourceOrNil != null && m_moveHandler.State != ZenritroMovesHandler.MovesHandlerState.eMHS_Waiting && !m_moveHandler.GridAlignedThisFrame) {
+        if (_sourceOrNil != null && m_moveHandler.State != BtmMovesHandler.MovesHandlerState.eMHS_Waiting && !m_moveHandler.GridAlignedThisFrame) {
             consume = true;
         }
         if (consume) {
@@ -536,7 +536,7 @@ public class Psychobot : Character, IAttractor, IArchivable
 
     protected override void _OnForceCanonAttracted()
     {
-        m_moveHandler.GoToState(ZenritroMovesHandler.MovesHandlerState.eMHS_CanonAttracted);
+        m_moveHandler.GoToState(BtmMovesHandler.MovesHandlerState.eMHS_CanonAttracted);
     }
 
     protected override void _OnHandlingHide()
@@ -649,7 +649,7 @@ public class Psychobot : Character, IAttractor, IArchivable
             return;
         }
 
-        if (this == ZenritroMain.Instance.PlayerManager.CurrentPlayer) {
+        if (this == BtmMain.Instance.PlayerManager.CurrentPlayer) {
             m_alimentaryStack.Update();
         }
         
@@ -664,7 +664,7 @@ public class Psychobot : Character, IAttractor, IArchivable
         return (MoveHandler.IsCanonStateRelated && m_inventoryState == InventoryResetState.None);
     }
 
-    public void TryCollect(ZenritroBlockBase _block, int _dirx, int _diry)
+    public void TryCollect(BtmBlockBase _block, int _dirx, int _diry)
     {
         m_moveHandler.TryCollect(_block, _dirx, _diry);
     }
@@ -784,7 +784,7 @@ public class Psychobot : Character, IAttractor, IArchivable
     #region IAttractor / IAttractable
     public void Collect(ActorBase _actor, int _dirx, int _diry)
     {
-        TryCollect(_actor as ZenritroBlockBase, _dirx, _diry);
+        TryCollect(_actor as BtmBlockBase, _dirx, _diry);
     }
     #endregion
 
@@ -815,7 +815,7 @@ public class Psychobot : Character, IAttractor, IArchivable
                     // public Vector3 position;
                     12
                     +
-                    // public ZenritroCellID m_cellID;
+                    // public BtmCellID m_cellID;
                     8
                     +
                     // public bool facingRight, visible;
@@ -824,7 +824,7 @@ public class Psychobot : Character, IAttractor, IArchivable
             }
         }
         public Vector3 position = new Vector3();
-        public ZenritroCellID m_globalCellID;
+        public BtmCellID m_globalCellID;
         public bool facingRight;
         public bool visible;
     }
@@ -836,7 +836,7 @@ public class Psychobot : Character, IAttractor, IArchivable
         frame.facingRight = facingRight;
         frame.visible = Visible;
 
-        ZenritroRewind.instance.PinFrame(this, frame);
+        BtmRewind.instance.PinFrame(this, frame);
         return frame;
     }
 
@@ -863,7 +863,7 @@ public class Psychobot : Character, IAttractor, IArchivable
 
 
         float lastX, lastY;
-        ZenritroGridUtil.SnapToGrid(ref m_globalCellID, out lastX, out lastY);
+        BtmGridUtil.SnapToGrid(ref m_globalCellID, out lastX, out lastY);
 
         x = lastX;
         y = lastY;
@@ -884,7 +884,7 @@ public class Psychobot : Character, IAttractor, IArchivable
 
 	#region Rewind compatibility
 	internal void PatchLastFrameFacing() {
-		System.Object last = ZenritroRewind.instance.GetPinnedFrame(this);
+		System.Object last = BtmRewind.instance.GetPinnedFrame(this);
 		if(last != null) {
 			FrameArchive psyFrame = (FrameArchive)last;
 			psyFrame.facingRight = facingRight;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using FixedPoint;
+
 using UnityEngine;
 
 public class RejectArrows : MonoBehaviour {

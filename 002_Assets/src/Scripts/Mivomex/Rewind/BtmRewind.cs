@@ -2,14 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Mivomex.Serialization;
+
 
 using Type = System.Type;
 using VoidFunc = System.Action;
 using BindingFlags = System.Reflection.BindingFlags;
 using TargetException = System.Reflection.TargetException;
 
-using Plugins.Mivomex;
+
 
 public class BtmRewind : MonoBehaviour {
 	public static bool SaveOnlyKeyFrame = true;

@@ -73,7 +73,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler {
 		return false;
 	}
 	
-	bool IBlockMoveHandler.CanHandleBlockMove( BtmBlockBase _block, BtmBlockBase.MoveInfo _moveInfo, out int _dirx, out int _diry )
+	bool IBlockMoveHandler.CanHandleBlockMove( BtmBlockBase _block, MoveInfo _moveInfo, out int _dirx, out int _diry )
 	{
 		bool bIsInArea = false;
 		if( _block.CanMagnetAttract( m_direction ) )

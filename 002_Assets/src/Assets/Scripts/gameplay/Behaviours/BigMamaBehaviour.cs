@@ -114,13 +114,13 @@ public class BigMamaAnimationPlayer : AnimationPlayerBase
     public ActorBase Owner;
 
     BigManaState stateTo;
-    [ZenritroEditorLiveTweakData("Scale Curve", null)]
+    [BtmEditorLiveTweakData("Scale Curve", null)]
     public AnimationCurve ScaleCurve
     {
         get { return scaleCurve; }
         set { scaleCurve = value; }
     }
-    [ZenritroEditorLiveTweakData("Scale Curve Speed", null)]
+    [BtmEditorLiveTweakData("Scale Curve Speed", null)]
     public float ScaleCurveSpeed
     {
         get { return scaleCurveSpeed; }

@@ -1,4 +1,4 @@
-using ProtoTools;
+
 using UnityEngine;
 
 public class WindTrail

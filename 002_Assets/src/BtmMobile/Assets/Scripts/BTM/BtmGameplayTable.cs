@@ -1,5 +1,5 @@
 using Algorithms;
-using blockmon.btm.gameplay.data;
+
 using UnityEngine;
 
 public class BtmGameplayTable : ScriptableObject

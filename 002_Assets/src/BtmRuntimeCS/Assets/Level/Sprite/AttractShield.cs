@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using FixedPoint;
+
 using UnityEngine;
 
 public class AttractShield : MonoBehaviour {

@@ -1,5 +1,5 @@
 using System;
-using FixedPoint;
+
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]

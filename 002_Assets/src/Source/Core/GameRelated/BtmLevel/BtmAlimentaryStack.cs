@@ -151,7 +151,7 @@ public class BtmAlimentaryStack : IArchivable
         if ( Manager.input.paused )
             return;
 
-        if ( Manager.input.controlScheme == eControlScheme.Touch )
+        if ( Manager.input.controlScheme == ControlScheme.Touch )
         {
             checkInput_touch();
         }

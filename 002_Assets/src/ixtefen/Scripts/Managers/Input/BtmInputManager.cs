@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Custom;
+
 
 public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
 {

@@ -1,4 +1,4 @@
-using Apocalypse.lib.framework;
+
 using UnityEngine;
 
 public class LaserTrail

@@ -1,10 +1,10 @@
 using UnityEngine;
 
-using Manager = NsBloodTiles.Manager ;
-using Data = NsBloodTiles.Data;
-using DrawData = NsBloodTiles.Manager.InventorySpriteDrawerData;
-using DrawType = NsBloodTiles.DrawTypeID;
-using NsBloodTiles;
+
+
+
+
+
 
 public class BtmEditorDebugDrawer
 {

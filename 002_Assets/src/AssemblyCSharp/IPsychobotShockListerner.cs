@@ -1,0 +1,5 @@
+// Told when Psychobot takes a shock.
+public interface IPsychobotShockListerner
+{
+	void OnShock(Psychobot _psy);
+}

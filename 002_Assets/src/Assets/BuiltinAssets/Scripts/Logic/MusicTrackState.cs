@@ -1,0 +1,7 @@
+// Saved state of a gallery music track.
+public enum MusicTrackState
+{
+	Locked,
+	Unlocked,
+	Viewed,
+}

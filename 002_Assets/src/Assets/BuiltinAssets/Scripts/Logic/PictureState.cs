@@ -1,0 +1,7 @@
+// Saved state of a gallery picture.
+public enum PictureState
+{
+	Locked,
+	Unlocked,
+	Viewed,
+}

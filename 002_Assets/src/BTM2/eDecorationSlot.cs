@@ -1,0 +1,7 @@
+// Slots of the decoration palette (BtmBlockDecorationPalette).
+public enum eDecorationSlot
+{
+	BlockedCannonReject,
+	BlockedCannonAttract,
+	SlimeStickPlayground,
+}

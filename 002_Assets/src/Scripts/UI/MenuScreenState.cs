@@ -1,0 +1,8 @@
+// Focus state of a menu screen.
+public enum MenuScreenState
+{
+	Unfocused,
+	Transition,
+	Focused,
+	FocusedInstant,
+}

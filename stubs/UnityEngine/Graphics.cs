@@ -1,0 +1,11 @@
+// Stand-in for Unity's UnityEngine.Graphics: there is no renderer, so drawing does nothing.
+namespace UnityEngine
+{
+	public static class Graphics
+	{
+		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
+		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock properties) { }
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock properties) { }
+	}
+}

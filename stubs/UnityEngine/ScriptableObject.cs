@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.ScriptableObject: a data object; CreateInstance sends Awake and OnEnable.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			T so = (T)Activator.CreateInstance(typeof(T), true);
+			EngineLoop.Awaken(so);
+			return so;
+		}
+	}
+}

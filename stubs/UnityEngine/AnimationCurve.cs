@@ -25,6 +25,8 @@ namespace UnityEngine
 
 		public int length { get { return m_keys.Length; } }
 
+		public Keyframe this[int index] { get { return m_keys[index]; } }
+
 		public int AddKey(float time, float value)
 		{
 			List<Keyframe> list = new List<Keyframe>(m_keys);

@@ -6,7 +6,7 @@ namespace UnityEngine
 		protected int m_width;
 		protected int m_height;
 
-		public virtual int width { get { return m_width; } set { m_width = value; } }
-		public virtual int height { get { return m_height; } set { m_height = value; } }
+		public int width { get { return m_width; } }
+		public int height { get { return m_height; } }
 	}
 }

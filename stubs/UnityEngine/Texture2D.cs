@@ -18,8 +18,6 @@ namespace UnityEngine
 			m_pixels = new Color[width * height];
 		}
 
-		public override int width { get { return m_width; } set { } }
-		public override int height { get { return m_height; } set { } }
 		public TextureFormat format { get { return m_format; } }
 		public int mipmapCount { get { return m_mipmap ? 1 + (int)System.Math.Floor(System.Math.Log(System.Math.Max(1, System.Math.Max(m_width, m_height)), 2)) : 1; } }
 

@@ -5,4 +5,6 @@ public partial class AuthoredLevelButtons : UILevelDetailsButtons {
 	public UIButton buttonPublish;
 	public MenuPageCommunityDialog dialogPublish;
 	public UIButton buttonDelete;
+
+	protected override void setupLevel() {}
 }

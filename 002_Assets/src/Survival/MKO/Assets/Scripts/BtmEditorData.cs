@@ -41,6 +41,11 @@ public class BtmEditorDataAttribute : Attribute, IAttributeProperty
     {
     }
 
+    public BtmEditorDataAttribute(string _friendlyName, bool _bVisible)
+        : this(_friendlyName, null, null, _bVisible, true, null)
+    {
+    }
+
     public BtmEditorDataAttribute(string _friendlyName, Type _filterType)
         : this(_friendlyName, null, null, true, true, _filterType)
     {

@@ -447,7 +447,7 @@ public class BtmBlockGroup
 		}		
 	}
 
-	public void ForceMoveState(BtmBlockBase _blockInitiatingOrNil, BtmBlockBase.eBlockState _state, int _dirx, int _diry)
+	public void ForceMoveState(BtmBlockBase _blockInitiatingOrNil, BtmBlockBase.eBlockState _state, int _dirx = 0, int _diry = 0)
 	{
 		m_syncedState = _state;
 		foreach (BtmBlockBase block in m_list)

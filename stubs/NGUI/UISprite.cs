@@ -1,5 +1,4 @@
-// Stand-in for NGUI's UISprite: a widget that keeps its sprite name.
+// Stand-in for NGUI's UISprite: a widget showing an atlas sprite; keeps its colour.
 public class UISprite : UIWidget
 {
-	public string spriteName;
 }

@@ -1,7 +1,4 @@
-// Stand-in for NGUI's UITexture: a widget that keeps its texture.
-using UnityEngine;
-
+// Stand-in for NGUI's UITexture: a widget showing a texture; keeps its colour.
 public class UITexture : UIWidget
 {
-	public Texture mainTexture;
 }

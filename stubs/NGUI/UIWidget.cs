@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget: the base of the drawn widgets; keeps colour and alpha.
+// Stand-in for NGUI's UIWidget: the base of the drawn widgets; keeps the colour.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -6,12 +6,6 @@ public class UIWidget : MonoBehaviour
 	Color m_color = Color.white;
 
 	public virtual Color color { get { return m_color; } set { m_color = value; } }
-
-	public float alpha
-	{
-		get { return m_color.a; }
-		set { m_color.a = value; }
-	}
 
 	// Nothing is drawn: there is no geometry to rebuild.
 	public void MarkAsChanged()

@@ -34,7 +34,7 @@ namespace UnityEngine
 		public Color GetColor(string propertyName) { Color c; return m_colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public void SetVector(string propertyName, Vector4 value) { m_vectors[propertyName] = value; }
-		void SetTexture(string propertyName, Texture value) { m_textures[propertyName] = value; }
-		Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
+		public void SetTexture(string propertyName, Texture value) { m_textures[propertyName] = value; }
+		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 	}
 }

@@ -72,7 +72,10 @@ public class iTween : MonoBehaviour
 		// A new tween of the same property replaces the running one, as iTween does.
 		foreach (iTween other in target.GetComponents<iTween>())
 			if (Property(other.m_kind) == Property(kind))
+			{
+				other.enabled = false;
 				Destroy(other);
+			}
 		iTween tween = target.AddComponent<iTween>();
 		tween.m_args = args;
 		tween.m_kind = kind;

@@ -100,7 +100,7 @@ public class SwitchLinkFeedbackManager
         }
         BtmBlockSwitch.SwitchIconID toId = _to.GetSwitchID();
 
-        if (toId == BtmBlockSwitch.SwitchIconID.SwitchIconID_None)
+        if (toId == BtmBlockSwitch.SwitchIconID.None)
         {
             return;
         }

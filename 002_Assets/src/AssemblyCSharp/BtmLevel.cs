@@ -13,6 +13,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
 
     public const int DefaultScreenBlockWidth = 17;
     public const int DefaultScreenBlockHeight = 11;
+    public const float CellSize = 1f;
     public static bool KeepRatio = true;
     public static int ResizeMask = 0;
     private const float AttenuationSpeed = 0.5f;
@@ -570,7 +571,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         }
     }
 
-    public void ChangeScreen(BtmLevelScreen _nextScreen, bool _bInstant)
+    public void ChangeScreen(BtmLevelScreen _nextScreen, bool _bInstant = true)
     {
         if (_nextScreen != null && _nextScreen != m_currentScreen)
         {
@@ -1495,7 +1496,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         _state = m_actorGridAlignedThisFrameState[_id];
     }
 
-    public void AddActorGridAlignedThisFrame(ActorBase _actor, int _dirx, int _diry , BtmBlockBase.eBlockState _state)
+    public void AddActorGridAlignedThisFrame(ActorBase _actor, int _dirx, int _diry , BtmBlockBase.eBlockState _state = BtmBlockBase.eBlockState.BS_Unkown)
     {
         m_actorGridAlignedThisFrame.Add(_actor);
         m_actorGridAlignedThisFrameDx.Add(_dirx);
@@ -1811,7 +1812,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
 
     public delegate bool IsActorFilteredDelegate(ActorBase _actor);
 
-    public ActorBase GetFirstActorInDirection(int _globalLiID , int _globalCoID , int _dirx , int _diry , ActorBase _exclude , int _maxRangeOrZero , IsActorFilteredDelegate _isFilterActorOrNil , bool _bExcludeStartPoint , bool _bExludePlayerLayer = false , ActorBase _originActorOrNil = null)
+    public ActorBase GetFirstActorInDirection(int _globalLiID , int _globalCoID , int _dirx , int _diry , ActorBase _exclude , int _maxRangeOrZero , IsActorFilteredDelegate _isFilterActorOrNil , bool _bExcludeStartPoint = true , bool _bExludePlayerLayer = false , ActorBase _originActorOrNil = null)
     {
         ActorBase actor = null;
 

@@ -4,4 +4,5 @@ public enum eDecorationSlot
 	BlockedCannonReject,
 	BlockedCannonAttract,
 	SlimeStickPlayground,
+	Hint_Grab,
 }

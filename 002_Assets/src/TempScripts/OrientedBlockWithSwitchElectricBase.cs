@@ -82,7 +82,7 @@ namespace Factory.Data
             JsonValue value;
 
             if (_json.TryGetValue("SwitchID", out value)) {
-                _actor.SwitchID = (BtmBlockSwitch.SwitchIconID)(int)value;
+                _actor.SwitchID = (global::BtmBlockSwitch.SwitchIconID)(int)value;
             }
 
             if (_json.TryGetValue("HideSwitchIdIcon", out value)) {

@@ -191,7 +191,7 @@ public class BtmBlockInventoryCleaner : OrientedBlockWithSwitchElectricBase, IBl
       return;
 
     bool bResult = false;
-    if (StartClosed || (SwitchID == BtmBlockSwitch.SwitchIconID.NONE))
+    if (StartClosed || (SwitchID == BtmBlockSwitch.SwitchIconID.None))
     {
       m_circleTrail.Show();
 

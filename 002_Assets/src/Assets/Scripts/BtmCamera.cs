@@ -871,7 +871,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
         if (moveFeedback != null)
             Manager.feedback.play(moveFeedback, null, Vector3.zero, null);
     }
-	public void CenterOnScreen(BtmLevelScreen _nextScreen, float _time)
+	public void CenterOnScreen(BtmLevelScreen _nextScreen, float _time = 0.0f)
 	{
 		if (_time > 0)
 		{

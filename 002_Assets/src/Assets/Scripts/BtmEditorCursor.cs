@@ -21,8 +21,8 @@ public class BtmEditorCursor : BtmInputListener
 
 	protected Vector3 m_lastPosition = Vector3.zero;
 	protected Vector3 m_position = Vector3.zero;
-	protected BtmCellID m_lastCellID = null;
-	protected BtmCellID m_cellID = null;
+	protected BtmCellID m_lastCellID = BtmCellID.zero;
+	protected BtmCellID m_cellID = BtmCellID.zero;
 	protected BtmBlockBase m_currentBlock = null;
 
 	protected bool m_bCopyBuffered = false;
@@ -640,7 +640,7 @@ public class BtmEditorCursor : BtmInputListener
 	{
 		if (m_lastPickCellID == m_cellID)
 		{
-			if (m_lastPickLayer == BtmLayer.eBtmLayerType.BLT_Foreground2)
+			if (m_lastPickLayer == (BtmLayer.eBtmLayerType)BtmLayer.NumLayer) // no second foreground layer in this game
 			{
 				m_lastPickLayer = BtmLayer.eBtmLayerType.BLT_Foreground1;
 				_priorityLayer = m_lastPickLayer;

@@ -204,7 +204,7 @@ public class AnimationPlayerBase : MonoBehaviour
 		PlayQueued(_node.nodeLoop);
 	}
 
-	public void StopLastUberNode(StopMode _mode)
+	public void StopLastUberNode(StopMode _mode = StopMode.FinishLoopAndPlayOut)
 	{
 		if (lastUberNodePlayed == null)
 			return;

@@ -52,7 +52,7 @@ public class BtmBoxCollider : MonoBehaviour {
 		Gizmos.DrawWireCube(BtmBoxCollider._Position, BtmBoxCollider._Size);
 	}
 
-	public bool AlignedTo(BtmBoxCollider other, bool horizontal, float otherInflatePerc)
+	public bool AlignedTo(BtmBoxCollider other, bool horizontal, float otherInflatePerc = 0f)
 	{
 		var myMinBounds = this.minBounds;
 		var myMaxBounds = this.maxBounds;

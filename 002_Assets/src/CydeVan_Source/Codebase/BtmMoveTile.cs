@@ -272,7 +272,7 @@ public class BtmMoveTile : ActorBase
 		}
 	}
 
-	public void resetAlpha(float _alpha, float _targetAlpha)
+	public void resetAlpha(float _alpha, float _targetAlpha = 0f)
 	{
 		for (int i = 0; i < 5; ++i)
 		{

@@ -509,7 +509,7 @@ public class BtmBlockCollector : BtmBlockBase, IAttractor, IBlockMoveHandler
 			return false;
 
 		int slot = _slotDirId(_actorContact);
-		if(slot != (int)(eDir.DIR_INVALID)) 
+		if(slot != (int)(eDirection.Any)) 
 		{
 			if(m_attractingBlock[slot] != null)
 			{
@@ -573,11 +573,11 @@ public class BtmBlockCollector : BtmBlockBase, IAttractor, IBlockMoveHandler
 
 			if(m_numBlockvalidGet >= NumBlockWaited)
 			{
-				Manager.feedback.play(FeedbackBank.block.collectorAllBlocks, getScreen(false), position + new Vector3(0, 0, -10.0f), this);
+				Manager.feedback.play(FeedbackBank.block.collectorAllBlocks, getScreen(), position + new Vector3(0, 0, -10.0f), this);
 				_onCollectComplete();
 			} else
 			{
-				Manager.feedback.play(FeedbackBank.block.collectorAddBlock, getScreen(false), position, this);
+				Manager.feedback.play(FeedbackBank.block.collectorAddBlock, getScreen(), position, this);
 			}
 		}
 	}
@@ -719,7 +719,7 @@ public class BtmBlockCollector : BtmBlockBase, IAttractor, IBlockMoveHandler
 
 		if(_block.DirectAttrack(this))
 		{
-			Manager.feedback.play(FeedbackBank.block.canonStartAttract, getScreen(false), position, this);
+			Manager.feedback.play(FeedbackBank.block.canonStartAttract, getScreen(), position, this);
 			(this as IAttractor).SetAttractionSource(_block.x, _block.y);
 
 			int slot = -1;

@@ -221,7 +221,7 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase
 
         bool bTrailVisible = false;
 
-        if (StartClosed || SwitchID == eSwitchID.Undefined)
+        if (StartClosed || SwitchID == BtmBlockSwitch.SwitchIconID.None)
         {
             m_trail.SetScaleWidthTarget(1.0f, 0.0f, true);
             _updateTrail(true);

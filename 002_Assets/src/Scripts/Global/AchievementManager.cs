@@ -53,7 +53,7 @@ public class AchievementManager : BaseMonoBehaviour {
 	#region Level success
 
 	private void onLevelFinished(LevelInfo _levelInfo, BtmAlimentaryStack _inventory, BtmLevel _level) {
-		if(_level.Type != BtmEnums.eLevelType.LEVEL_Normal) return;
+		if(_level.Type != BtmLevel.LevelType.GamePackage) return;
 
 		currentLevelInfo = _levelInfo;
 
@@ -170,7 +170,7 @@ public class AchievementManager : BaseMonoBehaviour {
 	}
 
 	public void checkKillBigMamarinaAchievement(BtmLevel _level) {
-		if(_level.Type != BtmEnums.eLevelType.LEVEL_Normal) return;
+		if(_level.Type != BtmLevel.LevelType.GamePackage) return;
 
 		AchievementTable table = BtmMain.Instance.GameplayTable.achievements;
 		AchievementProfile profile = BtmGameSave.achievements;

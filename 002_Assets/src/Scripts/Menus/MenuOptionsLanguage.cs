@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 public class MenuOptionsLanguage : BaseMonoBehaviour {
 	// public prop references

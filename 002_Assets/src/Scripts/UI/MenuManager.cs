@@ -60,9 +60,9 @@ public class MenuManager : BaseMonoBehaviour {
 	public Vector2 mousePosition { get; private set; }
 
 	protected void Update() {
-		isJustDown = Manager.input.isInputJustDown(InputType.Ok);
-		isJustUp = Manager.input.isInputJustUp(InputType.Ok);
-		isPressed = Manager.input.isInputDown(InputType.Ok);
+		isJustDown = Manager.input.isInputJustDown(0);
+		isJustUp = Manager.input.isInputJustUp(0);
+		isPressed = Manager.input.isInputDown(0);
 
 		//1 - screen space position
 		//2 - convert mouse click coordinates to camera view space

@@ -177,7 +177,7 @@ public class AudioManager : MonoBehaviour
         audioNodeRefcounters.clear();
     }
 
-    public AudioNodesHandler play(FeedbackManager.FeedbackInstance _fbInstance, AudioNodesBase _nodes, bool _onlyLoop, IAudioAttenuationSource _attenuationSource)
+    public AudioNodesHandler play(FeedbackManager.FeedbackInstance _fbInstance, AudioNodesBase _nodes, bool _onlyLoop = false, IAudioAttenuationSource _attenuationSource = null)
     {
         AudioNodes nodes = (AudioNodes)_nodes;
         AudioNodesHandlerInternal handler = new AudioNodesHandlerInternal(_fbInstance, _attenuationSource);
@@ -186,7 +186,7 @@ public class AudioManager : MonoBehaviour
         return handler;
     }
 
-    public void stop(ref AudioNodesHandler handler, bool _bOnlyLoop)
+    public void stop(ref AudioNodesHandler handler, bool _bOnlyLoop = false)
     {
         if (handler != null)
         {
@@ -942,7 +942,7 @@ public class AudioManager : MonoBehaviour
             else
             {
                 float percent = (minDistance - asset.nearDistance) / (asset.farDistance - asset.nearDistance);
-                if (asset.attenuationMode == AudioNode.AttenuationMode.Fade)
+                if (asset.attenuationMode == AudioNode.AttenuationMode.SmoothSinus)
                     percent = MathfExt.Smooth(percent);
                 fac = Mathf.Lerp(asset.nearAttenuationFactor, asset.farAttenuationFactor, percent);
             }
@@ -1234,7 +1234,7 @@ public class AudioManager : MonoBehaviour
             if (asset.clips.Length > 0)
             {
                 int index = 0;
-                if (asset.clipSelectionMode == AudioNode.ClipSelectionMode.Random ||
+                if (asset.clipSelectionMode == AudioNode.ClipSelectionMode.RandomNoRepeat ||
                     asset.clipSelectionMode == AudioNode.ClipSelectionMode.RandomNoRepeatEachLoop)
                 {
                     index = RandomExt.RandomNoImmediateRepeat(asset.LastClipID, 0, asset.clips.Length);

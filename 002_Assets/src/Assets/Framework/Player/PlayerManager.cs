@@ -34,7 +34,7 @@ public class BtmPlayerManager
     protected  Psychobot _createPlayer()
     {
         float InitOffScreenValue = -10;
-        Psychobot playerCreated  = BtmFactory.CreateActor((int)ActorType.AT_PsychoBot, InitOffScreenValue, InitOffScreenValue, null, BtmLayer.eBtmLayerType.BLT_Player, false, false) as Psychobot;
+        Psychobot playerCreated  = BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.Psychobot, InitOffScreenValue, InitOffScreenValue, null, BtmLayer.eBtmLayerType.BLT_Player, false, false) as Psychobot;
 
         // lets not celebrate his first entering in the game again, that would be embar. Still let him register his own type.
         playerCreated.Visible = false;

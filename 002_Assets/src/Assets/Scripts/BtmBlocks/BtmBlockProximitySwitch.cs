@@ -49,7 +49,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
                 {
                     m_antennas[i].AssociatedDir(i);
                     m_antennas[i].Show(_getActivableDir(i));
-                    m_antennas[i].Position(_getActivatedDir(i) ? ToggleSwitchAntenna.ePosition.RightUp : ToggleSwitchAntenna.ePosition.LeftDown);
+                    m_antennas[i].Position(_getActivatedDir(i) ? ToggleSwitchAntenna.ePosition.On : ToggleSwitchAntenna.ePosition.Off);
                 }
             }
         }
@@ -486,7 +486,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
             ActorBase _actor = m_actorToCheckNextFrame[dir];
             if (_actor != null)
             {
-                if (m_activatorLayer == BtmLayer.eBtmLayerType.Block)
+                if (m_activatorLayer == BtmLayer.eBtmLayerType.BLT_Physics)
                 {
                     BtmBlockBase block = (BtmBlockBase)_actor;
                     if (!block.Standing || block.Shaking)
@@ -547,7 +547,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
                 int liID = GlobalCellIDy + ActorBase.Neighbour[dir, 1];
                 int coID = GlobalCellIDx + ActorBase.Neighbour[dir, 0];
                 ActorBase _actor = m_level.GetActorAt(m_activatorLayer, liID, coID, null);
-                if (_actor != null && m_activatorLayer == BtmLayer.eBtmLayerType.Block)
+                if (_actor != null && m_activatorLayer == BtmLayer.eBtmLayerType.BLT_Physics)
                 {
                     BtmBlockBase block = (BtmBlockBase)_actor;
                     if (!block.Standing || block.Shaking)
@@ -645,7 +645,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
             if (m_antennas[dirId].CanBeMovedByImpulseInDir(_dirx, _diry))
             {
                 _setActivatedDirProxy(dirId, !_getActivatedDir(dirId), false);
-                m_antennas[dirId].Position(_getActivatedDir(dirId) ? ToggleSwitchAntenna.ePosition.RightUp : ToggleSwitchAntenna.ePosition.LeftDown);
+                m_antennas[dirId].Position(_getActivatedDir(dirId) ? ToggleSwitchAntenna.ePosition.On : ToggleSwitchAntenna.ePosition.Off);
             }
         }
     }
@@ -713,7 +713,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
                         _setActivatedDirProxy(actorDirId, false, false);
                     }
                 }
-                m_antennas[actorDirId].Position(_getActivatedDir(actorDirId) ? ToggleSwitchAntenna.ePosition.RightUp : ToggleSwitchAntenna.ePosition.LeftDown);
+                m_antennas[actorDirId].Position(_getActivatedDir(actorDirId) ? ToggleSwitchAntenna.ePosition.On : ToggleSwitchAntenna.ePosition.Off);
             }
         }
     }
@@ -769,7 +769,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
                     break;
                 }
         }
-        m_antennas[_dir].Position(_getActivatedDir(_dir) ? ToggleSwitchAntenna.ePosition.RightUp : ToggleSwitchAntenna.ePosition.LeftDown);
+        m_antennas[_dir].Position(_getActivatedDir(_dir) ? ToggleSwitchAntenna.ePosition.On : ToggleSwitchAntenna.ePosition.Off);
     }
 
     protected override void _onActivableDirChanged(int _dir)
@@ -851,7 +851,7 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
             }
             if (m_activatorVisual[dirid].Actor == null)
             {
-                actor = BtmFactory.CreateActor(activableID);
+                actor = BtmFactory.CreateDummyActor(activableID);
                 m_activatorVisual[dirid].Actor = actor;
                 actor.transform.parent = transform;
                 actor.gameObject.name = "fuuu switch";

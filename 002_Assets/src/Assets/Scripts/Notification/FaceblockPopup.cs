@@ -36,7 +36,7 @@ public class FaceblockPopup : NotificationPopup
 
 	private void onPlayerTrigger(TriggerEventType _eventType, Psychobot _player)
 	{
-		if(_player != null && _player.Level != null && _player.Level.Type != LevelType.Normal)
+		if(_player != null && _player.Level != null && _player.Level.Type != BtmLevel.LevelType.GamePackage)
 		{
 			return;
 		}

@@ -6,6 +6,6 @@ public class IngameButtonPause : IngameButton
   {
     BtmMain.Instance.loadIngameMenu(
       BtmMain.Instance.defaultPauseTab,
-      BtmBlockPalette.PaletteSlot.NONE);
+      BtmBlockPalette.PaletteSlot.Count);
   }
 }

@@ -116,7 +116,7 @@ public class PlayerSpawn : InvisibleBlockBase
 				m_player.Visible = false;
 			}
 		}
-		else if (m_level.Mode == BtmBlockInstruction.Mode.Game && m_playerID != ePlayerID.Undetermined)
+		else if (m_level.Mode == BtmLevel.LevelMode.Play && m_playerID != ePlayerID.Undetermined)
 		{
 			m_player = m_level.Main.PlayerManager.GetPlayer((int) m_playerID);
 			if (m_player != null)

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class RejectArrows : MonoBehaviour {
+  // arrow mask, one bit per direction id (N, S, W, E)
+  [System.Flags] public enum Direction { None = 0, Up = 1, Down = 2, Left = 4, Right = 8 }
   public RejectArrow RejectN;
   public RejectArrow RejectS;
   public RejectArrow RejectE;
@@ -85,7 +87,7 @@ public class RejectArrows : MonoBehaviour {
     }
   }
   
-  public void ShowBaseArrows(ActorBase _around, int _dirMask, float _scale, bool _fadeIn = false, bool _flip = false) {
+  public void ShowBaseArrows(ActorBase _around, Direction _dirMask, float _scale, bool _fadeIn = false, bool _flip = false) {
     this.m_actorSurrounded = _around;
 
     for (int i = 0; i < 4; i++) {
@@ -99,7 +101,7 @@ public class RejectArrows : MonoBehaviour {
           _around.y + _scale * mody);
       }
 
-      bool toggle = (_dirMask & (1 << i)) > 0;
+      bool toggle = ((int)_dirMask & (1 << i)) > 0;
       theArrow.ShowBasis(toggle, _flip);
     }
 
@@ -135,9 +137,9 @@ public class RejectArrows : MonoBehaviour {
     this.m_arrows[_dirId].SetBasisActive(_bValue);
   }
 
-  public void ActivateBaseArrows(int _dirMask) {
+  public void ActivateBaseArrows(Direction _dirMask) {
     for (int i = 0; i < 4; i++) {
-      if ((_dirMask & (1 << i)) > 0) {
+      if (((int)_dirMask & (1 << i)) > 0) {
         this.m_arrows[i].SetBasisActive(true);
       } else {
         this.m_arrows[i].SetBasisActive(false);
@@ -200,9 +202,9 @@ public class RejectArrows : MonoBehaviour {
     this.m_arrows[_dirId].alphaTrail = 1f;
   }
 
-  public void ShowTrails(int _dirMask, bool _flip = false) {
+  public void ShowTrails(Direction _dirMask, bool _flip = false) {
     for (int i = 0; i < 4; i++) {
-      if ((_dirMask & (1 << i)) > 0) {
+      if (((int)_dirMask & (1 << i)) > 0) {
         this.m_arrows[i].ShowTrail(true, _flip);
       } else {
         this.m_arrows[i].ShowTrail(false, _flip);

@@ -188,7 +188,7 @@ public class BtmGrabHandler
     /// <summary> Construction des element VISUELS </summary>
     void _build()
     {
-        GameObject feedback = BtmMain.Instance.GameplayTable.m_decorationPalette.GetItem(BtmDecorationPalette.ItemType.Hint_Grab);
+        GameObject feedback = BtmMain.Instance.GameplayTable.m_decorationPalette.GetItem(eDecorationSlot.Hint_Grab);
 
         m_feedbackEast = ((GameObject)GameObject.Instantiate(feedback)).GetComponent<GrabHint>();
         m_feedbackWest = ((GameObject)GameObject.Instantiate(feedback)).GetComponent<GrabHint>();

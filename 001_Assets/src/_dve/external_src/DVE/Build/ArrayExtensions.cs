@@ -44,6 +44,37 @@ namespace System
 			return result;
 		}
 
+		public static bool Exists< T >( this T[] _array, Predicate< T > _match )
+		{
+			return Array.Exists( _array, _match );
+		}
+
+		public static int FindIndex< T >( this T[] _array, Predicate< T > _match )
+		{
+			return Array.FindIndex( _array, _match );
+		}
+
+		public static T Find< T >( this T[] _array, Predicate< T > _match )
+		{
+			return Array.Find( _array, _match );
+		}
+
+		public static T[] FindAll< T >( this T[] _array, Predicate< T > _match )
+		{
+			return Array.FindAll( _array, _match );
+		}
+
+		public static TOutput[] ConvertAll< TInput, TOutput >( this TInput[] _array, Converter< TInput, TOutput > _converter )
+		{
+			return Array.ConvertAll( _array, _converter );
+		}
+
+		// a random item of the array
+		public static T Element< T >( this T[] _array )
+		{
+			return _array[ UnityEngine.Random.Range( 0, _array.Length ) ];
+		}
+
 		// true when both arrays hold at least _count items and their first _count items are equal
 		public static bool isContentEqual< T >( this T[] _a, T[] _b, int _count )
 		{

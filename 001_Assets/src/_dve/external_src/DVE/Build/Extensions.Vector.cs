@@ -193,7 +193,7 @@ namespace UnityEngine
 			return new Vector3( _xyz, _xyz, _xyz );
 		}
 
-		public static Vector3 uniform2d( float _xy )
+		public static Vector3 uniform2d( this float _xy )
 		{
 			return new Vector3( _xy, _xy, 1.0f );
 		}

@@ -208,7 +208,7 @@ public class BtmFactory
 		return referenceActor;
     }
 
-    public static ActorBase CreateActor(int _ID, float _x, float _y, BtmLevel _level, BtmLayer.eBtmLayerType _layerID, bool _bRegister, bool _bForceAttachToLevelRoot = false)
+    public static ActorBase CreateActor(int _ID, float _x, float _y, BtmLevel _level, BtmLayer.eBtmLayerType _layerID, bool _bRegister = true, bool _bForceAttachToLevelRoot = false)
     {
         ActorBase referenceActor = GetActorModel(_ID);
 
@@ -236,7 +236,7 @@ public class BtmFactory
         return actor;
     }
 
-    public static ActorBase CreateActor(int _ID, float _x, float _y, BtmLevel _level, BtmLayer _layer, bool _bRegister)
+    public static ActorBase CreateActor(int _ID, float _x, float _y, BtmLevel _level, BtmLayer _layer, bool _bRegister = true)
     {
 		return CreateActor(_ID, _x, _y, _level, _layer != null ? _layer.Type : BtmLayer.eBtmLayerType.BLT_Physics, _bRegister, false);
 	}

@@ -52,7 +52,7 @@ public class PsychobotShield : BaseMonoBehaviour
         }
     }
 
-    public void Impulse(BtmBlockBase _block, bool _splashImpulse)
+    public void Impulse(BtmBlockBase _block, bool _splashImpulse = false)
     {
         if (_block != null)
         {

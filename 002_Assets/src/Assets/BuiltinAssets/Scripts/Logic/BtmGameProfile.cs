@@ -291,7 +291,7 @@ public class BtmGameProfile {
     }
   }
 
-  public void checkUnlock( bool _sanityCheck ) {
+  public void checkUnlock( bool _sanityCheck = false ) {
     if ( _sanityCheck ) {
       foreach (var c in chapters) {
         c.sanityCheck();

@@ -79,7 +79,7 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour {
 			}
 	}
 
-	public void PlayTrack(AudioNodesBase _track, bool _stopIfAlreadyPlaying) {
+	public void PlayTrack(AudioNodesBase _track, bool _stopIfAlreadyPlaying = false) {
 		if (!_stopIfAlreadyPlaying  &&  IsTrackPlaying(_track))
 			return;
 		
@@ -87,7 +87,7 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour {
 		lastPlayingTrackH = Manager.audio.play(null, _track, false, null);
 		DebugExt.AssertError (lastPlayingTrackH != null, "Music tracks need to have at least a looping node");
 		
-		if ( BtmMain.Instance && BtmMain.Instance.Level != null && (int)BtmMain.Instance.Level.Mode == (int)BtmLevelMode.Normal)
+		if ( BtmMain.Instance && BtmMain.Instance.Level != null && (int)BtmMain.Instance.Level.Mode == (int)BtmLevel.LevelMode.Play)
 			BtmGameProfile.current.unlockTrack( _track );
 	}
 	

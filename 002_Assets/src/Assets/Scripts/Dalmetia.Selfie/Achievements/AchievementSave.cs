@@ -52,12 +52,12 @@ public class AchievementSave : IAchievement
 
         if (_json.TryGetValue("completed", out val))
         {
-            completed = val;
+            completed = (bool)val;
         }
 
         if (_json.TryGetValue("percentCompleted", out val))
         {
-            percentCompleted = val;
+            percentCompleted = (double)val;
         }
     }
 

@@ -63,6 +63,18 @@ public class ChapterSave
             bonusLevelUnlockAnimViewed = (bool)value;
     }
 
+    public static implicit operator JsonValue(ChapterSave value)
+    {
+        return new JsonValue(value.toJson());
+    }
+
+    public static implicit operator ChapterSave(JsonValue value)
+    {
+        var chapter = new ChapterSave();
+        chapter.fromJson(value.Object);
+        return chapter;
+    }
+
     public BtmLevelChapter gameChapter { get; private set; }
     bool isGame => gameChapter.type == ChapterType.Game;
     bool isCinematic => gameChapter.type == ChapterType.Cinematic;

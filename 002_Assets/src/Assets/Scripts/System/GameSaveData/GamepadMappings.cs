@@ -117,6 +117,18 @@ public class GamepadMappings
 
     }
 
+    public static implicit operator JsonValue(GamepadMappings value)
+    {
+        return new JsonValue(value.toJson());
+    }
+
+    public static implicit operator GamepadMappings(JsonValue value)
+    {
+        var mappings = new GamepadMappings();
+        mappings.fromJson(value.Object);
+        return mappings;
+    }
+
     public void init()
     {
         allMappings = new[] { leftThumbLeft, leftThumbRight, leftThumbDown, leftThumbUp, dpadLeft, dpadRight, dpadDown, dpadUp, A, B, X, Y, back, start, leftShoulder, rightShoulder, leftTrigger, rightTrigger, };

@@ -22,6 +22,18 @@ public class InputButtonMapping
             input = (KeyCode)(int)value;
     }
 
+    public static implicit operator JsonValue(InputButtonMapping value)
+    {
+        return new JsonValue(value.toJson());
+    }
+
+    public static implicit operator InputButtonMapping(JsonValue value)
+    {
+        var mapping = new InputButtonMapping();
+        mapping.fromJson(value.Object);
+        return mapping;
+    }
+
     public bool isPressed => input != KeyCode.None && Manager.gamepad.getButton(input);
     public bool isJustDown => input != KeyCode.None && Manager.gamepad.getButtonDown(input);
     public bool isJustUp => input != KeyCode.None && Manager.gamepad.getButtonUp(input);

@@ -342,7 +342,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler {
 		{
 			return false;
 		}		
-		if( _actor.LayerID == eLayer.Block )
+		if( _actor.LayerID == BtmLayer.eBtmLayerType.BLT_Physics )
 		{
 			BtmBlockBase block = _actor as BtmBlockBase;
 			if( block.State == BtmBlockBase.eBlockState.BS_RejectAppearing )
@@ -372,7 +372,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler {
 		{
 			return true; 
 		}
-		else if( _actor.LayerID == eLayer.Block )
+		else if( _actor.LayerID == BtmLayer.eBtmLayerType.BLT_Physics )
 		{
 			BtmBlockBase block = _actor as BtmBlockBase;
 			if( block.State == BtmBlockBase.eBlockState.BS_RejectAppearing )

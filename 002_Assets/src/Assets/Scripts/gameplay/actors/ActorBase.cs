@@ -824,7 +824,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
 
     public virtual bool IsEditorInstantiatableAt(BtmLevel _level, BtmLayer.eBtmLayerType _layerID, int _li, int _co)
     {
-        if (_layerID == BtmLayer.eBtmLayerType.Structure && (m_collider.Size.x > 1.0f || m_collider.Size.y > 1.0f))
+        if (_layerID == BtmLayer.eBtmLayerType.BLT_Physics && (m_collider.Size.x > 1.0f || m_collider.Size.y > 1.0f))
         {
             float xcenter, ycenter;
             BtmGridUtil.SnapToGrid(_li, _co, out xcenter, out ycenter);
@@ -1650,7 +1650,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
         }
     }
 
-    public void Play(string _id, bool _bforce)
+    public void Play(string _id, bool _bforce = false)
     {
         if (VisualBase != null)
         {

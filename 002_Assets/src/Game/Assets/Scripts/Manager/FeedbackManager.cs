@@ -424,7 +424,7 @@ public class FeedbackManager : MonoBehaviour
 		}
 	}
 
-	public void						play(FeedbackOneshot _oneshot, BtmLevelScreen _screen, Vector3 _position, IAudioAttenuationSource _attenuationSource = null)
+	public void						play(FeedbackOneshot _oneshot, BtmLevelScreen _screen = null, Vector3 _position = default(Vector3), IAudioAttenuationSource _attenuationSource = null)
 	{
 		play(_oneshot, _screen, _position, Quaternion.identity, _attenuationSource);
 	}
@@ -442,7 +442,7 @@ public class FeedbackManager : MonoBehaviour
 			{
 				return;
 			}
-			if (_screen.Level.State == BtmLevel.LevelState.NotInitialized)
+			if (_screen.Level.State == BtmLevel.LevelState.Unactive)
 			{
 				return;
 			}
@@ -474,7 +474,7 @@ public class FeedbackManager : MonoBehaviour
 		return lastParticleOneshot;
 	}
 
-	public LoopInstance				play(FeedbackLoop _loop, BtmLevelScreen _screen, Vector3 _position, IAudioAttenuationSource _attenuationSource = null)
+	public LoopInstance				play(FeedbackLoop _loop, BtmLevelScreen _screen = null, Vector3 _position = default(Vector3), IAudioAttenuationSource _attenuationSource = null)
 	{
 		return play(_loop, _screen, _position, Quaternion.identity, _attenuationSource);
 	}

@@ -52,7 +52,7 @@ public class InputActionAxis : InputAction
             for (int i = 0; i < inputs.Length; i++)
             {
                 var input = inputs[i];
-                if (input == InputAxis.NONE)
+                if (input == InputAxis.None)
                     continue;
 
                 axisValue += gamepad.getAxisValue(input);

@@ -78,8 +78,8 @@ public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
 
     private void loadProfile()
     {
-        defaultMouseProfile.init(isGamepad: false);
-        defaultGamepadProfile.init(isGamepad: true);
+        defaultMouseProfile.init(_isGamepad: false);
+        defaultGamepadProfile.init(_isGamepad: true);
 
         mouseProfile = defaultMouseProfile;
         gamepadProfile = defaultGamepadProfile;

@@ -52,6 +52,18 @@ namespace Factory.Data
                 actor = (JsonObject)value;
         }
 
+        public static implicit operator JsonValue(Item value)
+        {
+            return new JsonValue(value.toJson());
+        }
+
+        public static implicit operator Item(JsonValue value)
+        {
+            var item = new Item();
+            item.fromJson(value.Object);
+            return item;
+        }
+
         public void load(ActorBase _actor)
         {
             TypeFactory.load(_actor, actor);

@@ -128,7 +128,7 @@ public class WoodMaterialBehavior : MaterialBehavior {
 		if (m_fireDecorator == null && m_owner.Level != null) {
 			GameObject _decorationPrefab = m_owner.Level.Main.GameplayTable.m_decorationPalette.GetItem(0);
 			if (_decorationPrefab != null) {
-				m_fireDecorator = (Instantiate(_decorationPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<FireDecorator>();
+				m_fireDecorator = (Object.Instantiate(_decorationPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<FireDecorator>();
 				m_fireDecorator.Visible = false;
 			}
 		}

@@ -73,6 +73,8 @@ namespace UnityEngine
 			List<Object> list = s_deferred;
 			s_deferred = null;
 			foreach (Object o in list)
+				Serialization.FillDefaults(o);
+			foreach (Object o in list)
 			{
 				if (o is Component c)
 				{

@@ -49,6 +49,10 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			// the components it requires come first, as in Unity
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (!m_components.Exists(c => r.m_Type0.IsInstanceOfType(c)))
+					AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);

@@ -11,5 +11,12 @@ namespace UnityEngine
 			EngineLoop.Awaken(so);
 			return so;
 		}
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			EngineLoop.Awaken(so);
+			return so;
+		}
 	}
 }

@@ -31,16 +31,16 @@ public class BtmGamepadManager : MonoBehaviour
             prevAxisValues[i] = axisValues[i];
         }
 
-        axisValues[(int) InputAxis.Axis0] = Input.GetAxis("Axis0");
-        axisValues[(int) InputAxis.Axis1] = Input.GetAxis("Axis1");
-        axisValues[(int) InputAxis.Axis2] = Input.GetAxis("Axis2");
-        axisValues[(int) InputAxis.Axis3] = Input.GetAxis("Axis3");
-        axisValues[(int) InputAxis.Axis4] = Input.GetAxis("Axis4");
-        axisValues[(int) InputAxis.Axis5] = Input.GetAxis("Axis5");
-        axisValues[(int) InputAxis.Axis6] = Input.GetAxis("Axis6");
-        axisValues[(int) InputAxis.Axis7] = Input.GetAxis("Axis7");
-        axisValues[(int) InputAxis.Axis8] = Input.GetAxis("Axis8");
-        axisValues[(int) InputAxis.Axis9] = Input.GetAxis("Axis9");
+        axisValues[InputAxis.Axis0.index()] = Input.GetAxis("Axis0");
+        axisValues[InputAxis.Axis1.index()] = Input.GetAxis("Axis1");
+        axisValues[InputAxis.Axis2.index()] = Input.GetAxis("Axis2");
+        axisValues[InputAxis.Axis3.index()] = Input.GetAxis("Axis3");
+        axisValues[InputAxis.Axis4.index()] = Input.GetAxis("Axis4");
+        axisValues[InputAxis.Axis5.index()] = Input.GetAxis("Axis5");
+        axisValues[InputAxis.Axis6.index()] = Input.GetAxis("Axis6");
+        axisValues[InputAxis.Axis7.index()] = Input.GetAxis("Axis7");
+        axisValues[InputAxis.Axis8.index()] = Input.GetAxis("Axis8");
+        axisValues[InputAxis.Axis9.index()] = Input.GetAxis("Axis9");
 
         for (int i = 0; i < AxisCount; i++)
         {

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Boomlagoon.Json;
+using UnityEngine;
+
+// The game's asset files, built in code: the gameplay table, its palettes and the chapters read from data/.
+public static class Assets
+{
+	public static BtmGameplayTable GameplayTable(string _dataFolder)
+	{
+		BtmGameplayTable table = ScriptableObject.CreateInstance<BtmGameplayTable>();
+		table.m_defaultChapters = Chapters(_dataFolder);
+		table.achievements = ScriptableObject.CreateInstance<AchievementTable>();
+		table.m_defaultBlockPalette = BlockPalette();
+		return table;
+	}
+
+	// data/chapters.json: the chapters, each with its level files
+	public static BtmLevelChapters Chapters(string _dataFolder)
+	{
+		BtmLevelChapters chapters = ScriptableObject.CreateInstance<BtmLevelChapters>();
+		JsonObject json = JsonObject.Parse(File.ReadAllText(Path.Combine(_dataFolder, "chapters.json")));
+		JsonArray list = (JsonArray)Get(json, "chapters");
+		chapters.Chapters = new BtmLevelChapter[list.Length];
+		chapters.musicTracksForGallery = new BtmLevelChapters.MusicTrack[0];
+		JsonArray maya = (JsonArray)Get(json, "mayaUnlocks");
+		chapters.mayaUnlocks = new int[maya.Length];
+		for (int i = 0; i < maya.Length; i++)
+			chapters.mayaUnlocks[i] = (int)(double)maya[i];
+		for (int i = 0; i < list.Length; i++)
+		{
+			JsonObject c = (JsonObject)list[i];
+			BtmLevelChapter chapter = new BtmLevelChapter();
+			chapter.id = (string)Get(c, "id");
+			chapter.title = (string)Get(c, "title");
+			chapter.type = (ChapterType)Enum.Parse(typeof(ChapterType), (string)Get(c, "type"));
+			JsonArray levels = (JsonArray)Get(c, "levels");
+			chapter.Levels = new TextAsset[levels.Length];
+			chapter.FriendlyNames = new string[levels.Length];
+			for (int l = 0; l < levels.Length; l++)
+			{
+				string file = (string)levels[l];
+				chapter.Levels[l] = new TextAsset(File.ReadAllText(Path.Combine(_dataFolder, file))) { name = Path.GetFileNameWithoutExtension(file) };
+				chapter.FriendlyNames[l] = chapter.Levels[l].name;
+			}
+			chapters.Chapters[i] = chapter;
+		}
+		return chapters;
+	}
+
+	// one block a palette slot
+	public static BtmBlockPalette BlockPalette()
+	{
+		BtmBlockPalette palette = ScriptableObject.CreateInstance<BtmBlockPalette>();
+		BtmBlockPalette.Block[] blocks = new BtmBlockPalette.Block[BtmBlockPalette.NumSlots];
+		for (int i = 0; i < blocks.Length; i++)
+			blocks[i] = new BtmBlockPalette.Block();
+		blocks[BtmBlockPalette.PsychobotID].prefab = Prefab<Psychobot>("Psychobot");
+		SetField(palette, "m_palette", blocks);
+		return palette;
+	}
+
+	// a prefab: never live itself, only its instances
+	public static T Prefab<T>(string _name) where T : Component
+	{
+		GameObject go = new GameObject(_name);
+		EngineLoop.MarkAsPrefab(go);
+		T component = go.AddComponent<T>();
+		Scene.Wire(go);
+		return component;
+	}
+
+	// the keys of the gamepad profile: the keyboard stands in for the pad
+	public static BtmInputProfile InputProfile(bool _gamepad)
+	{
+		BtmInputProfile profile = ScriptableObject.CreateInstance<BtmInputProfile>();
+		GamepadMappings m = new GamepadMappings();
+		if (_gamepad)
+		{
+			m.leftThumbLeft.input = KeyCode.LeftArrow;
+			m.leftThumbRight.input = KeyCode.RightArrow;
+			m.leftThumbDown.input = KeyCode.DownArrow;
+			m.leftThumbUp.input = KeyCode.UpArrow;
+			m.A.input = KeyCode.Space;
+			m.B.input = KeyCode.X;
+			m.X.input = KeyCode.C;
+			m.Y.input = KeyCode.Z;
+			m.back.input = KeyCode.Backspace;
+			m.start.input = KeyCode.Escape;
+			m.leftShoulder.input = KeyCode.Q;
+			m.rightShoulder.input = KeyCode.E;
+			m.leftTrigger.input = KeyCode.A;
+			m.rightTrigger.input = KeyCode.D;
+		}
+		profile.defaultMappings = m;
+		return profile;
+	}
+
+	// a serialized private field, set as the asset loader does
+	public static void SetField(object _target, string _field, object _value)
+	{
+		_target.GetType().GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(_target, _value);
+	}
+
+	public static JsonValue Get(JsonObject _json, string _key)
+	{
+		JsonValue value;
+		if (!_json.TryGetValue(_key, out value))
+			throw new FormatException("missing '" + _key + "'");
+		return value;
+	}
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+// Unity's part: the scene that holds BtmMain, the frame loop, the keyboard and mouse, and a text dump in place of the renderer.
+public class Host
+{
+	private readonly string m_dataFolder;
+	private bool m_started;
+
+	public Host(string _dataFolder)
+	{
+		m_dataFolder = _dataFolder;
+	}
+
+	// data/ beside the project: walks up from the program's folder
+	public static string FindDataFolder()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (dir != null)
+		{
+			string data = Path.Combine(dir, "data");
+			if (Directory.Exists(data) && File.Exists(Path.Combine(data, "chapters.json")))
+				return data;
+			dir = Path.GetDirectoryName(dir);
+		}
+		return Path.Combine(Directory.GetCurrentDirectory(), "data");
+	}
+
+	public void Start()
+	{
+		if (m_started)
+			return;
+		m_started = true;
+		// the platform's documents folder, where the game keeps its save: the save folder of the setting
+		Environment.SetEnvironmentVariable("HOME", Application.persistentDataPath);
+		Scene.Build(m_dataFolder);
+	}
+
+	public void Frames(int _count)
+	{
+		Start();
+		for (int i = 0; i < _count && !EngineLoop.quitRequested; i++)
+			EngineLoop.Step();
+	}
+
+	public int Run(TextReader _script, TextWriter _output)
+	{
+		string line;
+		while ((line = _script.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				continue;
+			string arg = words.Length > 1 ? words[1] : null;
+			switch (words[0])
+			{
+				case "args":
+					break;
+				case "wait":
+					Frames(int.Parse(arg));
+					break;
+				case "key":
+					Start();
+					EngineLoop.PressKey(ParseKey(arg));
+					Frames(1);
+					break;
+				case "hold":
+					EngineLoop.HoldKey(ParseKey(arg));
+					break;
+				case "release":
+					EngineLoop.ReleaseKey(ParseKey(arg));
+					break;
+				case "click":
+					Start();
+					if (!Click(arg))
+						_output.WriteLine("click: no active button '{0}'", arg);
+					break;
+				case "add":
+					Start();
+					Add(arg);
+					break;
+				case "dump":
+					Start();
+					_output.Write(Dump());
+					break;
+				case "quit":
+					Start();
+					Quit();
+					return 0;
+				default:
+					_output.WriteLine("unknown command '{0}'", words[0]);
+					return 2;
+			}
+			if (EngineLoop.quitRequested)
+			{
+				Quit();
+				return 0;
+			}
+		}
+		if (m_started)
+			Quit();
+		return 0;
+	}
+
+	public void Quit()
+	{
+		EngineLoop.Quit();
+	}
+
+	private static KeyCode ParseKey(string _name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), _name, true);
+	}
+
+	// a new GameObject with the named behaviour, as a scene that holds it would have it
+	public Component Add(string _typeName)
+	{
+		Type type = typeof(BtmMain).Assembly.GetType(_typeName, true);
+		GameObject go = new GameObject(_typeName);
+		return go.AddComponent(type);
+	}
+
+	// an NGUI button is clicked as NGUI does; a screen button by the mouse over it, pressed and let go
+	public bool Click(string _name)
+	{
+		foreach (GameObject go in ActiveObjects())
+		{
+			if (go.name != _name)
+				continue;
+			UIButton uiButton = go.GetComponent<UIButton>();
+			if (uiButton != null)
+			{
+				uiButton.Click();
+				Frames(1);
+				return true;
+			}
+			SimpleScreenButton screenButton = go.GetComponent<SimpleScreenButton>();
+			if (screenButton != null && Manager.menu != null)
+			{
+				Rect rect = screenButton.button.worldRect;
+				EngineLoop.SetMousePosition(Manager.menu.camera.WorldToScreenPoint(new Vector3(rect.x + rect.width / 2, rect.y + rect.height / 2)));
+				Frames(1);
+				EngineLoop.HoldKey(KeyCode.Mouse0);
+				Frames(1);
+				EngineLoop.ReleaseKey(KeyCode.Mouse0);
+				Frames(1);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private static IEnumerable<GameObject> ActiveObjects()
+	{
+		Stack<Transform> stack = new Stack<Transform>();
+		List<GameObject> roots = EngineLoop.Roots();
+		for (int i = roots.Count - 1; i >= 0; i--)
+			stack.Push(roots[i].transform);
+		while (stack.Count > 0)
+		{
+			Transform t = stack.Pop();
+			if (!t.gameObject.activeSelf)
+				continue;
+			yield return t.gameObject;
+			for (int i = t.childCount - 1; i >= 0; i--)
+				stack.Push(t.GetChild(i));
+		}
+	}
+
+	// every active GameObject with its position, sprite and label text, indented by hierarchy
+	public static string Dump()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (GameObject root in EngineLoop.Roots())
+			Dump(sb, root.transform, 0);
+		return sb.ToString();
+	}
+
+	private static void Dump(StringBuilder _sb, Transform _t, int _depth)
+	{
+		if (!_t.gameObject.activeSelf)
+			return;
+		Vector3 p = _t.position;
+		_sb.Append(' ', _depth * 2).Append(_t.name).AppendFormat(System.Globalization.CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##})", p.x, p.y);
+		tk2dAnimatedSprite anim = _t.GetComponent<tk2dAnimatedSprite>();
+		if (anim != null && anim.CurrentClip != null)
+			_sb.Append(" clip=").Append(anim.CurrentClip.name);
+		tk2dBaseSprite sprite = _t.GetComponent<tk2dBaseSprite>();
+		if (sprite != null)
+			_sb.Append(" sprite=").Append(sprite.spriteId);
+		UILabel label = _t.GetComponent<UILabel>();
+		if (label != null && !string.IsNullOrEmpty(label.text))
+			_sb.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		_sb.Append('\n');
+		for (int i = 0; i < _t.childCount; i++)
+			Dump(_sb, _t.GetChild(i), _depth + 1);
+	}
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Boomlagoon.Json;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+// What the game's scene and asset files would hold, built in code: BtmMain and the objects its fields name.
+public static class Scene
+{
+	// The first scene: the splash, whose MenuSplashScreen loads the game scene, then shows the main menu.
+	public static void Build(string _dataFolder)
+	{
+		Application.RegisterLevel("Game", () => Game(_dataFolder));
+		Application.RegisterLevel("MainMenu", Menus.MainMenu);
+
+		EngineLoop.BeginScene();
+		GameObject splash = new GameObject("splash");
+		MenuSplashScreen screen = splash.AddComponent<MenuSplashScreen>();
+		screen.gameScene = new LoadableScene { name = "Game" };
+		screen.animSplash = Menus.Animation(splash, "splash", 2f);
+		Wire(splash);
+		EngineLoop.EndScene();
+	}
+
+	// The game scene: BtmMain, its camera, the managers.
+	public static void Game(string _dataFolder)
+	{
+		EngineLoop.BeginScene();
+
+		BtmGameplayTable table = Assets.GameplayTable(_dataFolder);
+
+		GameObject root = new GameObject("main");
+		BtmMain main = root.AddComponent<BtmMain>();
+		main.m_gameplayTable = table;
+		main.versionInfo = new VersionInfo { versionNumber = "1.0" };
+		main.m_MainCamera = Cameras(root);
+		main.m_Rewind = root.AddComponent<BtmRewind>();
+		main.mainMenuScene = new LoadableScene { name = "MainMenu" };
+		main.ingameMenuScene = new LoadableScene { name = "IngameMenu" };
+		main.levelEndScene = new LoadableScene { name = "LevelEnd" };
+
+		Managers(root);
+		root.AddComponent<MenuManager>().camera = main.m_MainCamera.m_HudCamera;
+		Wire(root);
+
+		EngineLoop.EndScene();
+	}
+
+	// the game camera, the HUD camera and the fade sprite
+	private static BtmCamera Cameras(GameObject _root)
+	{
+		GameObject go = Child(_root, "camera");
+		BtmCamera camera = go.AddComponent<BtmCamera>();
+		camera.m_MainCamera = Child(go, "mainCamera").AddComponent<Camera>();
+		camera.m_HudCamera = Child(go, "hudCamera").AddComponent<Camera>();
+		camera.m_MainCamera.orthographic = true;
+		camera.m_HudCamera.orthographic = true;
+		camera.m_FadeSprite = Child(go, "fade");
+		camera.m_FadeSprite.AddComponent<tk2dSprite>();
+		camera.m_Vignettage = Child(go, "vignetting").AddComponent<TestVignetting>();
+		return camera;
+	}
+
+	private static void Managers(GameObject _root)
+	{
+		GameObject go = Child(_root, "managers");
+		AudioManager audio = go.AddComponent<AudioManager>();
+		audio.MusicPlayer = Child(go, "music").AddComponent<AudioBackgroundMusicPlayer>();
+		audio.DefaultVolumes = ScriptableObject.CreateInstance<BtmDefaultVolumes>();
+		go.AddComponent<FeedbackManager>();
+		go.AddComponent<BtmGamepadManager>();
+		go.AddComponent<UserSettingsManager>();
+		BtmInputManager input = go.AddComponent<BtmInputManager>();
+		input.defaultMouseProfile = Assets.InputProfile(false);
+		input.defaultGamepadProfile = Assets.InputProfile(true);
+		QualitySettingsManager quality = go.AddComponent<QualitySettingsManager>();
+		quality.qualityLevels = new[] { new QualityLevel { name = "Default" }, new QualityLevel { name = "Custom" } };
+		go.AddComponent<AchievementManager>();
+		go.AddComponent<LeaderboardManager>();
+		go.AddComponent<ScreenshotManager>();
+		go.AddComponent<IngameLabelManager>();
+	}
+
+	// A scene made in the editor has every reference field set: what the code above leaves empty gets an object of its
+	// own, named after the field (a child with that component, a new asset); prefab fields get an inactive prefab.
+	public static void Wire(GameObject _root, int _depth = 0)
+	{
+		foreach (Component c in _root.GetComponentsInChildren<Component>(true))
+			Wire(c, c.gameObject, _depth);
+	}
+
+	private static void Wire(object _owner, GameObject _go, int _depth)
+	{
+		if (_depth > 3 || _owner is Transform)
+			return;
+		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly)
+					continue;
+				Type type = f.FieldType;
+				if (type.IsAbstract || f.GetValue(_owner) as Object != null)
+					continue;
+				if (typeof(ScriptableObject).IsAssignableFrom(type))
+				{
+					ScriptableObject so = ScriptableObject.CreateInstance(type);
+					so.name = f.Name;
+					f.SetValue(_owner, so);
+					Wire(so, _go, _depth + 1);
+				}
+				else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+				{
+					// an asset can only point at a prefab
+					bool prefab = _owner is ScriptableObject || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+					GameObject go = prefab ? new GameObject(f.Name) : Child(_go, f.Name);
+					if (prefab)
+						EngineLoop.MarkAsPrefab(go);
+					// blank art: a renderer with a 1x1 texture
+					go.AddComponent<MeshFilter>();
+					go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
+					object value = go;
+					if (type != typeof(GameObject))
+					{
+						Component c = go.AddComponent(type);
+						value = c;
+						Wire(c, go, _depth + 1);
+					}
+					f.SetValue(_owner, value);
+				}
+			}
+		}
+	}
+
+	public static Material BlankMaterial()
+	{
+		Material material = new Material(Shader.Find("blank"));
+		material.mainTexture = new Texture2D(1, 1);
+		return material;
+	}
+
+	public static GameObject Child(GameObject _parent, string _name)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent.transform;
+		return go;
+	}
+}

@@ -12,7 +12,7 @@ public static class Assets
 		BtmGameplayTable table = ScriptableObject.CreateInstance<BtmGameplayTable>();
 		table.m_defaultChapters = Chapters(_dataFolder);
 		table.achievements = ScriptableObject.CreateInstance<AchievementTable>();
-		table.m_defaultBlockPalette = BlockPalette();
+		Palettes.Table(table);
 		return table;
 	}
 
@@ -47,28 +47,6 @@ public static class Assets
 			chapters.Chapters[i] = chapter;
 		}
 		return chapters;
-	}
-
-	// one block a palette slot
-	public static BtmBlockPalette BlockPalette()
-	{
-		BtmBlockPalette palette = ScriptableObject.CreateInstance<BtmBlockPalette>();
-		BtmBlockPalette.Block[] blocks = new BtmBlockPalette.Block[BtmBlockPalette.NumSlots];
-		for (int i = 0; i < blocks.Length; i++)
-			blocks[i] = new BtmBlockPalette.Block();
-		blocks[BtmBlockPalette.PsychobotID].prefab = Prefab<Psychobot>("Psychobot");
-		SetField(palette, "m_palette", blocks);
-		return palette;
-	}
-
-	// a prefab: never live itself, only its instances
-	public static T Prefab<T>(string _name) where T : Component
-	{
-		GameObject go = new GameObject(_name);
-		EngineLoop.MarkAsPrefab(go);
-		T component = go.AddComponent<T>();
-		Scene.Wire(go);
-		return component;
 	}
 
 	// the keys of the gamepad profile: the keyboard stands in for the pad

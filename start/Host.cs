@@ -59,6 +59,7 @@ public class Host
 			switch (words[0])
 			{
 				case "args":
+					// taken by the program before the start: the game reads them from the command line
 					break;
 				case "wait":
 					Frames(int.Parse(arg));

@@ -34,6 +34,7 @@ public static class Scene
 		GameObject root = new GameObject("main");
 		BtmMain main = root.AddComponent<BtmMain>();
 		main.m_gameplayTable = table;
+		Palettes.Main(main);
 		main.versionInfo = new VersionInfo { versionNumber = "1.0" };
 		main.m_MainCamera = Cameras(root);
 		main.m_Rewind = root.AddComponent<BtmRewind>();

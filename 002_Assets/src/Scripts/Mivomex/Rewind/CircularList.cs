@@ -1,11 +1,10 @@
 using System;
 
-// A list of fixed capacity for the rewind frames. Indices keep counting up as items are added:
-// item i sits in slot i % capacity, so once the list is full each new item replaces the oldest one.
+// A list of fixed capacity for the rewind frames: item i sits in slot i % capacity, so once the list is full
+// index i and i + capacity share a slot (the rewind starts its key frames again at 0 then).
 public class CircularList<T>
 {
 	private readonly T[] m_items;
-	private int m_first; // oldest index still held
 	private int m_count; // next index to add
 
 	public CircularList(int _capacity)
@@ -17,18 +16,14 @@ public class CircularList<T>
 	{
 		m_items[m_count % m_items.Length] = _item;
 		m_count++;
-		if (m_count - m_first > m_items.Length)
-		{
-			m_first = m_count - m_items.Length;
-		}
 	}
 
-	// an index not added yet, or already replaced by a newer item, is out of range
+	// an index not added yet is out of range
 	public T this[int _index]
 	{
 		get
 		{
-			if (_index < m_first || _index >= m_count)
+			if (_index < 0 || _index >= m_count)
 			{
 				throw new ArgumentOutOfRangeException("_index", _index, "not held by the list");
 			}
@@ -39,14 +34,9 @@ public class CircularList<T>
 	// drops the items from index _count on: the next add takes index _count
 	public void truncate(int _count)
 	{
-		for (int i = Math.Max(_count, m_first); i < m_count; i++)
-		{
-			m_items[i % m_items.Length] = default(T);
-		}
 		if (_count < m_count)
 		{
 			m_count = _count;
-			m_first = Math.Min(m_first, _count);
 		}
 	}
 }

@@ -1,0 +1,431 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+// The palette assets a level is built from, made in code: a prefab for each block palette slot (the actor's component,
+// a box collider and a blank sprite), the materials' rules, the decorations, the screen backgrounds and the tick channels.
+public static class Palettes
+{
+	private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	// the actor class and material of each slot; slots the game leaves unused stay empty
+	private static readonly Dictionary<BtmBlockPalette.PaletteSlot, KeyValuePair<Type, eMaterial>> s_slots = new Dictionary<BtmBlockPalette.PaletteSlot, KeyValuePair<Type, eMaterial>>
+	{
+		{ BtmBlockPalette.PaletteSlot.DebugGround, Slot<BtmBlockBase>(eMaterial.Ground) },
+		{ BtmBlockPalette.PaletteSlot.Ground, Slot<BtmBlockBase>(eMaterial.Ground) },
+		{ BtmBlockPalette.PaletteSlot.SlimeBlock, Slot<BtmBlockSlime>(eMaterial.Slime) },
+		{ BtmBlockPalette.PaletteSlot.LaserBase, Slot<BtmBlockLaserBase>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.LaserMirror, Slot<BtmBlockLaserMirror>(eMaterial.Mirror) },
+		{ BtmBlockPalette.PaletteSlot.Battery, Slot<BtmBlockBattery>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.DoorBase, Slot<BtmBlockDoorBase>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.DoorItem, Slot<BtmBlockDoorItem>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.ElectricAntenna, Slot<BtmBlockElectricAntenna>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.ProximitySwitch, Slot<BtmBlockProximitySwitch>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Psychobot, Slot<Psychobot>(eMaterial.Psychobot) },
+		{ BtmBlockPalette.PaletteSlot.Slime, Slot<Slime>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Cloud, Slot<BtmBlockBase>(eMaterial.Cloud) },
+		{ BtmBlockPalette.PaletteSlot.Fan, Slot<BtmBlockFan>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Ice, Slot<BtmBlockBase>(eMaterial.Ice) },
+		{ BtmBlockPalette.PaletteSlot.Sand, Slot<BtmBlockBase>(eMaterial.Sand) },
+		{ BtmBlockPalette.PaletteSlot.Wood, Slot<BtmBlockBase>(eMaterial.Wood) },
+		{ BtmBlockPalette.PaletteSlot.Iron, Slot<BtmBlockBase>(eMaterial.Iron) },
+		{ BtmBlockPalette.PaletteSlot.Obsidian, Slot<BtmBlockBase>(eMaterial.Obsidian) },
+		{ BtmBlockPalette.PaletteSlot.Stone, Slot<BtmBlockBase>(eMaterial.Stone) },
+		{ BtmBlockPalette.PaletteSlot.Glass, Slot<BtmBlockBase>(eMaterial.Glass) },
+		{ BtmBlockPalette.PaletteSlot.PlayerSpawn, Slot<PlayerSpawn>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.GenericReceiver, Slot<BtmBlockReceiver>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.LaserBeamReceiver, Slot<BtmBlockReceiver>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Portal, Slot<Portal>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Void, Slot<BtmBlockVoid>(eMaterial.Void) },
+		{ BtmBlockPalette.PaletteSlot.Pipe, Slot<BtmBlockPipe>(eMaterial.Pipe) },
+		{ BtmBlockPalette.PaletteSlot.PipeEntrance, Slot<BtmBlockPipeEntrance>(eMaterial.Pipe) },
+		{ BtmBlockPalette.PaletteSlot.Canon, Slot<BtmBlockCanon>(eMaterial.Canon) },
+		{ BtmBlockPalette.PaletteSlot.BackgroundSpawn, Slot<ScreenBackgroundSpawner>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.ManualSwitch, Slot<BtmBlockManualSwitch>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.ManualBreak, Slot<BtmBlockManualBreak>(eMaterial.HandBreakable) },
+		{ BtmBlockPalette.PaletteSlot.TNT, Slot<BtmBlockBase>(eMaterial.TNT) },
+		{ BtmBlockPalette.PaletteSlot.VoidGlitch, Slot<BtmBlockVoid>(eMaterial.VoidGlitch) },
+		{ BtmBlockPalette.PaletteSlot.VoidMecanic, Slot<BtmBlockVoid>(eMaterial.VoidMecanic) },
+		{ BtmBlockPalette.PaletteSlot.VoidSlime, Slot<BtmBlockVoid>(eMaterial.VoidSlime) },
+		{ BtmBlockPalette.PaletteSlot.VoidWater, Slot<BtmBlockVoid>(eMaterial.VoidWater) },
+		{ BtmBlockPalette.PaletteSlot.Fence, Slot<BtmBlockBase>(eMaterial.Fence) },
+		{ BtmBlockPalette.PaletteSlot.Exit, Slot<PortalExit>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.InventoryCleaner, Slot<BtmBlockInventoryCleaner>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.SlimeRecycler, Slot<BtmBlockSlimeRecycler>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.GhostSwitch, Slot<BtmBlockGhostSwitch>(eMaterial.Ghost) },
+		{ BtmBlockPalette.PaletteSlot.BlockCollector, Slot<BtmBlockCollector>(eMaterial.Collector) },
+		{ BtmBlockPalette.PaletteSlot.Memory1, Slot<BtmBlockMemory>(eMaterial.Memory) },
+		{ BtmBlockPalette.PaletteSlot.Memory2, Slot<BtmBlockMemory>(eMaterial.Memory) },
+		{ BtmBlockPalette.PaletteSlot.Memory3, Slot<BtmBlockMemory>(eMaterial.Memory) },
+		{ BtmBlockPalette.PaletteSlot.Magnet, Slot<BtmBlockMagnet>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Shield, Slot<BtmBlockBase>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.PortalSlime, Slot<Portal>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.PortalPsychobot, Slot<Portal>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Decorator1x1Spawner, Slot<ForegroundDecoratorSpawner>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.BigMama, Slot<BtmBlockBigMama>(eMaterial.BigMama) },
+		{ BtmBlockPalette.PaletteSlot.Key, Slot<BtmBlockKey>(eMaterial.Key) },
+		{ BtmBlockPalette.PaletteSlot.Trigger, Slot<BtmBlockTrigger>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.SlimeMama, Slot<Slime>(eMaterial.None) },
+		{ BtmBlockPalette.PaletteSlot.Paint, Slot<BtmBlockPaint>(eMaterial.None) },
+	};
+
+	// the components of the animated model that a character instantiates under its visual
+	private static readonly Dictionary<Type, Type[]> s_models = new Dictionary<Type, Type[]>
+	{
+		{ typeof(Psychobot), new[] { typeof(PsychobotAnimationPlayer), typeof(PsychobotAnimationBridge) } },
+		{ typeof(Slime), new[] { typeof(SlimeTextureChanger) } },
+	};
+
+	private static KeyValuePair<Type, eMaterial> Slot<T>(eMaterial _material) where T : ActorBase
+	{
+		return new KeyValuePair<Type, eMaterial>(typeof(T), _material);
+	}
+
+	// the gameplay table's palettes and settings
+	public static void Table(BtmGameplayTable _table)
+	{
+		_table.m_defaultBlockPalette = BlockPalette();
+		_table.m_decorationPalette = DecorationPalette();
+		_table.m_defaultBackgroundPalette = BackgroundPalette();
+		_table.m_tickManagerSetting = TickSettings();
+		Set(_table, "m_mouthAttractopScaleCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
+		Set(_table, "m_mouthAttractopSpeedCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+	}
+
+	// what BtmMain's own object holds for a level: the editor's layer palette and the shader tweaker
+	public static void Main(BtmMain _main)
+	{
+		_main.m_editorLayerPalette = LayerPalette();
+		ShaderTweaker tweaker = _main.gameObject.AddComponent<ShaderTweaker>();
+		tweaker.Slime = new Material(Shader.Find("Slime"));
+		tweaker.Water = new Material(Shader.Find("Water"));
+		tweaker.Glitch = new Material(Shader.Find("Glitch"));
+	}
+
+	public static BtmBlockPalette BlockPalette()
+	{
+		BtmBlockPalette palette = ScriptableObject.CreateInstance<BtmBlockPalette>();
+		palette.name = "BlockPalette";
+		BtmBlockPalette.Block[] blocks = new BtmBlockPalette.Block[BtmBlockPalette.NumSlots];
+		for (int i = 0; i < blocks.Length; i++)
+		{
+			blocks[i] = new BtmBlockPalette.Block();
+			KeyValuePair<Type, eMaterial> slot;
+			if (s_slots.TryGetValue((BtmBlockPalette.PaletteSlot)i, out slot))
+			{
+				blocks[i].prefab = Actor((BtmBlockPalette.PaletteSlot)i, slot.Key, slot.Value);
+				blocks[i].showInFaceblock = true;
+			}
+		}
+		Set(palette, "m_palette", blocks);
+		palette.m_materialPalette = MaterialPalette();
+		palette.m_btmSpriteSharedMaterial = new Material(Shader.Find("BtmSprite"));
+		return palette;
+	}
+
+	// the prefab of a slot: the actor on the root, its box collider, and a visual child with a blank animated sprite
+	private static ActorBase Actor(BtmBlockPalette.PaletteSlot _slot, Type _type, eMaterial _material)
+	{
+		GameObject root = Prefab(_slot.ToString());
+		ActorBase actor = (ActorBase)root.AddComponent(_type);
+		actor.m_collider = root.GetComponent<BtmBoxCollider>();
+		actor.m_collider.Actor = actor;
+		actor.VisualBase = Child(root, "visual").transform;
+		actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
+		actor.AlwaysStatic = _material == eMaterial.Ground || _material == eMaterial.Void || _material.ToString().StartsWith("Void");
+		Set(actor, "m_material", _material);
+		Type[] model;
+		if (s_models.TryGetValue(_type, out model))
+		{
+			GameObject go = Prefab(_slot + "Model");
+			foreach (Type t in model)
+				go.AddComponent(t);
+			Child(go, "body").AddComponent<tk2dSprite>();
+			foreach (Component c in go.GetComponents<Component>())
+				Fill(c, 1);
+			((Character)actor).m_animatedModelPrefab = go;
+		}
+		Portal portal = actor as Portal;
+		if (portal != null)
+			Set(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
+		Fill(actor, 0);
+		return actor;
+	}
+
+	// the rules of each material: which blocks the psychobot collects, which fall, burn, fly, stick or draw magnets
+	public static BtmMaterialPalette MaterialPalette()
+	{
+		BtmMaterialPalette palette = ScriptableObject.CreateInstance<BtmMaterialPalette>();
+		foreach (eMaterial m in Enum.GetValues(typeof(eMaterial)))
+		{
+			BtmMaterialPaletteItem item = new BtmMaterialPaletteItem();
+			bool block = Is(m, eMaterial.Wood, eMaterial.Cloud, eMaterial.Iron, eMaterial.Slime, eMaterial.Sand, eMaterial.Ice, eMaterial.Mirror, eMaterial.Glass, eMaterial.Stone, eMaterial.Obsidian, eMaterial.TNT, eMaterial.Pipe, eMaterial.HandBreakable, eMaterial.Memory, eMaterial.Key);
+			item.CanBeCollected = block;
+			item.CanFall = block && m != eMaterial.Cloud;
+			item.CanFly = Is(m, eMaterial.Cloud, eMaterial.Wood);
+			item.CanBurn = m == eMaterial.Wood;
+			item.DestroyedByTNT = Is(m, eMaterial.Wood, eMaterial.Cloud, eMaterial.Sand, eMaterial.Ice, eMaterial.Glass, eMaterial.Stone, eMaterial.TNT);
+			item.CanBeMagnetAttracted = Is(m, eMaterial.Iron, eMaterial.Mirror);
+			item.CanStickWithSameMaterial = m == eMaterial.Slime;
+			item.CanStickWithOtherMaterial = m == eMaterial.Slime;
+			item.CanStickOtherMaterials = block;
+			item.CanReceiveStickSplash = block;
+			item.CanBeDestroyedBySlide = m == eMaterial.Cloud;
+			item.CanBeDestroyedByCanonSlide = m == eMaterial.Cloud;
+			palette.SetItem((int)m, item);
+		}
+		return palette;
+	}
+
+	private static bool Is(eMaterial _m, params eMaterial[] _list)
+	{
+		return Array.IndexOf(_list, _m) >= 0;
+	}
+
+	// every slot shows on the physics layer, the psychobot on the player layer
+	public static BtmLayerPalette LayerPalette()
+	{
+		BtmLayerPalette palette = ScriptableObject.CreateInstance<BtmLayerPalette>();
+		palette.CheckDataSize();
+		for (int layer = 0; layer < palette.m_layersAttributes.Length; layer++)
+		{
+			LayerAttributes attributes = palette.m_layersAttributes[layer];
+			attributes.m_layerVisibility = layer <= (int)BtmLayer.eBtmLayerType.BLT_Player;
+			foreach (BtmBlockPalette.PaletteSlot slot in s_slots.Keys)
+				attributes.m_actorVisibility[(int)slot] = (slot == BtmBlockPalette.PaletteSlot.Psychobot) == (layer == (int)BtmLayer.eBtmLayerType.BLT_Player) && layer <= (int)BtmLayer.eBtmLayerType.BLT_Player;
+		}
+		return palette;
+	}
+
+	// the decorations the game takes by index: fire and canon shield (0), attraction shield (1), slime stick (2),
+	// grab hint (3), cogs (4), move tile (5), pipe arrows (7), inventory bar (10)
+	public static BtmBlockDecorationPalette DecorationPalette()
+	{
+		BtmBlockDecorationPalette palette = ScriptableObject.CreateInstance<BtmBlockDecorationPalette>();
+		GameObject[] items = new GameObject[11];
+		items[0] = Decoration("FireAndCanonShield", typeof(RejectCanonShield), typeof(FireDecorator));
+		items[1] = Decoration("AttractShield", typeof(AttractShield));
+		items[2] = Decoration("SlimeStick", typeof(SlimeStick));
+		items[3] = Decoration("GrabHint", typeof(GrabHint));
+		items[4] = Decoration("Cogs", typeof(CogsPrefab));
+		items[5] = Decoration("MoveTile", typeof(BtmMoveTile));
+		items[7] = Decoration("Arrows", typeof(Arrows));
+		items[10] = Decoration("InventoryBar", typeof(InventoryBar));
+		Set(palette, "m_palette", items);
+		return palette;
+	}
+
+	private static GameObject Decoration(string _name, params Type[] _components)
+	{
+		GameObject go = Prefab(_name);
+		foreach (Type t in _components)
+			go.AddComponent(t);
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			ActorBase actor = c as ActorBase;
+			if (actor != null)
+			{
+				actor.m_collider = go.GetComponent<BtmBoxCollider>();
+				actor.m_collider.Actor = actor;
+				actor.VisualBase = Child(go, "visual").transform;
+				actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
+			}
+			Fill(c, 1);
+		}
+		return go;
+	}
+
+	// one plain background for each skin of each environment
+	public static BackgroundPalette BackgroundPalette()
+	{
+		BackgroundPalette palette = ScriptableObject.CreateInstance<BackgroundPalette>();
+		palette.mecanic = Environment("Mecanic", 3);
+		palette.slime = Environment("Slime", 1);
+		palette.water = Environment("Water", 1);
+		return palette;
+	}
+
+	private static BackgroundPalette.Environment Environment(string _name, int _skins)
+	{
+		BackgroundPalette.Environment environment = new BackgroundPalette.Environment();
+		environment.skins = new BackgroundPalette.Environment.Skin[_skins];
+		for (int i = 0; i < _skins; i++)
+		{
+			BackgroundPalette.Environment.Skin skin = new BackgroundPalette.Environment.Skin();
+			skin.name = _name + i;
+			GameObject go = Prefab("Background" + _name + i);
+			ScreenBackground background = go.AddComponent<ScreenBackground>();
+			Fill(background, 1);
+			skin.backgrounds = new[] { background };
+			environment.skins[i] = skin;
+		}
+		return environment;
+	}
+
+	// the ground's meshes by neighbours (8 bits): a plain unit quad each, filled, without outline
+	private static PlaygroundPalette s_playground;
+
+	private static PlaygroundPalette Playground()
+	{
+		if (s_playground != null)
+			return s_playground;
+		s_playground = ScriptableObject.CreateInstance<PlaygroundPalette>();
+		Mesh quad = new Mesh();
+		quad.vertices = new[] { new Vector3(-0.5f, -0.5f), new Vector3(-0.5f, 0.5f), new Vector3(0.5f, 0.5f), new Vector3(0.5f, -0.5f) };
+		quad.uv = new Vector2[4];
+		quad.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+		s_playground.meshes = new BlockMesh[256];
+		for (int i = 0; i < s_playground.meshes.Length; i++)
+			s_playground.meshes[i] = new BlockMesh { mesh = quad, fillStartIndex = 0, fillEndIndex = 4, outlineQuads = new OutlineQuad[0] };
+		s_playground.fillAtlas = new Rect(0f, 0f, 1f, 1f);
+		return s_playground;
+	}
+
+	// the automatic switch channels: channel n ticks every n seconds
+	public static BtmTickManagerSettings TickSettings()
+	{
+		BtmTickManagerSettings settings = ScriptableObject.CreateInstance<BtmTickManagerSettings>();
+		settings.channelInfos = new BtmTickManagerSettings.ChannelInfo[4];
+		for (int i = 0; i < settings.channelInfos.Length; i++)
+			settings.channelInfos[i] = new BtmTickManagerSettings.ChannelInfo { tickTime = i + 1, customSignal = new AnimationCurve() };
+		return settings;
+	}
+
+	// a serialized private field, set as the asset loader does (declared by the class or one of its bases)
+	private static void Set(object _target, string _field, object _value)
+	{
+		for (Type t = _target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(_field, Fields);
+			if (f != null)
+			{
+				f.SetValue(_target, _value);
+				return;
+			}
+		}
+		throw new MissingFieldException(_target.GetType().Name, _field);
+	}
+
+	private static GameObject Prefab(string _name)
+	{
+		GameObject go = new GameObject(_name);
+		EngineLoop.MarkAsPrefab(go);
+		return go;
+	}
+
+	private static GameObject Child(GameObject _parent, string _name)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent.transform;
+		return go;
+	}
+
+	// A prefab made in the editor has its serialized fields set: an empty reference gets an object of its own, named
+	// after the field (a child with that component; a prefab of its own for a prefab field), lists are empty, serialized
+	// classes are built, and an animation player's nodes get clips of their own in its Animation.
+	private static void Fill(object _owner, int _depth)
+	{
+		Component owner = _owner as Component;
+		GameObject go = owner != null ? owner.gameObject : null;
+		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(Fields))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsStatic || f.Name.EndsWith("OrNil"))
+					continue;
+				object value = f.GetValue(_owner);
+				if (value is Object ? (Object)value != null : value != null)
+				{
+					if (IsSerializedClass(f.FieldType))
+						Fill(value, _depth);
+					continue;
+				}
+				value = New(f, go, _depth);
+				if (value != null)
+					f.SetValue(_owner, value);
+			}
+		}
+		AnimationPlayerBase player = _owner as AnimationPlayerBase;
+		if (player != null)
+			Clips(player);
+	}
+
+	private static object New(FieldInfo _field, GameObject _go, int _depth)
+	{
+		Type type = _field.FieldType;
+		if (type == typeof(string))
+			return "";
+		if (type == typeof(AnimationCurve))
+			return AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		if (type.IsArray)
+			return Array.CreateInstance(type.GetElementType(), 0);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			return Activator.CreateInstance(type);
+		if (IsSerializedClass(type))
+		{
+			object value = Activator.CreateInstance(type, true);
+			Fill(value, _depth);
+			return value;
+		}
+		if (type == typeof(PlaygroundPalette))
+			return Playground();
+		if (type == typeof(Material))
+			return new Material(Shader.Find(_field.Name));
+		if (type.IsAbstract || _go == null || _depth > 3)
+			return null;
+		if (typeof(ScriptableObject).IsAssignableFrom(type))
+			return ScriptableObject.CreateInstance(type);
+		if (type == typeof(Animation))
+			return _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+			return null;
+		GameObject child = _field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Prefab(_field.Name) : Child(_go, _field.Name);
+		if (type == typeof(GameObject))
+			return child;
+		if (type == typeof(Transform))
+			return child.transform;
+		Component c = child.AddComponent(type);
+		ActorBase actor = c as ActorBase;
+		if (actor != null)
+		{
+			actor.m_collider = child.GetComponent<BtmBoxCollider>();
+			actor.m_collider.Actor = actor;
+		}
+		Fill(c, _depth + 1);
+		return c;
+	}
+
+	// each node of an animation player gets a clip named after it, half a second long, held by its Animation
+	private static void Clips(AnimationPlayerBase _player)
+	{
+		foreach (FieldInfo f in _player.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			Clip(_player, f.GetValue(_player) as AnimationPlayerBase.AnimationNode, f.Name);
+			AnimationPlayerBase.UberNode uber = f.GetValue(_player) as AnimationPlayerBase.UberNode;
+			if (uber != null)
+			{
+				Clip(_player, uber.nodeIn, f.Name + "In");
+				Clip(_player, uber.nodeLoop, f.Name + "Loop");
+				Clip(_player, uber.nodeOut, f.Name + "Out");
+			}
+		}
+	}
+
+	private static void Clip(AnimationPlayerBase _player, AnimationPlayerBase.AnimationNode _node, string _name)
+	{
+		if (_node == null || _node.clip != null)
+			return;
+		_node.clip = new AnimationClip { name = _name, length = 0.5f };
+		_player.animation.AddClip(_node.clip, _name);
+	}
+
+	private static bool IsSerializedClass(Type _type)
+	{
+		return _type.IsClass && !_type.IsAbstract && _type.IsSerializable && !typeof(Object).IsAssignableFrom(_type) && _type != typeof(string)
+			&& !_type.IsArray && !typeof(Delegate).IsAssignableFrom(_type) && !typeof(IEnumerable).IsAssignableFrom(_type)
+			&& _type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+	}
+}

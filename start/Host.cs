@@ -193,6 +193,9 @@ public class Host
 		tk2dBaseSprite sprite = _t.GetComponent<tk2dBaseSprite>();
 		if (sprite != null)
 			_sb.Append(" sprite=").Append(sprite.spriteId);
+		MenuScreen screen = _t.GetComponent<MenuScreen>();
+		if (screen != null)
+			_sb.Append(" focus=").Append(screen.focusState);
 		UILabel label = _t.GetComponent<UILabel>();
 		if (label != null && !string.IsNullOrEmpty(label.text))
 			_sb.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');

@@ -22,8 +22,37 @@ public static class Menus
 			disks[i].profileIndex = i;
 		}
 		menu.screenTitle.profileDisks = disks;
+		MenuLevelList levels = Scene.Child(menu.screenPlay.gameObject, "levelList").AddComponent<MenuLevelList>();
+		menu.screenPlay.levelList = levels;
+		levels.chapterList = Scene.Child(levels.gameObject, "chapterList").AddComponent<MenuChapterList>();
+		levels.chapterList.chapterSlots = Children<MenuChapterSlot>(levels.chapterList.gameObject, "chapter", 7);
+		levels.menuLevels = Children<MenuLevel>(levels.gameObject, "level", 6);
+		foreach (MenuLevel level in levels.menuLevels)
+			level.memoryBlocks = Children<MenuMemoryBlock>(level.gameObject, "memoryBlock", 3);
+		GameObject gallery = menu.screenGallery.gameObject;
+		menu.screenGallery.tabBlock = Tab<MenuTabFaceblock>(gallery, "tabBlock");
+		menu.screenGallery.tabMaya = Tab<MenuTabMaya>(gallery, "tabMaya");
+		menu.screenGallery.tabRobot = Tab<MenuTabRobot>(gallery, "tabRobot");
+		menu.screenGallery.tabMusic = Tab<MenuTabMusic>(gallery, "tabMusic");
+		menu.screenGallery.tabAchievement = Tab<MenuTabAchievement>(gallery, "tabAchievement");
+		menu.screenGallery.tabOptions = Tab<MenuTabOptions>(gallery, "tabOptions");
+		menu.screenGallery.tabHelp = Tab<MenuTab>(gallery, "tabHelp");
 		Scene.Wire(root);
 		EngineLoop.EndScene();
+	}
+
+	// a row of numbered children with that component
+	public static T[] Children<T>(GameObject _parent, string _name, int _count) where T : Component
+	{
+		T[] result = new T[_count];
+		for (int i = 0; i < _count; i++)
+			result[i] = Scene.Child(_parent, _name + (i + 1)).AddComponent<T>();
+		return result;
+	}
+
+	private static MenuScreenGallery.TabData Tab<T>(GameObject _gallery, string _name) where T : BaseMenuTab
+	{
+		return new MenuScreenGallery.TabData { controller = Scene.Child(_gallery, _name).AddComponent<T>() };
 	}
 
 	// the root of a scene loaded by name: LoadableSceneRoot registers it, a MenuManager and a camera take the mouse

@@ -143,9 +143,13 @@ public static class Palettes
 			GameObject go = Prefab(_slot + "Model");
 			foreach (Type t in model)
 				go.AddComponent(t);
-			Child(go, "body").AddComponent<tk2dSprite>();
 			foreach (Component c in go.GetComponents<Component>())
 				Fill(c, 1);
+			// one child holds the model's parts: hiding the character hides that child only
+			GameObject parts = Child(go, "model");
+			parts.AddComponent<tk2dSprite>();
+			while (go.transform.childCount > 1)
+				go.transform.GetChild(0).parent = parts.transform;
 			((Character)actor).m_animatedModelPrefab = go;
 		}
 		Portal portal = actor as Portal;

@@ -94,7 +94,7 @@ public static class Scene
 
 	private static void Wire(object _owner, GameObject _go, int _depth)
 	{
-		if (_depth > 3 || _owner is Transform)
+		if (_depth > 4 || _owner is Transform)
 			return;
 		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
 		{
@@ -103,7 +103,8 @@ public static class Scene
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly)
 					continue;
 				Type type = f.FieldType;
-				if (type.IsAbstract || f.GetValue(_owner) as Object != null)
+				object current = f.GetValue(_owner);
+				if (type.IsAbstract || current as Object != null)
 					continue;
 				if (typeof(ScriptableObject).IsAssignableFrom(type))
 				{
@@ -112,27 +113,88 @@ public static class Scene
 					f.SetValue(_owner, so);
 					Wire(so, _go, _depth + 1);
 				}
+				else if (type == typeof(Animation))
+				{
+					// the object's own Animation, that its clips are added to
+					f.SetValue(_owner, _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>());
+				}
+				else if (type == typeof(AnimationClip))
+				{
+					// a clip of the scene: short, on the object's Animation
+					AnimationClip clip = new AnimationClip { name = f.Name, length = 0.25f };
+					Animation animation = _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
+					animation.AddClip(clip, f.Name);
+					f.SetValue(_owner, clip);
+				}
 				else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 				{
-					// an asset can only point at a prefab
-					bool prefab = _owner is ScriptableObject || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-					GameObject go = prefab ? new GameObject(f.Name) : Child(_go, f.Name);
-					if (prefab)
-						EngineLoop.MarkAsPrefab(go);
-					// blank art: a renderer with a 1x1 texture
-					go.AddComponent<MeshFilter>();
-					go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
-					object value = go;
-					if (type != typeof(GameObject))
+					// a reference to an object that holds this one is a reference back to it
+					Component holder = type == typeof(GameObject) ? null : Ancestor(_go, type);
+					if (holder != null && !(_owner is ScriptableObject))
 					{
-						Component c = go.AddComponent(type);
-						value = c;
-						Wire(c, go, _depth + 1);
+						f.SetValue(_owner, holder);
+						continue;
 					}
-					f.SetValue(_owner, value);
+					f.SetValue(_owner, NewObject(f.Name, type, _owner, _go, _depth));
+				}
+				else if (type.IsClass && type.IsSerializable && type.Assembly == typeof(BtmMain).Assembly && !typeof(Delegate).IsAssignableFrom(type) && !type.IsArray)
+				{
+					// a serializable class held by value: built, and wired inside
+					if (current == null)
+					{
+						if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+							continue;
+						current = Activator.CreateInstance(type, true);
+						f.SetValue(_owner, current);
+					}
+					if (current is ScreenButton button)
+						button.rect = new Rect(-0.1f, -0.1f, 0.2f, 0.2f);
+					// an animation of the scene: a short clip of its own on the object's Animation
+					if (current is AnimationNode node && node.clip == null)
+					{
+						node.animation = _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
+						node.clip = new AnimationClip { name = f.Name, length = 0.25f };
+						node.animation.AddClip(node.clip, f.Name);
+					}
+					Wire(current, _go, _depth + 1);
 				}
 			}
 		}
+	}
+
+	private static Component Ancestor(GameObject _go, Type _type)
+	{
+		for (Transform t = _go.transform; t != null; t = t.parent)
+			foreach (Component c in t.gameObject.GetComponents<Component>())
+				if (_type.IsInstanceOfType(c))
+					return c;
+		return null;
+	}
+
+	private static int s_place;
+
+	// a new object for the field: a child of the owner's object placed apart from the others, or a prefab
+	private static object NewObject(string _name, Type _type, object _owner, GameObject _go, int _depth)
+	{
+		// an asset can only point at a prefab
+		bool prefab = _owner is ScriptableObject || _name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+		GameObject go = prefab ? new GameObject(_name) : Child(_go, _name);
+		if (prefab)
+			EngineLoop.MarkAsPrefab(go);
+		else
+		{
+			// each on a spot of its own inside the view, so that a mouse can point at one
+			go.transform.position = new Vector3(-8f + (s_place % 64) * 0.25f, 4.5f - (s_place / 64 % 36) * 0.25f, 0f);
+			s_place++;
+		}
+		// blank art: a renderer with a 1x1 texture
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
+		if (_type == typeof(GameObject))
+			return go;
+		Component c = go.AddComponent(_type);
+		Wire(c, go, _depth + 1);
+		return c;
 	}
 
 	public static Material BlankMaterial()

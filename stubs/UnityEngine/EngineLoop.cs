@@ -65,6 +65,9 @@ namespace UnityEngine
 					Call(b, "OnApplicationQuit");
 		}
 
+		// Whether a scene is being built.
+		internal static bool Loading { get { return s_deferred != null; } }
+
 		// While a scene is being built, Awake and OnEnable wait until EndScene (fields are set first, as Unity loads them).
 		public static void BeginScene() { s_deferred = new List<Object>(); }
 

@@ -55,6 +55,8 @@ namespace UnityEngine
 					AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
+			if (EngineLoop.Loading)
+				Serialization.FillDefaults(c);
 			m_components.Add(c);
 			EngineLoop.Register(c);
 			if (IsLive)

@@ -8,6 +8,8 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
 			T so = (T)Activator.CreateInstance(typeof(T), true);
+			if (EngineLoop.Loading)
+				Serialization.FillDefaults(so);
 			EngineLoop.Awaken(so);
 			return so;
 		}
@@ -15,6 +17,8 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			if (EngineLoop.Loading)
+				Serialization.FillDefaults(so);
 			EngineLoop.Awaken(so);
 			return so;
 		}

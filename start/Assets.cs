@@ -35,7 +35,22 @@ public static class Assets
 			chapter.id = (string)Get(c, "id");
 			chapter.title = (string)Get(c, "title");
 			chapter.type = (ChapterType)Enum.Parse(typeof(ChapterType), (string)Get(c, "type"));
-			JsonArray levels = (JsonArray)Get(c, "levels");
+			JsonValue value;
+			if (c.TryGetValue("appear", out value))
+				chapter.appearCondition = (ChapterUnlockCondition)Enum.Parse(typeof(ChapterUnlockCondition), (string)value);
+			if (c.TryGetValue("appearCount", out value))
+				chapter.appearItemCount = (int)(double)value;
+			if (c.TryGetValue("unlock", out value))
+				chapter.unlockCondition = (ChapterUnlockCondition)Enum.Parse(typeof(ChapterUnlockCondition), (string)value);
+			if (c.TryGetValue("unlockCount", out value))
+				chapter.unlockItemCount = (int)(double)value;
+			if (c.TryGetValue("scene", out value))
+				chapter.cinematicScene = new LoadableScene { name = (string)value };
+			if (chapter.isCinematic)
+				chapter.timelinePrefab = ChapterPrefab<MenuChapterCinematic>(chapter.id);
+			else if (chapter.isLetter)
+				chapter.timelinePrefab = ChapterPrefab<MenuChapterLetter>(chapter.id);
+			JsonArray levels = c.TryGetValue("levels", out value) ? (JsonArray)value : new JsonArray();
 			chapter.Levels = new TextAsset[levels.Length];
 			chapter.FriendlyNames = new string[levels.Length];
 			for (int l = 0; l < levels.Length; l++)
@@ -79,6 +94,16 @@ public static class Assets
 	public static void SetField(object _target, string _field, object _value)
 	{
 		_target.GetType().GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(_target, _value);
+	}
+
+	// the robot or timeline piece of a chapter in the play menu: a prefab
+	private static T ChapterPrefab<T>(string _name) where T : Component
+	{
+		GameObject go = new GameObject(_name);
+		EngineLoop.MarkAsPrefab(go);
+		T component = go.AddComponent<T>();
+		Scene.Wire(go);
+		return component;
 	}
 
 	public static JsonValue Get(JsonObject _json, string _key)

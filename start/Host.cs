@@ -139,10 +139,10 @@ public class Host
 				Frames(1);
 				return true;
 			}
-			SimpleScreenButton screenButton = go.GetComponent<SimpleScreenButton>();
+			ScreenButton screenButton = ScreenButtonOf(go);
 			if (screenButton != null && Manager.menu != null)
 			{
-				Rect rect = screenButton.button.worldRect;
+				Rect rect = screenButton.worldRect;
 				EngineLoop.SetMousePosition(Manager.menu.camera.WorldToScreenPoint(new Vector3(rect.x + rect.width / 2, rect.y + rect.height / 2)));
 				Frames(1);
 				EngineLoop.HoldKey(KeyCode.Mouse0);
@@ -153,6 +153,16 @@ public class Host
 			}
 		}
 		return false;
+	}
+
+	// the screen button a behaviour of the object holds (SimpleScreenButton.button, MenuLevel.button, ...)
+	private static ScreenButton ScreenButtonOf(GameObject _go)
+	{
+		foreach (BaseScreenButtonBehavior behaviour in _go.GetComponents<BaseScreenButtonBehavior>())
+			foreach (System.Reflection.FieldInfo f in behaviour.GetType().GetFields())
+				if (typeof(ScreenButton).IsAssignableFrom(f.FieldType) && f.GetValue(behaviour) != null)
+					return (ScreenButton)f.GetValue(behaviour);
+		return null;
 	}
 
 	private static IEnumerable<GameObject> ActiveObjects()

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 // The menu scenes that BtmMain loads by name.
 public static class Menus
@@ -41,12 +42,30 @@ public static class Menus
 		EngineLoop.EndScene();
 	}
 
+	// a cinematic: one shot of a few seconds
+	public static void Cinematic(string _name)
+	{
+		EngineLoop.BeginScene();
+		GameObject root = SceneRoot(_name);
+		Cinematic cinematic = Scene.Child(root, "cinematic").AddComponent<Cinematic>();
+		cinematic.sceneRoot = root.GetComponent<LoadableSceneRoot>();
+		cinematic.sceneRoot.registeredObjects = new Object[] { cinematic };
+		Cinematic.Shot shot = new Cinematic.Shot { clips = Animation(cinematic.gameObject, _name, 3f) };
+		cinematic.shots = new[] { shot };
+		Scene.Wire(root);
+		EngineLoop.EndScene();
+	}
+
 	// a row of numbered children with that component
 	public static T[] Children<T>(GameObject _parent, string _name, int _count) where T : Component
 	{
 		T[] result = new T[_count];
 		for (int i = 0; i < _count; i++)
-			result[i] = Scene.Child(_parent, _name + (i + 1)).AddComponent<T>();
+		{
+			GameObject go = Scene.Child(_parent, _name + (i + 1));
+			Scene.Place(go);
+			result[i] = go.AddComponent<T>();
+		}
 		return result;
 	}
 

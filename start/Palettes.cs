@@ -155,6 +155,9 @@ public static class Palettes
 		Portal portal = actor as Portal;
 		if (portal != null)
 			Set(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
+		// a pipe entrance opens to the west until the level says otherwise
+		if (actor is BtmBlockPipeEntrance)
+			Set(actor, "m_endDirection", eDirection.West);
 		Fill(actor, 0);
 		return actor;
 	}
@@ -288,6 +291,22 @@ public static class Palettes
 		return s_playground;
 	}
 
+	// a pipe's beam box for each of its ten link masks: the whole cell
+	private static BtmBeamBoxCollideDatabase BeamDatabase()
+	{
+		BtmBeamBoxCollideDatabase database = ScriptableObject.CreateInstance<BtmBeamBoxCollideDatabase>();
+		FieldInfo field = typeof(BtmBeamBoxCollideDatabase).GetField("items", BindingFlags.Instance | BindingFlags.NonPublic);
+		Array items = Array.CreateInstance(field.FieldType.GetElementType(), 10);
+		for (int i = 0; i < items.Length; i++)
+		{
+			object item = Activator.CreateInstance(items.GetType().GetElementType(), true);
+			Set(item, "Size", Vector2.one);
+			items.SetValue(item, i);
+		}
+		field.SetValue(database, items);
+		return database;
+	}
+
 	// the automatic switch channels: channel n ticks every n seconds
 	public static BtmTickManagerSettings TickSettings()
 	{
@@ -320,11 +339,19 @@ public static class Palettes
 		return go;
 	}
 
+	// a child with blank art: a renderer with a 1x1 texture
 	private static GameObject Child(GameObject _parent, string _name)
 	{
 		GameObject go = new GameObject(_name);
 		go.transform.parent = _parent.transform;
-		return go;
+		return Blank(go);
+	}
+
+	private static GameObject Blank(GameObject _go)
+	{
+		_go.AddComponent<MeshFilter>();
+		_go.AddComponent<MeshRenderer>().sharedMaterial = Scene.BlankMaterial();
+		return _go;
 	}
 
 	// A prefab made in the editor has its serialized fields set: an empty reference gets an object of its own, named
@@ -380,13 +407,15 @@ public static class Palettes
 			return new Material(Shader.Find(_field.Name));
 		if (type.IsAbstract || _go == null || _depth > 3)
 			return null;
+		if (type == typeof(BtmBeamBoxCollideDatabase))
+			return BeamDatabase();
 		if (typeof(ScriptableObject).IsAssignableFrom(type))
 			return ScriptableObject.CreateInstance(type);
 		if (type == typeof(Animation))
 			return _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
 		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
 			return null;
-		GameObject child = _field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Prefab(_field.Name) : Child(_go, _field.Name);
+		GameObject child = _field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Blank(Prefab(_field.Name)) : Child(_go, _field.Name);
 		if (type == typeof(GameObject))
 			return child;
 		if (type == typeof(Transform))

@@ -14,6 +14,8 @@ public static class Scene
 	{
 		Application.RegisterLevel("Game", () => Game(_dataFolder));
 		Application.RegisterLevel("MainMenu", Menus.MainMenu);
+		foreach (string cinematic in new[] { "Intro", "Outro", "Credits" })
+			Application.RegisterLevel(cinematic, () => Menus.Cinematic(cinematic));
 
 		EngineLoop.BeginScene();
 		GameObject splash = new GameObject("splash");
@@ -60,6 +62,7 @@ public static class Scene
 		camera.m_HudCamera.orthographic = true;
 		camera.m_FadeSprite = Child(go, "fade");
 		camera.m_FadeSprite.AddComponent<tk2dSprite>();
+		camera.m_FadeSprite.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
 		camera.m_Vignettage = Child(go, "vignetting").AddComponent<TestVignetting>();
 		return camera;
 	}
@@ -70,7 +73,12 @@ public static class Scene
 		AudioManager audio = go.AddComponent<AudioManager>();
 		audio.MusicPlayer = Child(go, "music").AddComponent<AudioBackgroundMusicPlayer>();
 		audio.DefaultVolumes = ScriptableObject.CreateInstance<BtmDefaultVolumes>();
-		go.AddComponent<FeedbackManager>();
+		FeedbackManager feedback = go.AddComponent<FeedbackManager>();
+		feedback.guiFeedbackBank = ScriptableObject.CreateInstance<GuiFeedbackBank>();
+		// the menu music and notes by progression: one item a ninth of the way
+		ProgressionBasedChapterMenuItem[] items = feedback.guiFeedbackBank.guiChapterProgressionBased;
+		for (int i = 0; i < items.Length; i++)
+			items[i].usedUpToProgressionPercentage = 100f * (i + 1) / items.Length;
 		go.AddComponent<BtmGamepadManager>();
 		go.AddComponent<UserSettingsManager>();
 		BtmInputManager input = go.AddComponent<BtmInputManager>();
@@ -104,11 +112,21 @@ public static class Scene
 					continue;
 				Type type = f.FieldType;
 				object current = f.GetValue(_owner);
+				if (current is ScriptableObject asset && s_wired.Add(asset))
+					Wire(asset, _go, _depth + 1);
 				if (type.IsAbstract || current as Object != null)
 					continue;
+				if (current is Array array && !typeof(Object).IsAssignableFrom(type.GetElementType()))
+				{
+					foreach (object item in array)
+						if (item != null && !(item is string) && !item.GetType().IsValueType)
+							Wire(item, _go, _depth + 1);
+					continue;
+				}
 				if (typeof(ScriptableObject).IsAssignableFrom(type))
 				{
-					ScriptableObject so = ScriptableObject.CreateInstance(type);
+					// a sound asset is a set of audio nodes
+					ScriptableObject so = ScriptableObject.CreateInstance(type == typeof(AudioNodesBase) ? typeof(AudioNodes) : type);
 					so.name = f.Name;
 					f.SetValue(_owner, so);
 					Wire(so, _go, _depth + 1);
@@ -135,7 +153,8 @@ public static class Scene
 						f.SetValue(_owner, holder);
 						continue;
 					}
-					f.SetValue(_owner, NewObject(f.Name, type, _owner, _go, _depth));
+					Type concrete;
+					f.SetValue(_owner, NewObject(f.Name, s_concreteTypes.TryGetValue(f.Name, out concrete) ? concrete : type, _owner, _go, _depth));
 				}
 				else if (type.IsClass && type.IsSerializable && type.Assembly == typeof(BtmMain).Assembly && !typeof(Delegate).IsAssignableFrom(type) && !type.IsArray)
 				{
@@ -171,7 +190,27 @@ public static class Scene
 		return null;
 	}
 
+	// fields whose prefab is of a class derived from the field's type
+	private static readonly Dictionary<string, Type> s_concreteTypes = new Dictionary<string, Type>
+	{
+		{ "hiddenRobotPrefab", typeof(MenuChapterHidden) },
+		{ "boxRobotPrefab", typeof(MenuChapterBox) },
+		{ "lockedBoxRobotPrefab", typeof(MenuChapterBox) },
+		{ "defaultBrokenRobotPrefab", typeof(MenuChapterRobotBroken) },
+		{ "brokenRobotPrefab", typeof(MenuChapterRobotBroken) },
+		{ "defaultSolvedRobotPrefab", typeof(MenuChapterRobotSolved) },
+		{ "solvedRobotPrefab", typeof(MenuChapterRobotSolved) },
+	};
+
 	private static int s_place;
+	private static readonly HashSet<object> s_wired = new HashSet<object>();
+
+	// each on a spot of its own inside the view, so that a mouse can point at one
+	public static void Place(GameObject _go)
+	{
+		_go.transform.position = new Vector3(-8f + (s_place % 64) * 0.25f, 4.5f - (s_place / 64 % 36) * 0.25f, 0f);
+		s_place++;
+	}
 
 	// a new object for the field: a child of the owner's object placed apart from the others, or a prefab
 	private static object NewObject(string _name, Type _type, object _owner, GameObject _go, int _depth)
@@ -182,14 +221,11 @@ public static class Scene
 		if (prefab)
 			EngineLoop.MarkAsPrefab(go);
 		else
-		{
-			// each on a spot of its own inside the view, so that a mouse can point at one
-			go.transform.position = new Vector3(-8f + (s_place % 64) * 0.25f, 4.5f - (s_place / 64 % 36) * 0.25f, 0f);
-			s_place++;
-		}
+			Place(go);
 		// blank art: a renderer with a 1x1 texture
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
+		go.AddComponent<Animation>();
 		if (_type == typeof(GameObject))
 			return go;
 		Component c = go.AddComponent(_type);

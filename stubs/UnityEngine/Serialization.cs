@@ -31,8 +31,12 @@ namespace UnityEngine
 					if (IsSerializableClass(f.FieldType))
 						FillDefaults(value, depth + 1);
 					else if (value is Array array && IsSerializableClass(f.FieldType.GetElementType()))
-						foreach (object item in array)
-							FillDefaults(item, depth + 1);
+						for (int i = 0; i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+								array.SetValue(Activator.CreateInstance(f.FieldType.GetElementType(), true), i);
+							FillDefaults(array.GetValue(i), depth + 1);
+						}
 				}
 			}
 		}

@@ -23,7 +23,14 @@ public static class Assets
 		JsonObject json = JsonObject.Parse(File.ReadAllText(Path.Combine(_dataFolder, "chapters.json")));
 		JsonArray list = (JsonArray)Get(json, "chapters");
 		chapters.Chapters = new BtmLevelChapter[list.Length];
-		chapters.musicTracksForGallery = new BtmLevelChapters.MusicTrack[0];
+		// the music and ambiance of the levels: one silent track in every list
+		AudioNodes silent = ScriptableObject.CreateInstance<AudioNodes>();
+		silent.nodes = new List<AudioNode>();
+		MusicTracklist music = ScriptableObject.CreateInstance<MusicTracklist>();
+		music.items = new List<TracklistItem> { new TracklistItem { track = silent } };
+		chapters.musicTracksForGallery = new[] { new BtmLevelChapters.MusicTrack { name = "Level", track = silent } };
+		chapters.DefaultTracklist = chapters.LevelKeyTracklist = music;
+		chapters.AmbiantTrackListMeca = chapters.AmbiantTrackListSlime = chapters.AmbiantTrackListWater = music;
 		JsonArray maya = (JsonArray)Get(json, "mayaUnlocks");
 		chapters.mayaUnlocks = new int[maya.Length];
 		for (int i = 0; i < maya.Length; i++)
@@ -59,6 +66,7 @@ public static class Assets
 				chapter.Levels[l] = new TextAsset(File.ReadAllText(Path.Combine(_dataFolder, file))) { name = Path.GetFileNameWithoutExtension(file) };
 				chapter.FriendlyNames[l] = chapter.Levels[l].name;
 			}
+			chapter.Tracklist = music;
 			chapters.Chapters[i] = chapter;
 		}
 		return chapters;

@@ -140,19 +140,33 @@ public class Host
 				return true;
 			}
 			ScreenButton screenButton = ScreenButtonOf(go);
-			if (screenButton != null && Manager.menu != null)
-			{
-				Rect rect = screenButton.worldRect;
-				EngineLoop.SetMousePosition(Manager.menu.camera.WorldToScreenPoint(new Vector3(rect.x + rect.width / 2, rect.y + rect.height / 2)));
-				Frames(1);
-				EngineLoop.HoldKey(KeyCode.Mouse0);
-				Frames(1);
-				EngineLoop.ReleaseKey(KeyCode.Mouse0);
-				Frames(1);
-				return true;
-			}
+			if (screenButton != null)
+				return Press(screenButton);
 		}
+		// a screen button held by a field of that name (MenuChapterListButtons.buttonNextChapter, ...)
+		foreach (GameObject go in ActiveObjects())
+			foreach (BaseScreenButtonBehavior behaviour in go.GetComponents<BaseScreenButtonBehavior>())
+			{
+				System.Reflection.FieldInfo f = behaviour.GetType().GetField(_name);
+				if (f != null && f.GetValue(behaviour) is ScreenButton button)
+					return Press(button);
+			}
 		return false;
+	}
+
+	// the mouse over the button, pressed and let go
+	private bool Press(ScreenButton _button)
+	{
+		if (Manager.menu == null)
+			return false;
+		Rect rect = _button.worldRect;
+		EngineLoop.SetMousePosition(Manager.menu.camera.WorldToScreenPoint(new Vector3(rect.x + rect.width / 2, rect.y + rect.height / 2)));
+		Frames(1);
+		EngineLoop.HoldKey(KeyCode.Mouse0);
+		Frames(1);
+		EngineLoop.ReleaseKey(KeyCode.Mouse0);
+		Frames(1);
+		return true;
 	}
 
 	// the screen button a behaviour of the object holds (SimpleScreenButton.button, MenuLevel.button, ...)

@@ -39,6 +39,9 @@ public static class Menus
 		menu.screenGallery.tabOptions = Tab<MenuTabOptions>(gallery, "tabOptions");
 		menu.screenGallery.tabHelp = Tab<MenuTab>(gallery, "tabHelp");
 		Scene.Wire(root);
+		// the chapter list's cycle clips tell it when they are done
+		levels.chapterList.clipLeft.AddEvent(new AnimationEvent { time = levels.chapterList.clipLeft.length, functionName = "animEvent_cycleFinished", intParameter = 0 });
+		levels.chapterList.clipRight.AddEvent(new AnimationEvent { time = levels.chapterList.clipRight.length, functionName = "animEvent_cycleFinished", intParameter = 1 });
 		EngineLoop.EndScene();
 	}
 

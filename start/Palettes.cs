@@ -72,11 +72,12 @@ public static class Palettes
 		{ BtmBlockPalette.PaletteSlot.Paint, Slot<BtmBlockPaint>(eMaterial.None) },
 	};
 
-	// the components of the animated model that a character instantiates under its visual
-	private static readonly Dictionary<Type, Type[]> s_models = new Dictionary<Type, Type[]>
+	// the components of the animated models that actors instantiate (owner class and field)
+	private static readonly Dictionary<string, Type[]> s_models = new Dictionary<string, Type[]>
 	{
-		{ typeof(Psychobot), new[] { typeof(PsychobotAnimationPlayer), typeof(PsychobotAnimationBridge) } },
-		{ typeof(Slime), new[] { typeof(SlimeTextureChanger) } },
+		{ "Psychobot.m_animatedModelPrefab", new[] { typeof(PsychobotAnimationPlayer), typeof(PsychobotAnimationBridge) } },
+		{ "Slime.m_animatedModelPrefab", new[] { typeof(SlimeTextureChanger) } },
+		{ "BtmBlockCanon.CanonPrefab", new[] { typeof(Canon), typeof(PsychobotAnimationBridge), typeof(Animation) } },
 	};
 
 	private static KeyValuePair<Type, eMaterial> Slot<T>(eMaterial _material) where T : ActorBase
@@ -93,6 +94,7 @@ public static class Palettes
 		_table.m_tickManagerSetting = TickSettings();
 		Set(_table, "m_mouthAttractopScaleCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
 		Set(_table, "m_mouthAttractopSpeedCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		Fill(_table, null, 0);
 	}
 
 	// what BtmMain's own object holds for a level: the editor's layer palette and the shader tweaker
@@ -121,6 +123,11 @@ public static class Palettes
 			}
 		}
 		Set(palette, "m_palette", blocks);
+		// the editor's block list: the slots a level maker places (not the psychobot, the screen background, the door's
+		// items or the void that stands for the level's ground skin)
+		int[] notPlaced = { BtmBlockPalette.PsychobotID, (int)BtmBlockPalette.PaletteSlot.BackgroundSpawn, BtmBlockPalette.DoorItemID, BtmBlockPalette.VoidID };
+		palette.m_indexer = ScriptableObject.CreateInstance<BtmBlockPaletteIndexer>();
+		palette.m_indexer.indexer = Array.FindAll(BtmBlockPalette.SlotIds, id => blocks[id].prefab != null && Array.IndexOf(notPlaced, id) < 0);
 		palette.m_materialPalette = MaterialPalette();
 		palette.m_btmSpriteSharedMaterial = new Material(Shader.Find("BtmSprite"));
 		return palette;
@@ -129,37 +136,59 @@ public static class Palettes
 	// the prefab of a slot: the actor on the root, its box collider, and a visual child with a blank animated sprite
 	private static ActorBase Actor(BtmBlockPalette.PaletteSlot _slot, Type _type, eMaterial _material)
 	{
-		GameObject root = Prefab(_slot.ToString());
-		ActorBase actor = (ActorBase)root.AddComponent(_type);
-		actor.m_collider = root.GetComponent<BtmBoxCollider>();
-		actor.m_collider.Actor = actor;
-		actor.VisualBase = Child(root, "visual").transform;
-		actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
-		actor.AlwaysStatic = _material == eMaterial.Ground || _material == eMaterial.Void || _material.ToString().StartsWith("Void");
-		Set(actor, "m_material", _material);
-		Type[] model;
-		if (s_models.TryGetValue(_type, out model))
-		{
-			GameObject go = Prefab(_slot + "Model");
-			foreach (Type t in model)
-				go.AddComponent(t);
-			foreach (Component c in go.GetComponents<Component>())
-				Fill(c, 1);
-			// one child holds the model's parts: hiding the character hides that child only
-			GameObject parts = Child(go, "model");
-			parts.AddComponent<tk2dSprite>();
-			while (go.transform.childCount > 1)
-				go.transform.GetChild(0).parent = parts.transform;
-			((Character)actor).m_animatedModelPrefab = go;
-		}
+		ActorBase actor = NewActor(Prefab(_slot.ToString()), _type, _material);
+		actor.AlwaysStatic = _material == eMaterial.Ground || _material.ToString().StartsWith("Void");
 		Portal portal = actor as Portal;
 		if (portal != null)
 			Set(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
 		// a pipe entrance opens to the west until the level says otherwise
 		if (actor is BtmBlockPipeEntrance)
 			Set(actor, "m_endDirection", eDirection.West);
+		// the collector takes 3x3 cells: the centre and eight sub-actors around it
+		BtmBlockCollector collector = actor as BtmBlockCollector;
+		if (collector != null)
+		{
+			collector.m_collider.Size = new Vector2(3f, 3f);
+			List<BtmBlockSubActor> around = new List<BtmBlockSubActor>();
+			for (int li = 1; li >= -1; li--)
+				for (int co = -1; co <= 1; co++)
+					if (li != 0 || co != 0)
+					{
+						GameObject cell = Child(collector.gameObject, "around");
+						cell.transform.localPosition = new Vector3(co, li, 0f);
+						around.Add((BtmBlockSubActor)NewActor(cell, typeof(BtmBlockSubActor), eMaterial.Collector));
+					}
+			collector.SurroundingBlocks = around.ToArray();
+			collector.DefaultWaitedVisualPrefab = NewActor(Prefab("WaitedBlock"), typeof(BtmBlockBase), eMaterial.Neutral);
+		}
 		Fill(actor, 0);
 		return actor;
+	}
+
+	private static ActorBase NewActor(GameObject _go, Type _type, eMaterial _material)
+	{
+		ActorBase actor = (ActorBase)_go.AddComponent(_type);
+		actor.m_collider = _go.GetComponent<BtmBoxCollider>();
+		actor.m_collider.Actor = actor;
+		actor.VisualBase = Child(_go, "visual").transform;
+		actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
+		Set(actor, "m_material", _material);
+		return actor;
+	}
+
+	// an animated model that an actor instantiates: its parts under one child, so that hiding the model hides that child
+	private static GameObject Model(string _name, Type[] _parts)
+	{
+		GameObject go = Prefab(_name);
+		foreach (Type t in _parts)
+			go.AddComponent(t);
+		foreach (Component c in go.GetComponents<Component>())
+			Fill(c, 1);
+		GameObject parts = Child(go, "model");
+		parts.AddComponent<tk2dSprite>();
+		while (go.transform.childCount > 1)
+			go.transform.GetChild(0).parent = parts.transform;
+		return go;
 	}
 
 	// the rules of each material: which blocks the psychobot collects, which fall, burn, fly, stick or draw magnets
@@ -192,7 +221,32 @@ public static class Palettes
 		return Array.IndexOf(_list, _m) >= 0;
 	}
 
-	// every slot shows on the physics layer, the psychobot on the player layer
+	// the layer of each slot: characters, spawns, portals and exits on the player layer (the game spawns exits and slimes
+	// there), the screen background on the background layer, decorators in the foreground, blocks on the physics layer
+	public static BtmLayer.eBtmLayerType Layer(BtmBlockPalette.PaletteSlot _slot)
+	{
+		switch (_slot)
+		{
+			case BtmBlockPalette.PaletteSlot.Psychobot:
+			case BtmBlockPalette.PaletteSlot.Slime:
+			case BtmBlockPalette.PaletteSlot.SlimeMama:
+			case BtmBlockPalette.PaletteSlot.PlayerSpawn:
+			case BtmBlockPalette.PaletteSlot.Trigger:
+			case BtmBlockPalette.PaletteSlot.Portal:
+			case BtmBlockPalette.PaletteSlot.PortalSlime:
+			case BtmBlockPalette.PaletteSlot.PortalPsychobot:
+			case BtmBlockPalette.PaletteSlot.Exit:
+				return BtmLayer.eBtmLayerType.BLT_Player;
+			case BtmBlockPalette.PaletteSlot.BackgroundSpawn:
+				return BtmLayer.eBtmLayerType.BLT_Background1;
+			case BtmBlockPalette.PaletteSlot.Decorator1x1Spawner:
+				return BtmLayer.eBtmLayerType.BLT_Foreground1;
+			default:
+				return BtmLayer.eBtmLayerType.BLT_Physics;
+		}
+	}
+
+	// the editor's layers: every layer shown, each slot on its own layer
 	public static BtmLayerPalette LayerPalette()
 	{
 		BtmLayerPalette palette = ScriptableObject.CreateInstance<BtmLayerPalette>();
@@ -200,9 +254,9 @@ public static class Palettes
 		for (int layer = 0; layer < palette.m_layersAttributes.Length; layer++)
 		{
 			LayerAttributes attributes = palette.m_layersAttributes[layer];
-			attributes.m_layerVisibility = layer <= (int)BtmLayer.eBtmLayerType.BLT_Player;
+			attributes.m_layerVisibility = true;
 			foreach (BtmBlockPalette.PaletteSlot slot in s_slots.Keys)
-				attributes.m_actorVisibility[(int)slot] = (slot == BtmBlockPalette.PaletteSlot.Psychobot) == (layer == (int)BtmLayer.eBtmLayerType.BLT_Player) && layer <= (int)BtmLayer.eBtmLayerType.BLT_Player;
+				attributes.m_actorVisibility[(int)slot] = (int)Layer(slot) == layer;
 		}
 		return palette;
 	}
@@ -229,19 +283,14 @@ public static class Palettes
 	{
 		GameObject go = Prefab(_name);
 		foreach (Type t in _components)
-			go.AddComponent(t);
-		foreach (Component c in go.GetComponents<Component>())
 		{
-			ActorBase actor = c as ActorBase;
-			if (actor != null)
-			{
-				actor.m_collider = go.GetComponent<BtmBoxCollider>();
-				actor.m_collider.Actor = actor;
-				actor.VisualBase = Child(go, "visual").transform;
-				actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
-			}
-			Fill(c, 1);
+			if (typeof(ActorBase).IsAssignableFrom(t))
+				NewActor(go, t, eMaterial.None);
+			else
+				go.AddComponent(t);
 		}
+		foreach (Component c in go.GetComponents<Component>())
+			Fill(c, 1);
 		return go;
 	}
 
@@ -356,11 +405,14 @@ public static class Palettes
 
 	// A prefab made in the editor has its serialized fields set: an empty reference gets an object of its own, named
 	// after the field (a child with that component; a prefab of its own for a prefab field), lists are empty, serialized
-	// classes are built, and an animation player's nodes get clips of their own in its Animation.
-	private static void Fill(object _owner, int _depth)
+	// classes are built, curves go from 0 to 1 in a second, and an animation player's nodes get clips in its Animation.
+	private static void Fill(Component _owner, int _depth)
 	{
-		Component owner = _owner as Component;
-		GameObject go = owner != null ? owner.gameObject : null;
+		Fill(_owner, _owner.gameObject, _depth);
+	}
+
+	private static void Fill(object _owner, GameObject _go, int _depth)
+	{
 		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(Fields))
@@ -368,13 +420,24 @@ public static class Palettes
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsStatic || f.Name.EndsWith("OrNil"))
 					continue;
 				object value = f.GetValue(_owner);
+				AnimationCurve curve = value as AnimationCurve;
+				if (curve != null && curve.length == 0)
+					value = null;
 				if (value is Object ? (Object)value != null : value != null)
 				{
 					if (IsSerializedClass(f.FieldType))
-						Fill(value, _depth);
+						Fill(value, _go, _depth);
+					Array array = value as Array;
+					if (array != null && IsSerializedClass(f.FieldType.GetElementType()))
+						for (int i = 0; i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+								array.SetValue(Activator.CreateInstance(f.FieldType.GetElementType(), true), i);
+							Fill(array.GetValue(i), _go, _depth);
+						}
 					continue;
 				}
-				value = New(f, go, _depth);
+				value = New(f, _owner, _go, _depth);
 				if (value != null)
 					f.SetValue(_owner, value);
 			}
@@ -384,7 +447,7 @@ public static class Palettes
 			Clips(player);
 	}
 
-	private static object New(FieldInfo _field, GameObject _go, int _depth)
+	private static object New(FieldInfo _field, object _owner, GameObject _go, int _depth)
 	{
 		Type type = _field.FieldType;
 		if (type == typeof(string))
@@ -398,7 +461,7 @@ public static class Palettes
 		if (IsSerializedClass(type))
 		{
 			object value = Activator.CreateInstance(type, true);
-			Fill(value, _depth);
+			Fill(value, _go, _depth);
 			return value;
 		}
 		if (type == typeof(PlaygroundPalette))
@@ -415,18 +478,15 @@ public static class Palettes
 			return _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
 		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
 			return null;
+		Type[] parts;
+		if (type == typeof(GameObject) && s_models.TryGetValue(_owner.GetType().Name + "." + _field.Name, out parts))
+			return Model(_owner.GetType().Name + "Model", parts);
 		GameObject child = _field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Blank(Prefab(_field.Name)) : Child(_go, _field.Name);
 		if (type == typeof(GameObject))
 			return child;
 		if (type == typeof(Transform))
 			return child.transform;
-		Component c = child.AddComponent(type);
-		ActorBase actor = c as ActorBase;
-		if (actor != null)
-		{
-			actor.m_collider = child.GetComponent<BtmBoxCollider>();
-			actor.m_collider.Actor = actor;
-		}
+		Component c = typeof(ActorBase).IsAssignableFrom(type) ? NewActor(child, type, eMaterial.None) : child.AddComponent(type);
 		Fill(c, _depth + 1);
 		return c;
 	}

@@ -79,6 +79,10 @@ public static class Scene
 		ProgressionBasedChapterMenuItem[] items = feedback.guiFeedbackBank.guiChapterProgressionBased;
 		for (int i = 0; i < items.Length; i++)
 			items[i].usedUpToProgressionPercentage = 100f * (i + 1) / items.Length;
+		go.AddComponent<UpdateManager>();
+		go.AddComponent<ParticleManager>();
+		go.AddComponent<CustomManager>();
+		go.AddComponent<CameraEffectManager>();
 		go.AddComponent<BtmGamepadManager>();
 		go.AddComponent<UserSettingsManager>();
 		BtmInputManager input = go.AddComponent<BtmInputManager>();
@@ -104,6 +108,7 @@ public static class Scene
 	{
 		if (_depth > 4 || _owner is Transform)
 			return;
+		int buttons = 0;
 		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -166,8 +171,9 @@ public static class Scene
 						current = Activator.CreateInstance(type, true);
 						f.SetValue(_owner, current);
 					}
+					// a button's rect: small, and beside the other buttons of the same behaviour
 					if (current is ScreenButton button)
-						button.rect = new Rect(-0.1f, -0.1f, 0.2f, 0.2f);
+						button.rect = new Rect(-0.1f + 0.3f * buttons++, -0.1f, 0.2f, 0.2f);
 					// an animation of the scene: a short clip of its own on the object's Animation
 					if (current is AnimationNode node && node.clip == null)
 					{

@@ -6,7 +6,10 @@ namespace UnityEngine
 {
 	public class Animation : Behaviour, IEnumerable
 	{
+		internal static readonly List<Animation> s_all = new List<Animation>();
 		List<AnimationState> m_states = new List<AnimationState>();
+
+		public Animation() { s_all.Add(this); }
 		bool m_syncing;
 
 		public AnimationClip clip;

@@ -87,8 +87,13 @@ namespace UnityEngine
 		{
 			if (!m_enabled)
 				return;
+			float from = m_time;
 			m_time += (now - m_stamp) * m_speed;
 			m_stamp = now;
+			if (m_clip != null)
+				foreach (AnimationEvent e in m_clip.m_events.ToArray())
+					if (m_speed >= 0f ? (e.time > from || (from == 0f && e.time == 0f)) && e.time <= m_time : e.time < from && e.time >= m_time)
+						m_owner.gameObject.SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
 			float l = length;
 			switch (EffectiveWrap)
 			{

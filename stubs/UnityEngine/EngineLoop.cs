@@ -38,6 +38,11 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours)
 				if (Runs(b) && b.m_started)
 					Call(b, "Update");
+			// animations move on, and their clips' events are sent
+			Animation.s_all.RemoveAll(a => a.m_destroyed);
+			foreach (Animation a in Animation.s_all.ToArray())
+				if (a.m_gameObject != null && a.m_gameObject.IsLive)
+					a.Sync();
 			foreach (Coroutine c in s_coroutines.ToArray())
 				if (Alive(c) && c.Ready)
 					c.Run();
@@ -275,7 +280,14 @@ namespace UnityEngine
 							m = mi;
 					if (m == null)
 						continue;
-					Invoke(c, m, m.GetParameters().Length == 0 ? null : new object[] { value });
+					object[] args = null;
+					if (m.GetParameters().Length == 1)
+					{
+						Type p = m.GetParameters()[0].ParameterType;
+						// an animation event passes an enum as its int
+						args = new object[] { p.IsEnum && value is int i ? Enum.ToObject(p, i) : value };
+					}
+					Invoke(c, m, args);
 					any = true;
 					break;
 				}

@@ -11,7 +11,7 @@ public static class Assets
 	{
 		BtmGameplayTable table = ScriptableObject.CreateInstance<BtmGameplayTable>();
 		table.m_defaultChapters = Chapters(_dataFolder);
-		table.achievements = ScriptableObject.CreateInstance<AchievementTable>();
+		table.achievements = Achievements(_dataFolder);
 		Palettes.Table(table);
 		return table;
 	}
@@ -70,6 +70,22 @@ public static class Assets
 			chapters.Chapters[i] = chapter;
 		}
 		return chapters;
+	}
+
+	// data/achievements.json: the id, name and description of each achievement of the table, by its field name
+	public static AchievementTable Achievements(string _dataFolder)
+	{
+		AchievementTable table = ScriptableObject.CreateInstance<AchievementTable>();
+		JsonObject json = JsonObject.Parse(File.ReadAllText(Path.Combine(_dataFolder, "achievements.json")));
+		foreach (System.Reflection.FieldInfo f in typeof(AchievementTable).GetFields())
+		{
+			JsonValue value;
+			if (f.FieldType != typeof(AchievementData) || !json.TryGetValue(f.Name, out value))
+				continue;
+			JsonObject a = (JsonObject)value;
+			f.SetValue(table, new AchievementData { id = (string)Get(a, "id"), name = (string)Get(a, "name"), description = (string)Get(a, "description"), iconLocked = new Texture2D(1, 1), iconUnlocked = new Texture2D(1, 1) });
+		}
+		return table;
 	}
 
 	// the keys of the gamepad profile: the keyboard stands in for the pad

@@ -30,14 +30,7 @@ public static class Menus
 		levels.menuLevels = Children<MenuLevel>(levels.gameObject, "level", 6);
 		foreach (MenuLevel level in levels.menuLevels)
 			level.memoryBlocks = Children<MenuMemoryBlock>(level.gameObject, "memoryBlock", 3);
-		GameObject gallery = menu.screenGallery.gameObject;
-		menu.screenGallery.tabBlock = Tab<MenuTabFaceblock>(gallery, "tabBlock");
-		menu.screenGallery.tabMaya = Tab<MenuTabMaya>(gallery, "tabMaya");
-		menu.screenGallery.tabRobot = Tab<MenuTabRobot>(gallery, "tabRobot");
-		menu.screenGallery.tabMusic = Tab<MenuTabMusic>(gallery, "tabMusic");
-		menu.screenGallery.tabAchievement = Tab<MenuTabAchievement>(gallery, "tabAchievement");
-		menu.screenGallery.tabOptions = Tab<MenuTabOptions>(gallery, "tabOptions");
-		menu.screenGallery.tabHelp = Tab<MenuTab>(gallery, "tabHelp");
+		Tabs(menu.screenGallery);
 		Scene.Wire(root);
 		// the chapter list's cycle clips tell it when they are done
 		levels.chapterList.clipLeft.AddEvent(new AnimationEvent { time = levels.chapterList.clipLeft.length, functionName = "animEvent_cycleFinished", intParameter = 0 });
@@ -57,6 +50,115 @@ public static class Menus
 		cinematic.shots = new[] { shot };
 		Scene.Wire(root);
 		EngineLoop.EndScene();
+	}
+
+	// the gallery's tabs, in the main menu and in the pause menu
+	private static void Tabs(MenuScreenGallery _gallery)
+	{
+		GameObject go = _gallery.gameObject;
+		_gallery.tabBlock = Tab<MenuTabFaceblock>(go, "tabBlock");
+		_gallery.tabMaya = Tab<MenuTabMaya>(go, "tabMaya");
+		_gallery.tabRobot = Tab<MenuTabRobot>(go, "tabRobot");
+		_gallery.tabMusic = Tab<MenuTabMusic>(go, "tabMusic");
+		_gallery.tabAchievement = Tab<MenuTabAchievement>(go, "tabAchievement");
+		_gallery.tabOptions = Tab<MenuTabOptions>(go, "tabOptions");
+		_gallery.tabHelp = Tab<MenuTab>(go, "tabHelp");
+	}
+
+	// The level end: the result page, its buttons and picture popups; the clips of the memory blocks, bonus block and Big
+	// Mama's eyes call the bridge's feedback, as the page's animations do.
+	public static void LevelEnd()
+	{
+		EngineLoop.BeginScene();
+		GameObject root = MenuRoot("LevelEnd");
+		GameObject go = Scene.Child(root, "screenLevelEnd");
+		ScreenLevelEnd screen = go.AddComponent<ScreenLevelEnd>();
+		go.AddComponent<ScreenLevelEndAnimationBridge>();
+		screen.animMemoryBlock1 = Reward(go, "memoryBlock1");
+		screen.animMemoryBlock1Missing = Reward(go, "memoryBlock1Missing");
+		screen.animMemoryBlock2 = Reward(go, "memoryBlock2");
+		screen.animMemoryBlock2Missing = Reward(go, "memoryBlock2Missing");
+		screen.animMemoryBlock3 = Reward(go, "memoryBlock3");
+		screen.animMemoryBlock3Missing = Reward(go, "memoryBlock3Missing");
+		screen.animBonusBlock = Reward(go, "bonusBlock");
+		screen.animBonusBlockMissing = Reward(go, "bonusBlockMissing");
+		screen.animBigMama1 = Reward(go, "bigMama1");
+		screen.animBigMama2 = Reward(go, "bigMama2");
+		screen.animBigMama3 = Reward(go, "bigMama3");
+		screen.feedbackMemoryBlockLevels = Feedbacks("memoryBlockLevel", 3);
+		screen.feedbackBigMamaEyesLevels = Feedbacks("bigMamaEyesLevel", 3);
+		Scene.Wire(root);
+		EngineLoop.EndScene();
+	}
+
+	// an animation of the page that plays the memory block feedback at its end
+	private static AnimationGroupWithDelay Reward(GameObject _go, string _clip)
+	{
+		AnimationGroup group = Animation(_go, _clip, 0.5f);
+		group.nodes[0].clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "playFeedbackMemoryBlock" });
+		AnimationGroupWithDelay result = new AnimationGroupWithDelay { waitForEnd = true };
+		typeof(AnimationGroup).GetField("items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(result, group.nodes);
+		return result;
+	}
+
+	private static FeedbackOneshot[] Feedbacks(string _name, int _count)
+	{
+		FeedbackOneshot[] result = new FeedbackOneshot[_count];
+		for (int i = 0; i < _count; i++)
+		{
+			result[i] = ScriptableObject.CreateInstance<FeedbackOneshot>();
+			result[i].name = _name + (i + 1);
+		}
+		return result;
+	}
+
+	// The pause menu: the gallery (options first) under the retry, main menu and resume buttons.
+	public static void IngameMenu()
+	{
+		EngineLoop.BeginScene();
+		GameObject root = MenuRoot("IngameMenu");
+		IngameMenu menu = root.AddComponent<IngameMenu>();
+		menu.screen = Scene.Child(root, "screenGallery").AddComponent<MenuScreenGallery>();
+		Tabs(menu.screen);
+		menu.levelTitleFormat = "{0} {1}";
+		Scene.Wire(root);
+		EngineLoop.EndScene();
+	}
+
+	// What the game scene holds for a level: the in-game buttons in the HUD camera's view, each its own screen button
+	// (the undo button also answers the pad's Y), and the faceblock popup.
+	public static void Ingame(GameObject _root, Camera _hud)
+	{
+		GameObject go = Scene.Child(_hud.gameObject, "ingameButtons");
+		IngameButtonManager buttons = go.AddComponent<IngameButtonManager>();
+		buttons.buttonPause = IngameButton<IngameButtonPause>(go, "buttonPause", 0);
+		buttons.buttonUndo = IngameButton<IngameButtonUndo>(go, "buttonUndo", 1);
+		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(go, "buttonReturnToPsychobot", 2);
+		buttons.buttonEdit = IngameButton<IngameButtonEdit>(go, "buttonEdit", 3);
+		buttons.buttonScreenshot = IngameButton<IngameButtonScreenshot>(go, "buttonScreenshot", 4);
+		buttons.buttonUndo.button.button.triggerButtons = new[] { XboxInput.ButtonY };
+		Scene.Child(_root, "faceblockPopup").AddComponent<FaceblockPopup>();
+	}
+
+	private static T IngameButton<T>(GameObject _parent, string _name, int _index) where T : IngameButton
+	{
+		GameObject go = Scene.Child(_parent, _name);
+		go.transform.localPosition = new Vector3(-2f + _index, 3f, 0f);
+		T button = go.AddComponent<T>();
+		button.button = go.AddComponent<SimpleScreenButton>();
+		button.button.button = new AnimatedScreenButton();
+		return button;
+	}
+
+	// the root of a menu scene that unloads itself: a MenuManager and a camera take the mouse
+	private static GameObject MenuRoot(string _name)
+	{
+		GameObject root = new GameObject(_name);
+		Camera camera = Scene.Child(root, "camera").AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 5f;
+		root.AddComponent<MenuManager>().camera = camera;
+		return root;
 	}
 
 	// a row of numbered children with that component

@@ -160,8 +160,17 @@ public static class Palettes
 					}
 			collector.SurroundingBlocks = around.ToArray();
 			collector.DefaultWaitedVisualPrefab = NewActor(Prefab("WaitedBlock"), typeof(BtmBlockBase), eMaterial.Neutral);
+			// it takes blocks of any material until the level names one
+			Set(collector, "m_materialWaited", eMaterial.Neutral);
 		}
 		Fill(actor, 0);
+		// Big Mama shrinks along a plain curve of a second
+		BtmBlockBigMama mama = actor as BtmBlockBigMama;
+		if (mama != null)
+		{
+			Set(mama.anim, "scaleCurve", AnimationCurve.Linear(0f, 1f, 1f, 1f));
+			Set(mama.anim, "scaleCurveSpeed", 1f);
+		}
 		return actor;
 	}
 
@@ -221,8 +230,9 @@ public static class Palettes
 		return Array.IndexOf(_list, _m) >= 0;
 	}
 
-	// the layer of each slot: characters, spawns, portals and exits on the player layer (the game spawns exits and slimes
-	// there), the screen background on the background layer, decorators in the foreground, blocks on the physics layer
+	// the layer of each slot: characters, spawns, portals, exits and ghost switches (found by searches only in the editor)
+	// on the player layer (the game spawns exits and slimes there), the screen background on the background layer,
+	// decorators in the foreground, blocks on the physics layer
 	public static BtmLayer.eBtmLayerType Layer(BtmBlockPalette.PaletteSlot _slot)
 	{
 		switch (_slot)
@@ -232,6 +242,7 @@ public static class Palettes
 			case BtmBlockPalette.PaletteSlot.SlimeMama:
 			case BtmBlockPalette.PaletteSlot.PlayerSpawn:
 			case BtmBlockPalette.PaletteSlot.Trigger:
+			case BtmBlockPalette.PaletteSlot.GhostSwitch:
 			case BtmBlockPalette.PaletteSlot.Portal:
 			case BtmBlockPalette.PaletteSlot.PortalSlime:
 			case BtmBlockPalette.PaletteSlot.PortalPsychobot:
@@ -261,18 +272,19 @@ public static class Palettes
 		return palette;
 	}
 
-	// the decorations the game takes by index: fire and canon shield (0), attraction shield (1), slime stick (2),
-	// grab hint (3), cogs (4), move tile (5), pipe arrows (7), inventory bar (10)
+	// the decorations the game takes by index: wood fire (0), attraction shield (1), slime stick (2), grab hint (3),
+	// cogs (4), move tile (5), canon shield (6), pipe arrows (7), inventory bar (10)
 	public static BtmBlockDecorationPalette DecorationPalette()
 	{
 		BtmBlockDecorationPalette palette = ScriptableObject.CreateInstance<BtmBlockDecorationPalette>();
 		GameObject[] items = new GameObject[11];
-		items[0] = Decoration("FireAndCanonShield", typeof(RejectCanonShield), typeof(FireDecorator));
+		items[0] = Decoration("Fire", typeof(FireDecorator));
 		items[1] = Decoration("AttractShield", typeof(AttractShield));
 		items[2] = Decoration("SlimeStick", typeof(SlimeStick));
 		items[3] = Decoration("GrabHint", typeof(GrabHint));
 		items[4] = Decoration("Cogs", typeof(CogsPrefab));
 		items[5] = Decoration("MoveTile", typeof(BtmMoveTile));
+		items[6] = Decoration("CanonShield", typeof(RejectCanonShield));
 		items[7] = Decoration("Arrows", typeof(Arrows));
 		items[10] = Decoration("InventoryBar", typeof(InventoryBar));
 		Set(palette, "m_palette", items);
@@ -512,6 +524,15 @@ public static class Palettes
 		if (_node == null || _node.clip != null)
 			return;
 		_node.clip = new AnimationClip { name = _name, length = 0.5f };
+		// the psychobot's spit clip tells its bridge when the block leaves the mouth
+		if (_player is PsychobotAnimationPlayer && _name == "nodeSpit")
+			_node.clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "SendAnimationEvent", intParameter = (int)PsychobotAnimationEvent.PsychobotAnimationEventReject });
+		// Big Mama's chock opens her eyes, then starts her shrink
+		if (_player is BigMamaAnimationPlayer && _name == "nodeChock")
+		{
+			_node.clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "OpenEye" });
+			_node.clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "LaunchScale" });
+		}
 		_player.animation.AddClip(_node.clip, _name);
 	}
 

@@ -14,6 +14,8 @@ public static class Scene
 	{
 		Application.RegisterLevel("Game", () => Game(_dataFolder));
 		Application.RegisterLevel("MainMenu", Menus.MainMenu);
+		Application.RegisterLevel("LevelEnd", Menus.LevelEnd);
+		Application.RegisterLevel("IngameMenu", Menus.IngameMenu);
 		foreach (string cinematic in new[] { "Intro", "Outro", "Credits" })
 			Application.RegisterLevel(cinematic, () => Menus.Cinematic(cinematic));
 
@@ -38,6 +40,7 @@ public static class Scene
 		main.m_gameplayTable = table;
 		Palettes.Main(main);
 		main.versionInfo = new VersionInfo { versionNumber = "1.0" };
+		main.levelTitleFormat = "{0} {1}";
 		main.m_MainCamera = Cameras(root);
 		main.m_Rewind = root.AddComponent<BtmRewind>();
 		main.mainMenuScene = new LoadableScene { name = "MainMenu" };
@@ -46,6 +49,7 @@ public static class Scene
 
 		Managers(root);
 		root.AddComponent<MenuManager>().camera = main.m_MainCamera.m_HudCamera;
+		Menus.Ingame(root, main.m_MainCamera.m_HudCamera);
 		Wire(root);
 
 		EngineLoop.EndScene();
@@ -75,6 +79,8 @@ public static class Scene
 		audio.DefaultVolumes = ScriptableObject.CreateInstance<BtmDefaultVolumes>();
 		FeedbackManager feedback = go.AddComponent<FeedbackManager>();
 		feedback.guiFeedbackBank = ScriptableObject.CreateInstance<GuiFeedbackBank>();
+		feedback.HighlightGroupMaterial = new Material(Shader.Find("HighlightGroup"));
+		feedback.DefaultPremulConstantColorMaterial = new Material(Shader.Find("PremulConstantColor"));
 		// the menu music and notes by progression: one item a ninth of the way
 		ProgressionBasedChapterMenuItem[] items = feedback.guiFeedbackBank.guiChapterProgressionBased;
 		for (int i = 0; i < items.Length; i++)
@@ -88,6 +94,8 @@ public static class Scene
 		BtmInputManager input = go.AddComponent<BtmInputManager>();
 		input.defaultMouseProfile = Assets.InputProfile(false);
 		input.defaultGamepadProfile = Assets.InputProfile(true);
+		// the scene's pad cursor speed: about a screen height a second
+		input.classicSpeed = 1f;
 		QualitySettingsManager quality = go.AddComponent<QualitySettingsManager>();
 		quality.qualityLevels = new[] { new QualityLevel { name = "Default" }, new QualityLevel { name = "Custom" } };
 		go.AddComponent<AchievementManager>();
@@ -130,8 +138,11 @@ public static class Scene
 				}
 				if (typeof(ScriptableObject).IsAssignableFrom(type))
 				{
+					// a feedback's own effect is of a kind that makes something: the stick's highlight; the others have none
+					if (type == typeof(CustomOneshot) && !(_owner is Object feedback && feedback.name == "blockStick"))
+						continue;
 					// a sound asset is a set of audio nodes
-					ScriptableObject so = ScriptableObject.CreateInstance(type == typeof(AudioNodesBase) ? typeof(AudioNodes) : type);
+					ScriptableObject so = ScriptableObject.CreateInstance(type == typeof(AudioNodesBase) ? typeof(AudioNodes) : type == typeof(CustomOneshot) ? typeof(BlockStickOneshot) : type);
 					so.name = f.Name;
 					f.SetValue(_owner, so);
 					Wire(so, _go, _depth + 1);

@@ -110,8 +110,13 @@ public class iTween : MonoBehaviour
 		return System.Convert.ToSingle(o);
 	}
 
+	// A tween destroyed or disabled this frame moves no more and calls nothing back, as Unity runs no Update for it.
+	bool Stopped { get { return !enabled || EngineLoop.s_pendingDestroys.Contains(this); } }
+
 	void Update()
 	{
+		if (Stopped)
+			return;
 		if (!m_started)
 		{
 			m_delay -= Time.deltaTime;
@@ -258,7 +263,7 @@ public class iTween : MonoBehaviour
 	// Sends the callback named by the argument to its target, or to this object.
 	void Callback(string name)
 	{
-		if (!m_args.Contains(name))
+		if (Stopped || !m_args.Contains(name))
 			return;
 		GameObject target = m_args.Contains(name + "target") ? (GameObject)m_args[name + "target"] : gameObject;
 		if (target != null)

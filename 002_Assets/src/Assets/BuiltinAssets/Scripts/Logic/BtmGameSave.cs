@@ -85,6 +85,7 @@ public static class BtmGameSave {
     }
 
     BtmGameSave.achievements.init( _gameAchievements );
+    if ( CommandLineArguments.clearAchievements ) { BtmGameSave.clearAchievements( _gameAchievements ); }
 
     if ( CommandLineArguments.unlockAllDebugProfileIndex != -1 ) {
       BtmGameSave.profiles[ CommandLineArguments.unlockAllDebugProfileIndex ].unlockAll_debug();

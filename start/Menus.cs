@@ -61,6 +61,10 @@ public static class Menus
 		_gallery.tabRobot = Tab<MenuTabRobot>(go, "tabRobot");
 		_gallery.tabMusic = Tab<MenuTabMusic>(go, "tabMusic");
 		_gallery.tabAchievement = Tab<MenuTabAchievement>(go, "tabAchievement");
+		// the achievements' page: the game's table, six to a page
+		MenuTabAchievement achievements = (MenuTabAchievement)_gallery.tabAchievement.controller;
+		achievements.achievementTable = BtmMain.Instance.GameplayTable.achievements;
+		achievements.slots = Children<MenuTabAchievementSlot>(achievements.gameObject, "achievement", 6);
 		_gallery.tabOptions = Tab<MenuTabOptions>(go, "tabOptions");
 		_gallery.tabHelp = Tab<MenuTab>(go, "tabHelp");
 	}
@@ -112,7 +116,7 @@ public static class Menus
 		return result;
 	}
 
-	// The pause menu: the gallery (options first) under the retry, main menu and resume buttons.
+	// The pause menu: the gallery at the tab asked for, the retry, main menu and resume buttons, the level's title.
 	public static void IngameMenu()
 	{
 		EngineLoop.BeginScene();

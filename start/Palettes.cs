@@ -26,9 +26,9 @@ public static class Palettes
 		{ BtmBlockPalette.PaletteSlot.ProximitySwitch, Slot<BtmBlockProximitySwitch>(eMaterial.None) },
 		{ BtmBlockPalette.PaletteSlot.Psychobot, Slot<Psychobot>(eMaterial.Psychobot) },
 		{ BtmBlockPalette.PaletteSlot.Slime, Slot<Slime>(eMaterial.None) },
-		{ BtmBlockPalette.PaletteSlot.Cloud, Slot<BtmBlockBase>(eMaterial.Cloud) },
+		{ BtmBlockPalette.PaletteSlot.Cloud, Slot<BtmBlockSplit>(eMaterial.Cloud) },
 		{ BtmBlockPalette.PaletteSlot.Fan, Slot<BtmBlockFan>(eMaterial.None) },
-		{ BtmBlockPalette.PaletteSlot.Ice, Slot<BtmBlockBase>(eMaterial.Ice) },
+		{ BtmBlockPalette.PaletteSlot.Ice, Slot<BtmBlockSplit>(eMaterial.Ice) },
 		{ BtmBlockPalette.PaletteSlot.Sand, Slot<BtmBlockBase>(eMaterial.Sand) },
 		{ BtmBlockPalette.PaletteSlot.Wood, Slot<BtmBlockBase>(eMaterial.Wood) },
 		{ BtmBlockPalette.PaletteSlot.Iron, Slot<BtmBlockBase>(eMaterial.Iron) },
@@ -141,6 +141,27 @@ public static class Palettes
 		Portal portal = actor as Portal;
 		if (portal != null)
 			Set(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
+		// a split block is drawn in three parts (front, top right, bottom left); the ice's cover hides them until it melts
+		BtmBlockSplit split = actor as BtmBlockSplit;
+		if (split != null)
+		{
+			split.All = new tk2dSubSpriteSimple[3];
+			for (int i = 0; i < split.All.Length; i++)
+				split.All[i] = Child(actor.VisualBase.gameObject, "part" + i).AddComponent<tk2dSubSpriteSimple>();
+			split.indexFront = 0;
+			split.indexTopRight = 1;
+			split.indexBottomLeft = 2;
+			if (_material == eMaterial.Ice)
+				split.CoveringAllSpriteOrNil = Child(actor.VisualBase.gameObject, "cover").AddComponent<tk2dSprite>();
+		}
+		// the decorations a level maker picks by number
+		ForegroundDecoratorSpawner spawner = actor as ForegroundDecoratorSpawner;
+		if (spawner != null)
+		{
+			spawner.Items = new DecorationItem[4];
+			for (int i = 0; i < spawner.Items.Length; i++)
+				spawner.Items[i] = Decoration("Decoration" + i, typeof(DecorationItem)).GetComponent<DecorationItem>();
+		}
 		// a pipe entrance opens to the west until the level says otherwise
 		if (actor is BtmBlockPipeEntrance)
 			Set(actor, "m_endDirection", eDirection.West);
@@ -164,6 +185,10 @@ public static class Palettes
 			Set(collector, "m_materialWaited", eMaterial.Neutral);
 		}
 		Fill(actor, 0);
+		// the colliders of its parts (a pipe's beam box) belong to the actor
+		foreach (BtmBoxCollider collider in actor.GetComponentsInChildren<BtmBoxCollider>(true))
+			if (collider.Actor == null)
+				collider.Actor = actor;
 		// Big Mama shrinks along a plain curve of a second
 		BtmBlockBigMama mama = actor as BtmBlockBigMama;
 		if (mama != null)
@@ -278,17 +303,27 @@ public static class Palettes
 	{
 		BtmBlockDecorationPalette palette = ScriptableObject.CreateInstance<BtmBlockDecorationPalette>();
 		GameObject[] items = new GameObject[11];
-		items[0] = Decoration("Fire", typeof(FireDecorator));
-		items[1] = Decoration("AttractShield", typeof(AttractShield));
+		items[0] = Follower("Fire", typeof(FireDecorator), "Tr");
+		items[1] = Follower("AttractShield", typeof(AttractShield), "TransformLink");
 		items[2] = Decoration("SlimeStick", typeof(SlimeStick));
 		items[3] = Decoration("GrabHint", typeof(GrabHint));
 		items[4] = Decoration("Cogs", typeof(CogsPrefab));
 		items[5] = Decoration("MoveTile", typeof(BtmMoveTile));
-		items[6] = Decoration("CanonShield", typeof(RejectCanonShield));
+		items[6] = Follower("CanonShield", typeof(RejectCanonShield), "TransformLink");
 		items[7] = Decoration("Arrows", typeof(Arrows));
 		items[10] = Decoration("InventoryBar", typeof(InventoryBar));
 		Set(palette, "m_palette", items);
 		return palette;
+	}
+
+	// a decoration that moves its own transform onto the block it follows (the wood's fire, the shields)
+	private static GameObject Follower(string _name, Type _type, string _transformField)
+	{
+		GameObject go = Prefab(_name);
+		Component c = go.AddComponent(_type);
+		Set(c, _transformField, go.transform);
+		Fill(c, 1);
+		return go;
 	}
 
 	private static GameObject Decoration(string _name, params Type[] _components)

@@ -245,6 +245,9 @@ public static class Scene
 		go.AddComponent<Animation>();
 		if (_type == typeof(GameObject))
 			return go;
+		// a renderer field points at the object's own renderer
+		if (_type == typeof(Renderer))
+			return go.GetComponent<MeshRenderer>();
 		Component c = go.AddComponent(_type);
 		Wire(c, go, _depth + 1);
 		return c;

@@ -128,6 +128,7 @@ public class Host
 	// an NGUI button is clicked as NGUI does; a screen button by the mouse over it, pressed and let go
 	public bool Click(string _name)
 	{
+		List<ScreenButton> buttons = new List<ScreenButton>();
 		foreach (GameObject go in ActiveObjects())
 		{
 			if (go.name != _name)
@@ -141,7 +142,7 @@ public class Host
 			}
 			ScreenButton screenButton = ScreenButtonOf(go);
 			if (screenButton != null)
-				return Press(screenButton);
+				buttons.Add(screenButton);
 		}
 		// a screen button held by a field of that name (MenuChapterListButtons.buttonNextChapter, ...)
 		foreach (GameObject go in ActiveObjects())
@@ -149,9 +150,11 @@ public class Host
 			{
 				System.Reflection.FieldInfo f = behaviour.GetType().GetField(_name);
 				if (f != null && f.GetValue(behaviour) is ScreenButton button)
-					return Press(button);
+					buttons.Add(button);
 			}
-		return false;
+		// several menu screens stand at once: the button of the screen in focus is the one that can be clicked
+		ScreenButton target = buttons.Find(b => b.enabled && b.screenFocused) ?? (buttons.Count > 0 ? buttons[0] : null);
+		return target != null && Press(target);
 	}
 
 	// the mouse over the button, pressed and let go

@@ -114,19 +114,26 @@ public static class Assets
 		return profile;
 	}
 
-	// a serialized private field, set as the asset loader does
+	// a serialized private field, set as the asset loader does (declared by the class or one of its bases)
 	public static void SetField(object _target, string _field, object _value)
 	{
-		_target.GetType().GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(_target, _value);
+		for (Type t = _target.GetType(); t != null; t = t.BaseType)
+		{
+			System.Reflection.FieldInfo f = t.GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if (f != null)
+			{
+				f.SetValue(_target, _value);
+				return;
+			}
+		}
+		throw new MissingFieldException(_target.GetType().Name, _field);
 	}
 
 	// the robot or timeline piece of a chapter in the play menu: a prefab
 	private static T ChapterPrefab<T>(string _name) where T : Component
 	{
-		GameObject go = new GameObject(_name);
-		EngineLoop.MarkAsPrefab(go);
-		T component = go.AddComponent<T>();
-		Scene.Wire(go);
+		T component = Scene.Prefab(_name).AddComponent<T>();
+		Scene.Wire(component, 0);
 		return component;
 	}
 

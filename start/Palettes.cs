@@ -92,9 +92,8 @@ public static class Palettes
 		_table.m_decorationPalette = DecorationPalette();
 		_table.m_defaultBackgroundPalette = BackgroundPalette();
 		_table.m_tickManagerSetting = TickSettings();
-		Set(_table, "m_mouthAttractopScaleCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
-		Set(_table, "m_mouthAttractopSpeedCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
-		Fill(_table, null, 0);
+		Assets.SetField(_table, "m_mouthAttractopScaleCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
+		Assets.SetField(_table, "m_mouthAttractopSpeedCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
 	}
 
 	// what BtmMain's own object holds for a level: the editor's layer palette and the shader tweaker
@@ -122,7 +121,7 @@ public static class Palettes
 				blocks[i].showInFaceblock = true;
 			}
 		}
-		Set(palette, "m_palette", blocks);
+		Assets.SetField(palette, "m_palette", blocks);
 		// the editor's block list: the slots a level maker places (not the psychobot, the screen background, the door's
 		// items or the void that stands for the level's ground skin)
 		int[] notPlaced = { BtmBlockPalette.PsychobotID, (int)BtmBlockPalette.PaletteSlot.BackgroundSpawn, BtmBlockPalette.DoorItemID, BtmBlockPalette.VoidID };
@@ -136,23 +135,23 @@ public static class Palettes
 	// the prefab of a slot: the actor on the root, its box collider, and a visual child with a blank animated sprite
 	private static ActorBase Actor(BtmBlockPalette.PaletteSlot _slot, Type _type, eMaterial _material)
 	{
-		ActorBase actor = NewActor(Prefab(_slot.ToString()), _type, _material);
+		ActorBase actor = NewActor(Scene.Prefab(_slot.ToString()), _type, _material);
 		actor.AlwaysStatic = _material == eMaterial.Ground || _material.ToString().StartsWith("Void");
 		Portal portal = actor as Portal;
 		if (portal != null)
-			Set(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
+			Assets.SetField(portal, "m_type", _slot == BtmBlockPalette.PaletteSlot.PortalSlime ? Portal.ePortalType.Slime : _slot == BtmBlockPalette.PaletteSlot.PortalPsychobot ? Portal.ePortalType.Psychobot : Portal.ePortalType.Block);
 		// a split block is drawn in three parts (front, top right, bottom left); the ice's cover hides them until it melts
 		BtmBlockSplit split = actor as BtmBlockSplit;
 		if (split != null)
 		{
 			split.All = new tk2dSubSpriteSimple[3];
 			for (int i = 0; i < split.All.Length; i++)
-				split.All[i] = Child(actor.VisualBase.gameObject, "part" + i).AddComponent<tk2dSubSpriteSimple>();
+				split.All[i] = Scene.Blank(Scene.Child(actor.VisualBase.gameObject, "part" + i)).AddComponent<tk2dSubSpriteSimple>();
 			split.indexFront = 0;
 			split.indexTopRight = 1;
 			split.indexBottomLeft = 2;
 			if (_material == eMaterial.Ice)
-				split.CoveringAllSpriteOrNil = Child(actor.VisualBase.gameObject, "cover").AddComponent<tk2dSprite>();
+				split.CoveringAllSpriteOrNil = Scene.Blank(Scene.Child(actor.VisualBase.gameObject, "cover")).AddComponent<tk2dSprite>();
 		}
 		// the decorations a level maker picks by number
 		ForegroundDecoratorSpawner spawner = actor as ForegroundDecoratorSpawner;
@@ -164,7 +163,7 @@ public static class Palettes
 		}
 		// a pipe entrance opens to the west until the level says otherwise
 		if (actor is BtmBlockPipeEntrance)
-			Set(actor, "m_endDirection", eDirection.West);
+			Assets.SetField(actor, "m_endDirection", eDirection.West);
 		// the collector takes 3x3 cells: the centre and eight sub-actors around it
 		BtmBlockCollector collector = actor as BtmBlockCollector;
 		if (collector != null)
@@ -175,16 +174,16 @@ public static class Palettes
 				for (int co = -1; co <= 1; co++)
 					if (li != 0 || co != 0)
 					{
-						GameObject cell = Child(collector.gameObject, "around");
+						GameObject cell = Scene.Blank(Scene.Child(collector.gameObject, "around"));
 						cell.transform.localPosition = new Vector3(co, li, 0f);
 						around.Add((BtmBlockSubActor)NewActor(cell, typeof(BtmBlockSubActor), eMaterial.Collector));
 					}
 			collector.SurroundingBlocks = around.ToArray();
-			collector.DefaultWaitedVisualPrefab = NewActor(Prefab("WaitedBlock"), typeof(BtmBlockBase), eMaterial.Neutral);
+			collector.DefaultWaitedVisualPrefab = NewActor(Scene.Prefab("WaitedBlock"), typeof(BtmBlockBase), eMaterial.Neutral);
 			// it takes blocks of any material until the level names one
-			Set(collector, "m_materialWaited", eMaterial.Neutral);
+			Assets.SetField(collector, "m_materialWaited", eMaterial.Neutral);
 		}
-		Fill(actor, 0);
+		Scene.Wire(actor, 0);
 		// the colliders of its parts (a pipe's beam box) belong to the actor
 		foreach (BtmBoxCollider collider in actor.GetComponentsInChildren<BtmBoxCollider>(true))
 			if (collider.Actor == null)
@@ -193,32 +192,32 @@ public static class Palettes
 		BtmBlockBigMama mama = actor as BtmBlockBigMama;
 		if (mama != null)
 		{
-			Set(mama.anim, "scaleCurve", AnimationCurve.Linear(0f, 1f, 1f, 1f));
-			Set(mama.anim, "scaleCurveSpeed", 1f);
+			Assets.SetField(mama.anim, "scaleCurve", AnimationCurve.Linear(0f, 1f, 1f, 1f));
+			Assets.SetField(mama.anim, "scaleCurveSpeed", 1f);
 		}
 		return actor;
 	}
 
-	private static ActorBase NewActor(GameObject _go, Type _type, eMaterial _material)
+	public static ActorBase NewActor(GameObject _go, Type _type, eMaterial _material)
 	{
 		ActorBase actor = (ActorBase)_go.AddComponent(_type);
 		actor.m_collider = _go.GetComponent<BtmBoxCollider>();
 		actor.m_collider.Actor = actor;
-		actor.VisualBase = Child(_go, "visual").transform;
+		actor.VisualBase = Scene.Blank(Scene.Child(_go, "visual")).transform;
 		actor.VisualBase.gameObject.AddComponent<tk2dAnimatedSprite>();
-		Set(actor, "m_material", _material);
+		Assets.SetField(actor, "m_material", _material);
 		return actor;
 	}
 
 	// an animated model that an actor instantiates: its parts under one child, so that hiding the model hides that child
 	private static GameObject Model(string _name, Type[] _parts)
 	{
-		GameObject go = Prefab(_name);
+		GameObject go = Scene.Prefab(_name);
 		foreach (Type t in _parts)
 			go.AddComponent(t);
 		foreach (Component c in go.GetComponents<Component>())
-			Fill(c, 1);
-		GameObject parts = Child(go, "model");
+			Scene.Wire(c, 1);
+		GameObject parts = Scene.Blank(Scene.Child(go, "model"));
 		parts.AddComponent<tk2dSprite>();
 		while (go.transform.childCount > 1)
 			go.transform.GetChild(0).parent = parts.transform;
@@ -312,23 +311,23 @@ public static class Palettes
 		items[6] = Follower("CanonShield", typeof(RejectCanonShield), "TransformLink");
 		items[7] = Decoration("Arrows", typeof(Arrows));
 		items[10] = Decoration("InventoryBar", typeof(InventoryBar));
-		Set(palette, "m_palette", items);
+		Assets.SetField(palette, "m_palette", items);
 		return palette;
 	}
 
 	// a decoration that moves its own transform onto the block it follows (the wood's fire, the shields)
 	private static GameObject Follower(string _name, Type _type, string _transformField)
 	{
-		GameObject go = Prefab(_name);
+		GameObject go = Scene.Prefab(_name);
 		Component c = go.AddComponent(_type);
-		Set(c, _transformField, go.transform);
-		Fill(c, 1);
+		Assets.SetField(c, _transformField, go.transform);
+		Scene.Wire(c, 1);
 		return go;
 	}
 
 	private static GameObject Decoration(string _name, params Type[] _components)
 	{
-		GameObject go = Prefab(_name);
+		GameObject go = Scene.Prefab(_name);
 		foreach (Type t in _components)
 		{
 			if (typeof(ActorBase).IsAssignableFrom(t))
@@ -337,7 +336,7 @@ public static class Palettes
 				go.AddComponent(t);
 		}
 		foreach (Component c in go.GetComponents<Component>())
-			Fill(c, 1);
+			Scene.Wire(c, 1);
 		return go;
 	}
 
@@ -359,9 +358,9 @@ public static class Palettes
 		{
 			BackgroundPalette.Environment.Skin skin = new BackgroundPalette.Environment.Skin();
 			skin.name = _name + i;
-			GameObject go = Prefab("Background" + _name + i);
+			GameObject go = Scene.Prefab("Background" + _name + i);
 			ScreenBackground background = go.AddComponent<ScreenBackground>();
-			Fill(background, 1);
+			Scene.Wire(background, 1);
 			skin.backgrounds = new[] { background };
 			environment.skins[i] = skin;
 		}
@@ -396,7 +395,7 @@ public static class Palettes
 		for (int i = 0; i < items.Length; i++)
 		{
 			object item = Activator.CreateInstance(items.GetType().GetElementType(), true);
-			Set(item, "Size", Vector2.one);
+			Assets.SetField(item, "Size", Vector2.one);
 			items.SetValue(item, i);
 		}
 		field.SetValue(database, items);
@@ -413,133 +412,22 @@ public static class Palettes
 		return settings;
 	}
 
-	// a serialized private field, set as the asset loader does (declared by the class or one of its bases)
-	private static void Set(object _target, string _field, object _value)
+	// the assets a prefab's fields point at that need more than an empty object: the ground meshes, the pipe beam boxes,
+	// the animated models
+	public static object Asset(object _owner, FieldInfo _field)
 	{
-		for (Type t = _target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(_field, Fields);
-			if (f != null)
-			{
-				f.SetValue(_target, _value);
-				return;
-			}
-		}
-		throw new MissingFieldException(_target.GetType().Name, _field);
-	}
-
-	private static GameObject Prefab(string _name)
-	{
-		GameObject go = new GameObject(_name);
-		EngineLoop.MarkAsPrefab(go);
-		return go;
-	}
-
-	// a child with blank art: a renderer with a 1x1 texture
-	private static GameObject Child(GameObject _parent, string _name)
-	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent.transform;
-		return Blank(go);
-	}
-
-	private static GameObject Blank(GameObject _go)
-	{
-		_go.AddComponent<MeshFilter>();
-		_go.AddComponent<MeshRenderer>().sharedMaterial = Scene.BlankMaterial();
-		return _go;
-	}
-
-	// A prefab made in the editor has its serialized fields set: an empty reference gets an object of its own, named
-	// after the field (a child with that component; a prefab of its own for a prefab field), lists are empty, serialized
-	// classes are built, curves go from 0 to 1 in a second, and an animation player's nodes get clips in its Animation.
-	private static void Fill(Component _owner, int _depth)
-	{
-		Fill(_owner, _owner.gameObject, _depth);
-	}
-
-	private static void Fill(object _owner, GameObject _go, int _depth)
-	{
-		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(Fields))
-			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsStatic || f.Name.EndsWith("OrNil"))
-					continue;
-				object value = f.GetValue(_owner);
-				AnimationCurve curve = value as AnimationCurve;
-				if (curve != null && curve.length == 0)
-					value = null;
-				if (value is Object ? (Object)value != null : value != null)
-				{
-					if (IsSerializedClass(f.FieldType))
-						Fill(value, _go, _depth);
-					Array array = value as Array;
-					if (array != null && IsSerializedClass(f.FieldType.GetElementType()))
-						for (int i = 0; i < array.Length; i++)
-						{
-							if (array.GetValue(i) == null)
-								array.SetValue(Activator.CreateInstance(f.FieldType.GetElementType(), true), i);
-							Fill(array.GetValue(i), _go, _depth);
-						}
-					continue;
-				}
-				value = New(f, _owner, _go, _depth);
-				if (value != null)
-					f.SetValue(_owner, value);
-			}
-		}
-		AnimationPlayerBase player = _owner as AnimationPlayerBase;
-		if (player != null)
-			Clips(player);
-	}
-
-	private static object New(FieldInfo _field, object _owner, GameObject _go, int _depth)
-	{
-		Type type = _field.FieldType;
-		if (type == typeof(string))
-			return "";
-		if (type == typeof(AnimationCurve))
-			return AnimationCurve.Linear(0f, 0f, 1f, 1f);
-		if (type.IsArray)
-			return Array.CreateInstance(type.GetElementType(), 0);
-		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-			return Activator.CreateInstance(type);
-		if (IsSerializedClass(type))
-		{
-			object value = Activator.CreateInstance(type, true);
-			Fill(value, _go, _depth);
-			return value;
-		}
-		if (type == typeof(PlaygroundPalette))
+		if (_field.FieldType == typeof(PlaygroundPalette))
 			return Playground();
-		if (type == typeof(Material))
-			return new Material(Shader.Find(_field.Name));
-		if (type.IsAbstract || _go == null || _depth > 3)
-			return null;
-		if (type == typeof(BtmBeamBoxCollideDatabase))
+		if (_field.FieldType == typeof(BtmBeamBoxCollideDatabase))
 			return BeamDatabase();
-		if (typeof(ScriptableObject).IsAssignableFrom(type))
-			return ScriptableObject.CreateInstance(type);
-		if (type == typeof(Animation))
-			return _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
-		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
-			return null;
 		Type[] parts;
-		if (type == typeof(GameObject) && s_models.TryGetValue(_owner.GetType().Name + "." + _field.Name, out parts))
+		if (_field.FieldType == typeof(GameObject) && s_models.TryGetValue(_owner.GetType().Name + "." + _field.Name, out parts))
 			return Model(_owner.GetType().Name + "Model", parts);
-		GameObject child = _field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Blank(Prefab(_field.Name)) : Child(_go, _field.Name);
-		if (type == typeof(GameObject))
-			return child;
-		if (type == typeof(Transform))
-			return child.transform;
-		Component c = typeof(ActorBase).IsAssignableFrom(type) ? NewActor(child, type, eMaterial.None) : child.AddComponent(type);
-		Fill(c, _depth + 1);
-		return c;
+		return null;
 	}
 
 	// each node of an animation player gets a clip named after it, half a second long, held by its Animation
-	private static void Clips(AnimationPlayerBase _player)
+	public static void Clips(AnimationPlayerBase _player)
 	{
 		foreach (FieldInfo f in _player.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
@@ -568,13 +456,6 @@ public static class Palettes
 			_node.clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "OpenEye" });
 			_node.clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "LaunchScale" });
 		}
-		_player.animation.AddClip(_node.clip, _name);
-	}
-
-	private static bool IsSerializedClass(Type _type)
-	{
-		return _type.IsClass && !_type.IsAbstract && _type.IsSerializable && !typeof(Object).IsAssignableFrom(_type) && _type != typeof(string)
-			&& !_type.IsArray && !typeof(Delegate).IsAssignableFrom(_type) && !typeof(IEnumerable).IsAssignableFrom(_type)
-			&& _type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		(_player.GetComponent<Animation>() ?? _player.gameObject.AddComponent<Animation>()).AddClip(_node.clip, _name);
 	}
 }

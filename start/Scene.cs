@@ -112,19 +112,45 @@ public static class Scene
 			Wire(c, c.gameObject, _depth);
 	}
 
-	private static void Wire(object _owner, GameObject _go, int _depth)
+	public static void Wire(Component _owner, int _depth)
+	{
+		Wire(_owner, _owner.gameObject, _depth);
+	}
+
+	public static void Wire(object _owner, GameObject _go, int _depth)
 	{
 		if (_depth > 4 || _owner is Transform)
 			return;
+		// each node of an animation player gets a clip named after the node
+		if (_owner is AnimationPlayerBase player)
+			Palettes.Clips(player);
 		int buttons = 0;
 		for (Type t = _owner.GetType(); t != null && t.Assembly == typeof(BtmMain).Assembly; t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly)
+				// an "OrNil" reference is meant to be left empty
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.Name.EndsWith("OrNil"))
 					continue;
 				Type type = f.FieldType;
 				object current = f.GetValue(_owner);
+				// a curve of the asset: from 0 to 1 in a second; a material: a blank one of the field's name
+				if (type == typeof(AnimationCurve) && (current == null || ((AnimationCurve)current).length == 0))
+				{
+					f.SetValue(_owner, AnimationCurve.Linear(0f, 0f, 1f, 1f));
+					continue;
+				}
+				if (type == typeof(Material) && current as Object == null)
+				{
+					f.SetValue(_owner, new Material(Shader.Find(f.Name)));
+					continue;
+				}
+				object special = current as Object == null ? Palettes.Asset(_owner, f) : null;
+				if (special != null)
+				{
+					f.SetValue(_owner, special);
+					continue;
+				}
 				if (current is ScriptableObject asset && s_wired.Add(asset))
 					Wire(asset, _go, _depth + 1);
 				if (type.IsAbstract || current as Object != null)
@@ -163,7 +189,7 @@ public static class Scene
 				else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 				{
 					// a reference to an object that holds this one is a reference back to it
-					Component holder = type == typeof(GameObject) ? null : Ancestor(_go, type);
+					Component holder = type == typeof(GameObject) || type == typeof(Transform) ? null : Ancestor(_go, type);
 					if (holder != null && !(_owner is ScriptableObject))
 					{
 						f.SetValue(_owner, holder);
@@ -237,20 +263,36 @@ public static class Scene
 		GameObject go = prefab ? new GameObject(_name) : Child(_go, _name);
 		if (prefab)
 			EngineLoop.MarkAsPrefab(go);
-		else
+		else if (!EngineLoop.IsPrefab(go))
 			Place(go);
-		// blank art: a renderer with a 1x1 texture
-		go.AddComponent<MeshFilter>();
-		go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
+		Blank(go);
 		go.AddComponent<Animation>();
 		if (_type == typeof(GameObject))
 			return go;
+		if (_type == typeof(Transform))
+			return go.transform;
 		// a renderer field points at the object's own renderer
 		if (_type == typeof(Renderer))
 			return go.GetComponent<MeshRenderer>();
-		Component c = go.AddComponent(_type);
+		Component c = typeof(ActorBase).IsAssignableFrom(_type) ? Palettes.NewActor(go, _type, eMaterial.None) : go.AddComponent(_type);
 		Wire(c, go, _depth + 1);
 		return c;
+	}
+
+	// blank art: a renderer with a 1x1 texture
+	public static GameObject Blank(GameObject _go)
+	{
+		_go.AddComponent<MeshFilter>();
+		_go.AddComponent<MeshRenderer>().sharedMaterial = BlankMaterial();
+		return _go;
+	}
+
+	// a prefab: never live itself, only its instances
+	public static GameObject Prefab(string _name)
+	{
+		GameObject go = new GameObject(_name);
+		EngineLoop.MarkAsPrefab(go);
+		return go;
 	}
 
 	public static Material BlankMaterial()

@@ -96,6 +96,7 @@ namespace UnityEngine
 
 		// A prefab: a hierarchy that is never live itself, only its instances.
 		public static void MarkAsPrefab(GameObject root) { root.m_prefab = true; }
+		public static bool IsPrefab(GameObject go) { return go.transform.root.gameObject.m_prefab; }
 
 		// The root objects of the scene (prefabs left out), in creation order.
 		public static List<GameObject> Roots()

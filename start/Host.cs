@@ -37,6 +37,10 @@ public class Host
 		m_started = true;
 		// the platform's documents folder, where the game keeps its save: the save folder of the setting
 		Environment.SetEnvironmentVariable("HOME", Application.persistentDataPath);
+		// and its application data folder, where the game keeps the levels it downloads
+		string appData = Path.Combine(Application.persistentDataPath, ".config");
+		Directory.CreateDirectory(appData);
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
 		Scene.Build(m_dataFolder);
 	}
 

@@ -22,4 +22,21 @@ public class StartTests
 			Assert.Contains("OnApplicationQuit", output);
 		}
 	}
+
+	[Fact]
+	public void TestWwwListsTheLevelServerAndDownloadsItsFirstLevel()
+	{
+		using (Game game = new Game())
+		{
+			string server = System.IO.Path.Combine(game.saveFolder, "server");
+			System.IO.Directory.CreateDirectory(server);
+			System.IO.File.WriteAllText(System.IO.Path.Combine(server, "first level.xml"), "<level/>");
+			System.IO.File.WriteAllText(System.IO.Path.Combine(server, "notes.txt"), "");
+			string output = game.Run("wait 5; add TestWWW; wait 2; key UpArrow; wait 10; quit");
+			Assert.Contains("Trying to download the level: http://studio.example/TAC/Levels/first%20level.xml", output);
+			string written = System.IO.Path.Combine(game.saveFolder, ".config", "Tetrobot and Co", "levels", "first level.xml");
+			// BtmUtil.GetBytes writes the string's UTF-16 characters
+			Assert.Equal("<level/>", System.IO.File.ReadAllText(written, System.Text.Encoding.Unicode).Trim());
+		}
+	}
 }

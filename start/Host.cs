@@ -86,7 +86,8 @@ public class Host
 					break;
 				case "add":
 					Start();
-					Add(arg);
+					if (!Add(words[1..]))
+						_output.WriteLine("add: no behaviour '{0}'", arg);
 					break;
 				case "dump":
 					Start();
@@ -122,11 +123,19 @@ public class Host
 	}
 
 	// a new GameObject with the named behaviour, as a scene that holds it would have it
-	public Component Add(string _typeName)
+	// the other components its object holds may follow (add TestCrouchCharCtrl CharacterController)
+	public bool Add(string[] _typeNames)
 	{
-		Type type = typeof(BtmMain).Assembly.GetType(_typeName, true);
-		GameObject go = new GameObject(_typeName);
-		return go.AddComponent(type);
+		Type[] types = Array.ConvertAll(_typeNames, n => typeof(BtmMain).Assembly.GetType(n) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + n));
+		if (Array.Exists(types, t => t == null || !typeof(Component).IsAssignableFrom(t)) || !typeof(MonoBehaviour).IsAssignableFrom(types[0]))
+			return false;
+		EngineLoop.BeginScene();
+		GameObject go = new GameObject(_typeNames[0]);
+		for (int i = types.Length - 1; i >= 0; i--)
+			go.AddComponent(types[i]);
+		Scene.Wire(go);
+		EngineLoop.EndScene();
+		return true;
 	}
 
 	// an NGUI button is clicked as NGUI does; a screen button by the mouse over it, pressed and let go

@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal static readonly List<AsyncOperation> s_pendingLoads = new List<AsyncOperation>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static List<Object> s_deferred;
+		static float s_fixedTime;
 
 		// Set by Application.Quit.
 		public static bool quitRequested { get; internal set; }
@@ -35,6 +36,11 @@ namespace UnityEngine
 					b.m_started = true;
 					Call(b, "Start");
 				}
+			// the physics steps of the frame, at Time.fixedDeltaTime
+			for (s_fixedTime += Time.deltaTime; s_fixedTime >= Time.fixedDeltaTime; s_fixedTime -= Time.fixedDeltaTime)
+				foreach (MonoBehaviour b in behaviours)
+					if (Runs(b) && b.m_started)
+						Call(b, "FixedUpdate");
 			foreach (MonoBehaviour b in behaviours)
 				if (Runs(b) && b.m_started)
 					Call(b, "Update");

@@ -9,6 +9,7 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float timeScale = 1f;
+		public static float fixedDeltaTime = 0.02f;
 		public static float unscaledDeltaTime { get { return Frame; } }
 		public static float unscaledTime { get; internal set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }

@@ -199,10 +199,8 @@ public static class Menus
 	// an animation group of one clip of that length on the object
 	public static AnimationGroup Animation(GameObject _go, string _clip, float _length)
 	{
-		Animation animation = _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
-		AnimationClip clip = new AnimationClip { name = _clip, length = _length };
-		animation.AddClip(clip, _clip);
-		AnimationNode node = new AnimationNode { animation = animation, clip = clip };
+		AnimationClip clip = Scene.Clip(_go, _clip, _length);
+		AnimationNode node = new AnimationNode { animation = _go.GetComponent<Animation>(), clip = clip };
 		AnimationGroup group = new AnimationGroup();
 		Assets.SetField(group, "items", new[] { node });
 		return group;

@@ -446,7 +446,7 @@ public static class Palettes
 	{
 		if (_node == null || _node.clip != null)
 			return;
-		_node.clip = new AnimationClip { name = _name, length = 0.5f };
+		_node.clip = Scene.Clip(_player.gameObject, _name, 0.5f);
 		// the psychobot's spit clip tells its bridge when the block leaves the mouth
 		if (_player is PsychobotAnimationPlayer && _name == "nodeSpit")
 			_node.clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "SendAnimationEvent", intParameter = (int)PsychobotAnimationEvent.PsychobotAnimationEventReject });
@@ -456,6 +456,5 @@ public static class Palettes
 			_node.clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "OpenEye" });
 			_node.clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "LaunchScale" });
 		}
-		(_player.GetComponent<Animation>() ?? _player.gameObject.AddComponent<Animation>()).AddClip(_node.clip, _name);
 	}
 }

@@ -176,16 +176,10 @@ public static class Scene
 				else if (type == typeof(Animation))
 				{
 					// the object's own Animation, that its clips are added to
-					f.SetValue(_owner, _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>());
+					f.SetValue(_owner, OwnAnimation(_go));
 				}
 				else if (type == typeof(AnimationClip))
-				{
-					// a clip of the scene: short, on the object's Animation
-					AnimationClip clip = new AnimationClip { name = f.Name, length = 0.25f };
-					Animation animation = _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
-					animation.AddClip(clip, f.Name);
-					f.SetValue(_owner, clip);
-				}
+					f.SetValue(_owner, Clip(_go, f.Name, 0.25f));
 				else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 				{
 					// a reference to an object that holds this one is a reference back to it
@@ -214,9 +208,8 @@ public static class Scene
 					// an animation of the scene: a short clip of its own on the object's Animation
 					if (current is AnimationNode node && node.clip == null)
 					{
-						node.animation = _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
-						node.clip = new AnimationClip { name = f.Name, length = 0.25f };
-						node.animation.AddClip(node.clip, f.Name);
+						node.clip = Clip(_go, f.Name, 0.25f);
+						node.animation = _go.GetComponent<Animation>();
 					}
 					Wire(current, _go, _depth + 1);
 				}
@@ -260,10 +253,8 @@ public static class Scene
 	{
 		// an asset can only point at a prefab
 		bool prefab = _owner is ScriptableObject || _name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-		GameObject go = prefab ? new GameObject(_name) : Child(_go, _name);
-		if (prefab)
-			EngineLoop.MarkAsPrefab(go);
-		else if (!EngineLoop.IsPrefab(go))
+		GameObject go = prefab ? Prefab(_name) : Child(_go, _name);
+		if (!prefab && !EngineLoop.IsPrefab(go))
 			Place(go);
 		Blank(go);
 		go.AddComponent<Animation>();
@@ -277,6 +268,19 @@ public static class Scene
 		Component c = typeof(ActorBase).IsAssignableFrom(_type) ? Palettes.NewActor(go, _type, eMaterial.None) : go.AddComponent(_type);
 		Wire(c, go, _depth + 1);
 		return c;
+	}
+
+	public static Animation OwnAnimation(GameObject _go)
+	{
+		return _go.GetComponent<Animation>() ?? _go.AddComponent<Animation>();
+	}
+
+	// a clip of that name and length on the object's Animation
+	public static AnimationClip Clip(GameObject _go, string _name, float _length)
+	{
+		AnimationClip clip = new AnimationClip { name = _name, length = _length };
+		OwnAnimation(_go).AddClip(clip, _name);
+		return clip;
 	}
 
 	// blank art: a renderer with a 1x1 texture

@@ -101,7 +101,7 @@ public static class Menus
 		AnimationGroup group = Animation(_go, _clip, 0.5f);
 		group.nodes[0].clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "playFeedbackMemoryBlock" });
 		AnimationGroupWithDelay result = new AnimationGroupWithDelay { waitForEnd = true };
-		typeof(AnimationGroup).GetField("items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(result, group.nodes);
+		Assets.SetField(result, "items", group.nodes);
 		return result;
 	}
 
@@ -158,11 +158,16 @@ public static class Menus
 	private static GameObject MenuRoot(string _name)
 	{
 		GameObject root = new GameObject(_name);
-		Camera camera = Scene.Child(root, "camera").AddComponent<Camera>();
+		MenuInput(root);
+		return root;
+	}
+
+	private static void MenuInput(GameObject _root)
+	{
+		Camera camera = Scene.Child(_root, "camera").AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 5f;
-		root.AddComponent<MenuManager>().camera = camera;
-		return root;
+		_root.AddComponent<MenuManager>().camera = camera;
 	}
 
 	// a row of numbered children with that component
@@ -189,10 +194,7 @@ public static class Menus
 		GameObject root = new GameObject(_name);
 		LoadableSceneRoot sceneRoot = root.AddComponent<LoadableSceneRoot>();
 		sceneRoot.scene = new SceneReference { name = _name };
-		Camera camera = Scene.Child(root, "camera").AddComponent<Camera>();
-		camera.orthographic = true;
-		camera.orthographicSize = 5f;
-		root.AddComponent<MenuManager>().camera = camera;
+		MenuInput(root);
 		return root;
 	}
 

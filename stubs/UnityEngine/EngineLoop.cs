@@ -29,13 +29,8 @@ namespace UnityEngine
 				op.m_work?.Invoke();
 				op.isDone = true;
 			}
+			StartNew();
 			MonoBehaviour[] behaviours = s_behaviours.ToArray();
-			foreach (MonoBehaviour b in behaviours)
-				if (Runs(b) && !b.m_started)
-				{
-					b.m_started = true;
-					Call(b, "Start");
-				}
 			// the physics steps of the frame, at Time.fixedDeltaTime
 			for (s_fixedTime += Time.deltaTime; s_fixedTime >= Time.fixedDeltaTime; s_fixedTime -= Time.fixedDeltaTime)
 				foreach (MonoBehaviour b in behaviours)
@@ -44,6 +39,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours)
 				if (Runs(b) && b.m_started)
 					Call(b, "Update");
+			// what became active during Update starts before LateUpdate, as in Unity
+			StartNew();
 			// animations move on, and their clips' events are sent
 			Animation.s_all.RemoveAll(a => a.m_destroyed);
 			foreach (Animation a in Animation.s_all.ToArray())
@@ -66,6 +63,17 @@ namespace UnityEngine
 				DestroyNow(o);
 			}
 			Input.EndFrame();
+		}
+
+		// Start, once, for each enabled behaviour that has not had it
+		static void StartNew()
+		{
+			foreach (MonoBehaviour b in s_behaviours.ToArray())
+				if (Runs(b) && !b.m_started)
+				{
+					b.m_started = true;
+					Call(b, "Start");
+				}
 		}
 
 		// Sends OnApplicationQuit to every behaviour, as Unity does when the player closes.

@@ -171,14 +171,28 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void MovesStayOnThePsychobotsScreenAndTheCameraOnIt()
+	public void MovesStayOnThePsychobotsScreenAndACanonCarriesHimOntoTheNextOne()
 	{
-		// level 3 has a second screen on the right: the cursor stops at the first one's edge, and so does the psychobot
-		string dump = LastDump(Play(Open(3) + "; " + Cursor(10, 1) + "; hold RightArrow; wait 30; release RightArrow; key Space; wait 200"));
-		Assert.Equal("13.5, 4.5", Psychobot(dump));
-		Assert.Contains("mainCamera (8.5, 6.5)", dump);
-		Assert.Contains("screen_0_0", dump);
-		Assert.DoesNotContain("screen_0_1", dump);
+		// level 3 has a second screen on the right: the cursor stops at the first one's edge, and so does the psychobot;
+		// the canon above him takes him in and shoots him east over the void into the second screen, against its stones;
+		// the camera follows, the second screen becomes the level's, and its exit is in reach
+		string output = Play(Open(3) + "; " + Cursor(10, 1) + "; hold RightArrow; wait 30; release RightArrow; key Space; wait 200; dump; "
+			+ Cursor(7, 3) + "; key Space; wait 150; " + Cursor(8, 3) + "; hold Space; wait 5; hold RightArrow; wait 30; release Space; wait 2; release RightArrow; wait 150; dump; "
+			+ Cursor(8, 1) + "; key Space; wait 300");
+		string[] dumps = output.Split("\nmain (0, 0)\n");
+		Assert.Equal(4, dumps.Length);
+		Assert.Equal("13.5, 4.5", Psychobot(dumps[1]));
+		Assert.Contains("mainCamera (8.5, 6.5)", dumps[1]);
+		Assert.Contains("\n  screen_0_0 ", dumps[1]);
+		Assert.DoesNotContain("screen_1_0", dumps[1]);
+		Assert.Equal("23.5, 6.5", Psychobot(dumps[2]));
+		Assert.Contains("mainCamera (25.5, 6.5)", dumps[2]);
+		Assert.Contains("\n  screen_1_0 ", dumps[2]);
+		Assert.DoesNotContain("screen_0_0", dumps[2]);
+		Assert.Contains("Stone(Clone) (24.5, 6.5)", dumps[2]);
+		Assert.Contains("Exit(Clone) (28.5, 4.5)", dumps[2]);
+		Assert.Equal("28.5, 4.5", Psychobot(dumps[3]));
+		Assert.Contains("scene 'LevelEnd' loaded", output);
 	}
 
 	[Fact]

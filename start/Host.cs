@@ -84,6 +84,11 @@ public class Host
 					if (!Click(arg))
 						_output.WriteLine("click: no active button '{0}'", arg);
 					break;
+				case "set":
+					Start();
+					if (!Set(arg, words.Length > 2 ? words[2] : ""))
+						_output.WriteLine("set: no active slider, toggle or popup '{0}'", arg);
+					break;
 				case "add":
 					Start();
 					if (!Add(words[1..]))
@@ -170,6 +175,30 @@ public class Host
 		return target != null && Press(target);
 	}
 
+	// a slider dragged, a toggle clicked or a popup item chosen to that value: the widget runs its onChange
+	public bool Set(string _name, string _value)
+	{
+		foreach (GameObject go in ActiveObjects())
+		{
+			if (go.name != _name)
+				continue;
+			UISlider slider = go.GetComponent<UISlider>();
+			UIToggle toggle = go.GetComponent<UIToggle>();
+			UIPopupList popup = go.GetComponent<UIPopupList>();
+			if (slider != null)
+				slider.value = float.Parse(_value, System.Globalization.CultureInfo.InvariantCulture);
+			else if (toggle != null)
+				toggle.value = bool.Parse(_value);
+			else if (popup != null)
+				popup.value = _value;
+			else
+				continue;
+			Frames(1);
+			return true;
+		}
+		return false;
+	}
+
 	// the mouse over the button, pressed and let go
 	private bool Press(ScreenButton _button)
 	{
@@ -239,6 +268,15 @@ public class Host
 		UILabel label = _t.GetComponent<UILabel>();
 		if (label != null && !string.IsNullOrEmpty(label.text))
 			_sb.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		UISlider slider = _t.GetComponent<UISlider>();
+		if (slider != null)
+			_sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, " value={0:0.##}", slider.value);
+		UIToggle toggle = _t.GetComponent<UIToggle>();
+		if (toggle != null)
+			_sb.Append(" value=").Append(toggle.value);
+		UIPopupList popup = _t.GetComponent<UIPopupList>();
+		if (popup != null)
+			_sb.Append(" value=\"").Append(popup.value).Append('"');
 		_sb.Append('\n');
 		for (int i = 0; i < _t.childCount; i++)
 			Dump(_sb, _t.GetChild(i), _depth + 1);

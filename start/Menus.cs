@@ -66,7 +66,22 @@ public static class Menus
 		achievements.achievementTable = BtmMain.Instance.GameplayTable.achievements;
 		achievements.slots = Children<MenuTabAchievementSlot>(achievements.gameObject, "achievement", 6);
 		_gallery.tabOptions = Tab<MenuTabOptions>(go, "tabOptions");
+		OptionPages((MenuTabOptions)_gallery.tabOptions.controller);
 		_gallery.tabHelp = Tab<MenuTab>(go, "tabHelp");
+	}
+
+	// the options' pages, the audio first: each its behaviour, its widgets made by Scene.Wire after its fields
+	private static void OptionPages(MenuTabOptions _tab)
+	{
+		Type[] pages = { typeof(MenuOptionsAudio), typeof(MenuOptionsGraphicsQuality), typeof(MenuOptionsGraphicsResolution), typeof(MenuOptionsLanguage), typeof(MenuOptionsControls), typeof(MenuOptionsCheats) };
+		_tab.pages = Array.ConvertAll(pages, t => Scene.Child(_tab.gameObject, "page" + t.Name.Substring("MenuOptions".Length)));
+		for (int i = 0; i < pages.Length; i++)
+			_tab.pages[i].AddComponent(pages[i]);
+		// the antialiasing popup lists the game's levels of it
+		MenuOptionsGraphicsQuality quality = _tab.pages[1].GetComponent<MenuOptionsGraphicsQuality>();
+		quality.antialiasingPopup = Scene.Child(quality.gameObject, "antialiasingPopup").AddComponent<UIPopupList>();
+		quality.antialiasingPopup.items.AddRange(Quality.AntialiasingNames);
+		Scene.Place(quality.antialiasingPopup.gameObject);
 	}
 
 	// The level end: the result page, its buttons and picture popups; the clips of the memory blocks, bonus block and Big

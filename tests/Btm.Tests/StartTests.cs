@@ -24,6 +24,20 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AnAudioVolumeSetInTheOptionsIsReadBackByTheNextStart()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run("wait 200; click buttonSelect; wait 60; click buttonOptions; wait 60; set musicVolume 0.3; quit");
+			Assert.DoesNotContain("set:", output);
+			output = game.Run("wait 200; click buttonSelect; wait 60; click buttonOptions; wait 60; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			Assert.Contains("pageAudio (0, 0)", output);
+			Assert.Matches(@"\n +musicVolume \(.*\) value=0.3\n", output);
+		}
+	}
+
+	[Fact]
 	public void TestWwwListsTheLevelServerAndDownloadsItsFirstLevel()
 	{
 		using (Game game = new Game())

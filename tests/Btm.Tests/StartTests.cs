@@ -53,4 +53,19 @@ public class StartTests
 			Assert.Equal("<level/>", System.IO.File.ReadAllText(written, System.Text.Encoding.Unicode).Trim());
 		}
 	}
+
+	[Fact]
+	public void TheGalleryOpensOnTheFaceblocksAndItsBackButtonReturnsToTheMainMenu()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run("wait 200; click buttonSelect; wait 60; click buttonGallery; wait 120; dump; click buttonBack; wait 60; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			string[] dumps = output.Split("MainMenu (0, 0)");
+			Assert.Equal(3, dumps.Length);
+			Assert.Matches("screenGallery \\(0, 0\\) focus=Focused\\n\\s+tabBlock ", dumps[1]);
+			Assert.Contains("screenMain (0, 0) focus=Focused", dumps[2]);
+			Assert.Contains("screenGallery (0, 0) focus=Unfocused", dumps[2]);
+		}
+	}
 }

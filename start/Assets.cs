@@ -23,14 +23,21 @@ public static class Assets
 		JsonObject json = JsonObject.Parse(File.ReadAllText(Path.Combine(_dataFolder, "chapters.json")));
 		JsonArray list = (JsonArray)Get(json, "chapters");
 		chapters.Chapters = new BtmLevelChapter[list.Length];
-		// the music and ambiance of the levels: one silent track in every list
+		// the music of the levels: one track, a clip that loops
+		AudioNodes track = ScriptableObject.CreateInstance<AudioNodes>();
+		track.name = "Level";
+		track.type = AudioNodes.Type.BackgroundMusic;
+		track.nodes = new List<AudioNode> { new AudioNode { type = AudioNode.AudioNodeType.Loop, clips = new[] { AudioClip.Create("Level", 60 * 44100, 2, 44100, false) } } };
+		MusicTracklist music = ScriptableObject.CreateInstance<MusicTracklist>();
+		music.items = new List<TracklistItem> { new TracklistItem { track = track } };
+		chapters.musicTracksForGallery = new[] { new BtmLevelChapters.MusicTrack { name = "Level", track = track } };
+		chapters.DefaultTracklist = chapters.LevelKeyTracklist = music;
+		// the ambiance: a silent track of its own (the player makes its track an effect)
+		MusicTracklist ambiance = ScriptableObject.CreateInstance<MusicTracklist>();
 		AudioNodes silent = ScriptableObject.CreateInstance<AudioNodes>();
 		silent.nodes = new List<AudioNode>();
-		MusicTracklist music = ScriptableObject.CreateInstance<MusicTracklist>();
-		music.items = new List<TracklistItem> { new TracklistItem { track = silent } };
-		chapters.musicTracksForGallery = new[] { new BtmLevelChapters.MusicTrack { name = "Level", track = silent } };
-		chapters.DefaultTracklist = chapters.LevelKeyTracklist = music;
-		chapters.AmbiantTrackListMeca = chapters.AmbiantTrackListSlime = chapters.AmbiantTrackListWater = music;
+		ambiance.items = new List<TracklistItem> { new TracklistItem { track = silent } };
+		chapters.AmbiantTrackListMeca = chapters.AmbiantTrackListSlime = chapters.AmbiantTrackListWater = ambiance;
 		JsonArray maya = (JsonArray)Get(json, "mayaUnlocks");
 		chapters.mayaUnlocks = new int[maya.Length];
 		for (int i = 0; i < maya.Length; i++)

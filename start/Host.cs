@@ -86,7 +86,7 @@ public class Host
 					break;
 				case "set":
 					Start();
-					if (!Set(arg, words.Length > 2 ? words[2] : ""))
+					if (!Set(arg, words.Length > 2 ? string.Join(" ", words[2..]) : ""))
 						_output.WriteLine("set: no active slider, toggle or popup '{0}'", arg);
 					break;
 				case "add":
@@ -136,8 +136,12 @@ public class Host
 			return false;
 		EngineLoop.BeginScene();
 		GameObject go = new GameObject(_typeNames[0]);
+		// an actor as a palette's prefab holds it, with its visual
 		for (int i = types.Length - 1; i >= 0; i--)
-			go.AddComponent(types[i]);
+			if (typeof(ActorBase).IsAssignableFrom(types[i]))
+				Palettes.NewActor(go, types[i], eMaterial.None);
+			else
+				go.AddComponent(types[i]);
 		Scene.Wire(go);
 		EngineLoop.EndScene();
 		return true;
@@ -277,6 +281,9 @@ public class Host
 		UIPopupList popup = _t.GetComponent<UIPopupList>();
 		if (popup != null)
 			_sb.Append(" value=\"").Append(popup.value).Append('"');
+		foreach (AudioSource source in _t.GetComponents<AudioSource>())
+			if (source.isPlaying)
+				_sb.Append(" playing=").Append(source.clip.name);
 		_sb.Append('\n');
 		for (int i = 0; i < _t.childCount; i++)
 			Dump(_sb, _t.GetChild(i), _depth + 1);

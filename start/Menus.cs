@@ -61,6 +61,7 @@ public static class Menus
 		_gallery.tabRobot = Tab<MenuTabRobot>(go, "tabRobot");
 		_gallery.tabMusic = Tab<MenuTabMusic>(go, "tabMusic");
 		_gallery.tabAchievement = Tab<MenuTabAchievement>(go, "tabAchievement");
+		Pages(_gallery);
 		// the achievements' page: the game's table, six to a page
 		MenuTabAchievement achievements = (MenuTabAchievement)_gallery.tabAchievement.controller;
 		achievements.achievementTable = BtmMain.Instance.GameplayTable.achievements;
@@ -68,6 +69,47 @@ public static class Menus
 		_gallery.tabOptions = Tab<MenuTabOptions>(go, "tabOptions");
 		OptionPages((MenuTabOptions)_gallery.tabOptions.controller);
 		_gallery.tabHelp = Tab<MenuTab>(go, "tabHelp");
+	}
+
+	// The gallery's pages: a faceblock a block the palette shows (two to a spread), a picture of Maya a step of the
+	// unlocks, a robot a chapter of levels; each shows a child while locked, another once unlocked (a robot's once repaired).
+	// The music: four slots of tracks on a sketch.
+	private static void Pages(MenuScreenGallery _gallery)
+	{
+		BtmGameplayTable table = BtmMain.Instance.GameplayTable;
+		MenuTab blocks = (MenuTab)_gallery.tabBlock.controller;
+		blocks.mode = MenuTab.Mode.TwoPage;
+		int[] faceblocks = Array.FindAll(BtmBlockPalette.SlotIds, id => table.m_defaultBlockPalette[(BtmBlockPalette.PaletteSlot)id].showInFaceblock);
+		blocks.pages = Array.ConvertAll(faceblocks, id => Page<FaceblockPage>(blocks, ((BtmBlockPalette.PaletteSlot)id).ToString()));
+		for (int i = 0; i < faceblocks.Length; i++)
+			blocks.pages[i].GetComponent<FaceblockPage>().blockType = (BtmBlockPalette.PaletteSlot)faceblocks[i];
+		MenuTab maya = (MenuTab)_gallery.tabMaya.controller;
+		maya.pages = Array.ConvertAll(table.m_defaultChapters.mayaUnlocks, n => Page<MenuPageGallery>(maya, "picture" + n));
+		MenuTab robots = (MenuTab)_gallery.tabRobot.controller;
+		robots.pages = Array.ConvertAll(Array.FindAll(table.m_defaultChapters.Chapters, c => c.isGame && c.Levels.Length != 1), c => Page<MenuPageRobot>(robots, c.id));
+		MenuTabMusic music = (MenuTabMusic)_gallery.tabMusic.controller;
+		music.trackSlots = Children<MenuTabMusicSlot>(music.gameObject, "track", 4);
+		music.sketchPages = new[] { Scene.Child(music.gameObject, "sketch") };
+		// the scene's jitter of the slots: a few pixels
+		music.slotPositionRandom = 0.1f;
+	}
+
+	private static GameObject Page<T>(MenuTab _tab, string _name) where T : Component
+	{
+		GameObject go = Scene.Child(_tab.gameObject, _name);
+		GameObject[] locked = { Scene.Child(go, "locked") }, unlocked = { Scene.Child(go, "unlocked") };
+		T page = go.AddComponent<T>();
+		if (page is MenuPageRobot robot)
+		{
+			GameObject[] repaired = { Scene.Child(go, "repaired") };
+			robot.inactiveWhenLocked = new[] { unlocked[0], repaired[0] };
+			robot.inactiveWhenUnlocked = new[] { locked[0], repaired[0] };
+			robot.inactiveWhenRepaired = new[] { locked[0], unlocked[0] };
+			return go;
+		}
+		Assets.SetField(page, "lockedObjects", locked);
+		Assets.SetField(page, "unlockedObjects", unlocked);
+		return go;
 	}
 
 	// the options' pages, the audio first: each its behaviour, its widgets made by Scene.Wire after its fields
@@ -82,6 +124,10 @@ public static class Menus
 		quality.antialiasingPopup = Scene.Child(quality.gameObject, "antialiasingPopup").AddComponent<UIPopupList>();
 		quality.antialiasingPopup.items.AddRange(Quality.AntialiasingNames);
 		Scene.Place(quality.antialiasingPopup.gameObject);
+		// the controls' page asks for each input of the pad's mappings, in their order
+		MenuOptionsControls controls = _tab.pages[4].GetComponent<MenuOptionsControls>();
+		string[] inputs = "AxisLeftThumbLeft AxisLeftThumbRight AxisLeftThumbDown AxisLeftThumbUp AxisDpadLeft AxisDpadRight AxisDpadDown AxisDpadUp ButtonA ButtonB ButtonX ButtonY ButtonBack ButtonStart ButtonLeftShoulder ButtonRightShoulder AxisLeftTrigger AxisRightTrigger".Split(' ');
+		controls.inputConfigs = Array.ConvertAll(inputs, n => new MenuOptionsControls.InputConfig { name = n, input = Enum.Parse<XboxInput>(n), pivot = Scene.Child(controls.gameObject, n).transform });
 	}
 
 	// The level end: the result page, its buttons and picture popups; the clips of the memory blocks, bonus block and Big

@@ -9,16 +9,22 @@ using Object = UnityEngine.Object;
 // What the game's scene and asset files would hold, built in code: BtmMain and the objects its fields name.
 public static class Scene
 {
-	// The first scene: the splash, whose MenuSplashScreen loads the game scene, then shows the main menu.
+	// The scenes by name, the splash first; then the first scene is built.
 	public static void Build(string _dataFolder)
 	{
+		Application.RegisterLevel("Splash", Splash);
 		Application.RegisterLevel("Game", () => Game(_dataFolder));
 		Application.RegisterLevel("MainMenu", Menus.MainMenu);
 		Application.RegisterLevel("LevelEnd", Menus.LevelEnd);
 		Application.RegisterLevel("IngameMenu", Menus.IngameMenu);
 		foreach (string cinematic in new[] { "Intro", "Outro", "Credits" })
 			Application.RegisterLevel(cinematic, () => Menus.Cinematic(cinematic));
+		Splash();
+	}
 
+	// The first scene: the splash, whose MenuSplashScreen loads the game scene, then shows the main menu.
+	private static void Splash()
+	{
 		EngineLoop.BeginScene();
 		GameObject splash = new GameObject("splash");
 		MenuSplashScreen screen = splash.AddComponent<MenuSplashScreen>();
@@ -98,6 +104,8 @@ public static class Scene
 		input.classicSpeed = 1f;
 		QualitySettingsManager quality = go.AddComponent<QualitySettingsManager>();
 		quality.qualityLevels = new[] { new QualityLevel { name = "Default" }, new QualityLevel { name = "Custom" } };
+		// the languages the options offer; no text of the scenes built here is looked up by key
+		go.AddComponent<Localization>().languages = new[] { new Localization.Language { name = "English" }, new Localization.Language { name = "French" } };
 		go.AddComponent<AchievementManager>();
 		go.AddComponent<LeaderboardManager>();
 		go.AddComponent<ScreenshotManager>();
@@ -134,15 +142,15 @@ public static class Scene
 					continue;
 				Type type = f.FieldType;
 				object current = f.GetValue(_owner);
-				// a curve of the asset: from 0 to 1 in a second; a material: a blank one of the field's name
+				// a curve of the asset: from 0 to 1 in a second; a material: a blank one of the field's name; a texture: 1x1
 				if (type == typeof(AnimationCurve) && (current == null || ((AnimationCurve)current).length == 0))
 				{
 					f.SetValue(_owner, AnimationCurve.Linear(0f, 0f, 1f, 1f));
 					continue;
 				}
-				if (type == typeof(Material) && current as Object == null)
+				if ((type == typeof(Material) || type == typeof(Texture2D)) && current as Object == null)
 				{
-					f.SetValue(_owner, new Material(Shader.Find(f.Name)));
+					f.SetValue(_owner, type == typeof(Material) ? new Material(Shader.Find(f.Name)) : new Texture2D(1, 1));
 					continue;
 				}
 				object special = current as Object == null ? Palettes.Asset(_owner, f) : null;
@@ -231,7 +239,7 @@ public static class Scene
 	{
 		{ "hiddenRobotPrefab", typeof(MenuChapterHidden) },
 		{ "boxRobotPrefab", typeof(MenuChapterBox) },
-		{ "lockedBoxRobotPrefab", typeof(MenuChapterBox) },
+		{ "lockedBoxRobotPrefab", typeof(MenuChapterBoxLocked) },
 		{ "defaultBrokenRobotPrefab", typeof(MenuChapterRobotBroken) },
 		{ "brokenRobotPrefab", typeof(MenuChapterRobotBroken) },
 		{ "defaultSolvedRobotPrefab", typeof(MenuChapterRobotSolved) },

@@ -8,6 +8,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		static readonly Dictionary<string, Action> s_levels = new Dictionary<string, Action>();
+		static readonly List<string> s_levelOrder = new List<string>();
 
 		public static int targetFrameRate = -1;
 		public static int levelCount { get { return s_levels.Count; } }
@@ -31,7 +32,12 @@ namespace UnityEngine
 		public static void OpenURL(string url) { }
 
 		// A level is a builder the host registers under the scene's name; a load runs it at the next frame.
-		public static void RegisterLevel(string name, Action build) { s_levels[name] = build; }
+		public static void RegisterLevel(string name, Action build)
+		{
+			if (!s_levels.ContainsKey(name))
+				s_levelOrder.Add(name);
+			s_levels[name] = build;
+		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
 		{
@@ -45,7 +51,17 @@ namespace UnityEngine
 			return op;
 		}
 
-		// No numbered scenes exist: only the registered levels.
-		public static void LoadLevel(int index) { }
+		// The level of that number (in the order the host registered them) alone: at the next frame the loaded scenes go, then it is built.
+		public static void LoadLevel(int index)
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.m_work = () =>
+			{
+				foreach (GameObject go in EngineLoop.Roots())
+					EngineLoop.DestroyNow(go);
+				s_levels[s_levelOrder[index]]();
+			};
+			EngineLoop.s_pendingLoads.Add(op);
+		}
 	}
 }

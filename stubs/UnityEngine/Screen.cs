@@ -3,9 +3,10 @@ namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
-		public static bool fullScreen;
+		// the player keeps the size and mode set in PlayerPrefs and starts with them
+		public static int width { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+		public static int height { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+		public static bool fullScreen = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1;
 		public static bool showCursor = true;
 
 		public static Resolution currentResolution { get { return Make(width, height); } }
@@ -16,6 +17,9 @@ namespace UnityEngine
 			width = w;
 			height = h;
 			fullScreen = full;
+			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+			PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", full ? 1 : 0);
 		}
 
 		static Resolution Make(int w, int h)

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // The rules of the game's small types that jobs rest on: the rewind's circular list, the audio preferences,
-// the array helpers of the achievements. The path finder needs a running level (BtmMain, the player manager)
-// and is covered through a loaded level.
+// the array helpers of the achievements, the pad's axes taken as buttons. The path finder needs a running level
+// (BtmMain, the player manager) and is covered through a loaded level.
 public class RuleTypesTests
 {
 	[Fact]
@@ -95,5 +95,22 @@ public class RuleTypesTests
 		Assert.True(new[] { 1, 2, 3 }.isContentEqual(new[] { 1, 2, 9, 9 }, 2));
 		Assert.False(new[] { 1, 2, 3 }.isContentEqual(new[] { 1, 5, 3 }, 3));
 		Assert.False(new[] { 1, 2 }.isContentEqual(new[] { 1, 2, 3 }, 3));
+	}
+
+	// a pad stick bound as a button (what the controls page takes from a pad): each side of the axis is its own button
+	[Fact]
+	public void APadAxisPushedPastItsThresholdPressesTheButtonOfItsSideOnly()
+	{
+		BtmGamepadManager pad = new GameObject("pad").AddComponent<BtmGamepadManager>();
+		System.Reflection.MethodInfo update = typeof(BtmGamepadManager).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		EngineLoop.SetAxis("Axis3", -0.8f);
+		update.Invoke(pad, null);
+		Assert.True(pad.getButtonDown(InputAxisAsButton.Axis3Negative));
+		Assert.False(pad.getButton(InputAxisAsButton.Axis3Positive));
+		Assert.Equal((KeyCode)InputAxisAsButton.Axis3Negative, pad.anyGamepadInput());
+		EngineLoop.SetAxis("Axis3", 0.3f);
+		update.Invoke(pad, null);
+		Assert.True(pad.getButtonUp(InputAxisAsButton.Axis3Negative));
+		Assert.False(pad.getButton(InputAxisAsButton.Axis3Positive));
 	}
 }

@@ -37,6 +37,53 @@ public class StartTests
 		}
 	}
 
+	const string ToOptions = "wait 200; click buttonSelect; wait 60; click buttonOptions; wait 60";
+
+	[Fact]
+	public void TheGraphicsLanguageAndControlsOptionsAreReadBackByTheNextStart()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run(ToOptions + "; click buttonNextPage; wait 30; set qualitySlider 1; set vsyncCheckbox true; click applyButton; "
+				+ "click buttonNextPage; wait 30; set ratioPopup 4:3; set resolutionPopup 1024 x 768; set fullscreen true; click applyButton; "
+				+ "click buttonNextPage; wait 30; set languagePopup French; click buttonNextPage; wait 30; set disableGamepadCheckbox true; quit");
+			Assert.DoesNotContain("set:", output);
+			output = game.Run(ToOptions + "; click buttonNextPage; wait 30; dump; click buttonNextPage; wait 30; dump; "
+				+ "click buttonNextPage; wait 30; dump; click buttonNextPage; wait 30; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			foreach (string kept in new[] { "qualityLabel \\(.*\\) text=\"Custom\"", "vsyncCheckbox \\(.*\\) value=True", "resolutionPopup \\(.*\\) value=\"1024 x 768\"",
+				"fullscreen \\(.*\\) value=True", "languagePopup \\(.*\\) value=\"French\"", "disableGamepadCheckbox \\(.*\\) value=True" })
+				Assert.Matches(kept, output);
+		}
+	}
+
+	[Fact]
+	public void TheCheatOfTheOptionsUnlocksTheLevelsOfTheProfile()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run(ToOptions + "; click buttonPrevPage; wait 30; click unlockAll; click buttonBack; wait 60; click buttonPlay; wait 300; dump; quit");
+			Assert.Contains("unlock all", output);
+			Assert.Matches("levelName \\(.*\\) text=\"1-5\"", output);
+		}
+	}
+
+	[Fact]
+	public void AButtonBoundInTheControlsPageDrivesTheMenusAfterTheNextStart()
+	{
+		using (Game game = new Game())
+		{
+			// the pad's eighteen inputs asked in turn: A, the ninth, on Return, the right shoulder, the sixteenth, on P
+			string keys = string.Join("; ", Array.ConvertAll("A B C D E F G H Return J K L M N O P Q R".Split(' '), k => "key " + k));
+			string output = game.Run(ToOptions + "; click buttonPrevPage; wait 30; click buttonPrevPage; wait 30; click buttonConfigure; wait 2; " + keys + "; wait 5; quit");
+			Assert.Contains("ButtonA --> 13", output);
+			// Return switches to the pad, P turns the gallery to its next tab
+			output = game.Run("wait 200; click buttonSelect; wait 60; click buttonGallery; wait 120; key Return; wait 5; key P; wait 30; dump; quit");
+			Assert.Contains("switch to ControlScheme.Classic", output);
+			Assert.Matches("screenGallery \\(0, 0\\) focus=Focused\\n\\s+tabMaya ", output);
+		}
+	}
+
 	[Fact]
 	public void TestWwwListsTheLevelServerAndDownloadsItsFirstLevel()
 	{
@@ -55,6 +102,22 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TestLevelSwitherLoadsTheGameSceneAloneOnAClick()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run("args -unlock-all; wait 200; click buttonSelect; wait 60; click buttonPlay; wait 300; click level1; wait 300; add TestLevelSwither; wait 2; key Mouse0; wait 60; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			// the scenes loaded so far go with the level and the switcher; the game scene starts again
+			string[] starts = output.Split("Start Main");
+			Assert.Equal(3, starts.Length);
+			Assert.Contains("\nlvl_root (0, 0)\n", starts[2]);
+			Assert.DoesNotContain("screen_0_0", starts[2]);
+			Assert.DoesNotContain("TestLevelSwither", starts[2]);
+		}
+	}
+
+	[Fact]
 	public void TheGalleryOpensOnTheFaceblocksAndItsBackButtonReturnsToTheMainMenu()
 	{
 		using (Game game = new Game())
@@ -66,6 +129,27 @@ public class StartTests
 			Assert.Matches("screenGallery \\(0, 0\\) focus=Focused\\n\\s+tabBlock ", dumps[1]);
 			Assert.Contains("screenMain (0, 0) focus=Focused", dumps[2]);
 			Assert.Contains("screenGallery (0, 0) focus=Unfocused", dumps[2]);
+		}
+	}
+
+	[Fact]
+	public void GalleryEntriesAreLockedOnANewProfileAndUnlockedByTheSaveWhereAMusicSlotPlaysItsTrack()
+	{
+		const string ToGallery = "wait 200; click buttonSelect; wait 60; click buttonGallery; wait 120";
+		using (Game game = new Game())
+		{
+			string output = game.Run(ToGallery + "; dump; click buttonMusic; wait 60; dump; quit");
+			Assert.Matches("tabBlock \\(0, 0\\)\\n\\s+\\w+ \\(0, 0\\)\\n\\s+locked ", output);
+			Assert.Matches("track1 \\(.*\\n\\s+label \\(.*\\) text=\"\\?\\?\\?\"", output);
+		}
+		using (Game game = new Game())
+		{
+			string output = game.Run("args -unlock-all; " + ToGallery + "; dump; click buttonRobot; wait 60; dump; click buttonMusic; wait 60; click buttonPlay; wait 60; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			Assert.Matches("tabBlock \\(0, 0\\)\\n\\s+\\w+ \\(0, 0\\)\\n\\s+unlocked ", output);
+			Assert.Matches("chapter1 \\(0, 0\\)\\n\\s+repaired .*\\n\\s+memoryBlockCountLabel \\(.*\\) text=\"15 / 15\"", output);
+			Assert.Contains("play track Level", output);
+			Assert.Contains("music (0, 0) playing=Level", output);
 		}
 	}
 }

@@ -41,6 +41,7 @@ public class Localization : MonoBehaviour
 			if (value != m_currentLanguageName)
 			{
 				m_currentLanguageName = value;
+				PlayerPrefs.SetString("Language", value);
 				load();
 			}
 		}
@@ -49,9 +50,11 @@ public class Localization : MonoBehaviour
 	protected void Awake()
 	{
 		m_instance = this;
+		// the language chosen before, else the first
 		if (m_currentLanguageName == null && languages.Length > 0)
 		{
-			currentLanguageName = languages[0].name;
+			string chosen = PlayerPrefs.GetString("Language");
+			currentLanguageName = Array.Exists(languages, l => l.name == chosen) ? chosen : languages[0].name;
 		}
 	}
 

@@ -88,12 +88,12 @@ public class BtmGamepadManager : MonoBehaviour
         {
             case InputType.AxisPositive:
             {
-                var axisPlus = (InputAxis) _axis;
+                var axisPlus = _axis.toAxis();
                 return getAxis(axisPlus) && getAxisValue(axisPlus) > 0f;
             }
             case InputType.AxisNegative:
             {
-                var axisMinus = (InputAxis) ((int) _axis - NegativeAxisOffset);
+                var axisMinus = _axis.toAxis();
                 return getAxis(axisMinus) && getAxisValue(axisMinus) < 0f;
             }
             default:
@@ -107,12 +107,12 @@ public class BtmGamepadManager : MonoBehaviour
         {
             case InputType.AxisPositive:
             {
-                var axisPlus = (InputAxis) _axis;
+                var axisPlus = _axis.toAxis();
                 return getAxisDown(axisPlus) && getAxisValue(axisPlus) > 0f;
             }
             case InputType.AxisNegative:
             {
-                var axisMinus = (InputAxis) ((int) _axis - NegativeAxisOffset);
+                var axisMinus = _axis.toAxis();
                 return getAxisDown(axisMinus) && getAxisValue(axisMinus) < 0f;
             }
             default:
@@ -126,12 +126,12 @@ public class BtmGamepadManager : MonoBehaviour
         {
             case InputType.AxisPositive:
             {
-                var axisPlus = (InputAxis) _axis;
+                var axisPlus = _axis.toAxis();
                 return getAxisUp(axisPlus) && getPrevAxisValue(axisPlus) > 0f;
             }
             case InputType.AxisNegative:
             {
-                var axisMinus = (InputAxis) ((int) _axis - NegativeAxisOffset);
+                var axisMinus = _axis.toAxis();
                 return getAxisUp(axisMinus) && getPrevAxisValue(axisMinus) < 0f;
             }
             default:

@@ -106,6 +106,8 @@ public static class Assets
 			m.leftThumbRight.input = KeyCode.RightArrow;
 			m.leftThumbDown.input = KeyCode.DownArrow;
 			m.leftThumbUp.input = KeyCode.UpArrow;
+			m.dpadLeft.input = KeyCode.Keypad4;
+			m.dpadRight.input = KeyCode.Keypad6;
 			m.A.input = KeyCode.Space;
 			m.B.input = KeyCode.X;
 			m.X.input = KeyCode.C;

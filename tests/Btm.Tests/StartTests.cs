@@ -118,15 +118,17 @@ public class StartTests
 	}
 
 	[Fact]
-	public void TheGalleryOpensOnTheFaceblocksAndItsBackButtonReturnsToTheMainMenu()
+	public void TheGalleryOpensOnTheFaceblocksTurnsItsPagesOnThePadAndItsBackButtonReturnsToTheMainMenu()
 	{
 		using (Game game = new Game())
 		{
-			string output = game.Run("wait 200; click buttonSelect; wait 60; click buttonGallery; wait 120; dump; click buttonBack; wait 60; dump; quit");
+			string output = game.Run("wait 200; click buttonSelect; wait 60; click buttonGallery; wait 120; key Z; key Keypad6; wait 60; dump; click buttonBack; wait 60; dump; quit");
 			Assert.DoesNotContain("\nException:", output);
 			string[] dumps = output.Split("MainMenu (0, 0)");
 			Assert.Equal(3, dumps.Length);
 			Assert.Matches("screenGallery \\(0, 0\\) focus=Focused\\n\\s+tabBlock ", dumps[1]);
+			// the pad's right on the cross turns to the next spread
+			Assert.Contains("text=\"- 3 / ", dumps[1]);
 			Assert.Contains("screenMain (0, 0) focus=Focused", dumps[2]);
 			Assert.Contains("screenGallery (0, 0) focus=Unfocused", dumps[2]);
 		}

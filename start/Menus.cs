@@ -97,18 +97,18 @@ public static class Menus
 	private static GameObject Page<T>(MenuTab _tab, string _name) where T : Component
 	{
 		GameObject go = Scene.Child(_tab.gameObject, _name);
-		GameObject[] locked = { Scene.Child(go, "locked") }, unlocked = { Scene.Child(go, "unlocked") };
+		GameObject locked = Scene.Child(go, "locked"), unlocked = Scene.Child(go, "unlocked");
 		T page = go.AddComponent<T>();
 		if (page is MenuPageRobot robot)
 		{
-			GameObject[] repaired = { Scene.Child(go, "repaired") };
-			robot.inactiveWhenLocked = new[] { unlocked[0], repaired[0] };
-			robot.inactiveWhenUnlocked = new[] { locked[0], repaired[0] };
-			robot.inactiveWhenRepaired = new[] { locked[0], unlocked[0] };
+			GameObject repaired = Scene.Child(go, "repaired");
+			robot.inactiveWhenLocked = new[] { unlocked, repaired };
+			robot.inactiveWhenUnlocked = new[] { locked, repaired };
+			robot.inactiveWhenRepaired = new[] { locked, unlocked };
 			return go;
 		}
-		Assets.SetField(page, "lockedObjects", locked);
-		Assets.SetField(page, "unlockedObjects", unlocked);
+		Assets.SetField(page, "lockedObjects", new[] { locked });
+		Assets.SetField(page, "unlockedObjects", new[] { unlocked });
 		return go;
 	}
 

@@ -190,11 +190,11 @@ public static class Menus
 		EngineLoop.EndScene();
 	}
 
-	// What the game scene holds for a level: the in-game buttons in the HUD camera's view, each its own screen button
+	// What the game scene holds for a level: the in-game buttons in the menu camera's view, each its own screen button
 	// (the undo button also answers the pad's Y), and the faceblock popup.
-	public static void Ingame(GameObject _root, Camera _hud)
+	public static void Ingame(GameObject _root, Camera _camera)
 	{
-		GameObject go = Scene.Child(_hud.gameObject, "ingameButtons");
+		GameObject go = Scene.Child(_camera.gameObject, "ingameButtons");
 		IngameButtonManager buttons = go.AddComponent<IngameButtonManager>();
 		buttons.buttonPause = IngameButton<IngameButtonPause>(go, "buttonPause", 0);
 		buttons.buttonUndo = IngameButton<IngameButtonUndo>(go, "buttonUndo", 1);
@@ -215,20 +215,10 @@ public static class Menus
 		return button;
 	}
 
-	// the root of a menu scene that unloads itself: a MenuManager and a camera take the mouse
+	// the root of a menu scene that unloads itself
 	private static GameObject MenuRoot(string _name)
 	{
-		GameObject root = new GameObject(_name);
-		MenuInput(root);
-		return root;
-	}
-
-	private static void MenuInput(GameObject _root)
-	{
-		Camera camera = Scene.Child(_root, "camera").AddComponent<Camera>();
-		camera.orthographic = true;
-		camera.orthographicSize = 5f;
-		_root.AddComponent<MenuManager>().camera = camera;
+		return new GameObject(_name);
 	}
 
 	// a row of numbered children with that component
@@ -249,13 +239,12 @@ public static class Menus
 		return new MenuScreenGallery.TabData { controller = Scene.Child(_gallery, _name).AddComponent<T>() };
 	}
 
-	// the root of a scene loaded by name: LoadableSceneRoot registers it, a MenuManager and a camera take the mouse
+	// the root of a scene loaded by name: LoadableSceneRoot registers it
 	public static GameObject SceneRoot(string _name)
 	{
 		GameObject root = new GameObject(_name);
 		LoadableSceneRoot sceneRoot = root.AddComponent<LoadableSceneRoot>();
 		sceneRoot.scene = new SceneReference { name = _name };
-		MenuInput(root);
 		return root;
 	}
 

@@ -54,8 +54,12 @@ public static class Scene
 		main.levelEndScene = new LoadableScene { name = "LevelEnd" };
 
 		Managers(root);
-		root.AddComponent<MenuManager>().camera = main.m_MainCamera.m_HudCamera;
-		Menus.Ingame(root, main.m_MainCamera.m_HudCamera);
+		// the one menu manager: its camera, at the origin, sees the menu scenes and the in-game buttons
+		Camera menuCamera = Child(root, "menuCamera").AddComponent<Camera>();
+		menuCamera.orthographic = true;
+		menuCamera.orthographicSize = 5f;
+		root.AddComponent<MenuManager>().camera = menuCamera;
+		Menus.Ingame(root, menuCamera);
 		Wire(root);
 
 		EngineLoop.EndScene();

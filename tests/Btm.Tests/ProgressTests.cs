@@ -65,7 +65,7 @@ public class ProgressTests
 		using (Game game = new Game())
 		{
 			string output = game.Run("args -unlock-all; " + ToWayOut + "; click level1; wait 300; "
-				+ ToExit + "; click buttonRetry; wait 300; " + ToExit + "; click buttonMainMenu; wait 300; dump; quit");
+				+ ToExit + "; click buttonRetry; wait 300; " + ToExit + "; click buttonMainMenu; wait 300; dump; click level2; wait 300; quit");
 			Assert.DoesNotContain("\nException:", output);
 			Assert.Equal(2, output.Split("Loading level 'end1'").Length - 1);
 			Assert.Equal(2, output.Split("scene 'LevelEnd' loaded").Length - 1);
@@ -73,6 +73,8 @@ public class ProgressTests
 			Assert.DoesNotContain("\nLevelEnd (0, 0)", menu);
 			Assert.DoesNotContain("Exit(Clone)", menu);
 			Assert.Contains("screenPlay (0, 0) focus=Focused", menu);
+			// and its buttons answer: the next level opens
+			Assert.Contains("Loading level 'end2'", menu);
 		}
 	}
 
@@ -83,7 +85,7 @@ public class ProgressTests
 		{
 			string output = game.Run("args -unlock-all; " + ToWayOut + "; click level1; wait 300; key Escape; wait 100; " + ToExit + "; dump; "
 				+ "click buttonResume; wait 100; dump; key Escape; wait 100; click buttonRetry; wait 200; "
-				+ "click buttonPause; wait 100; click buttonMainMenu; wait 300; dump; quit");
+				+ "click buttonPause; wait 100; click buttonMainMenu; wait 300; dump; click level2; wait 300; quit");
 			Assert.DoesNotContain("\nException:", output);
 			string[] dumps = output.Split("MonoBehaviourProxy (0, 0)");
 			Assert.Equal(4, dumps.Length);
@@ -104,6 +106,7 @@ public class ProgressTests
 			Assert.DoesNotContain("\nIngameMenu (0, 0)", dumps[3]);
 			Assert.DoesNotContain("Exit(Clone)", dumps[3]);
 			Assert.Contains("screenPlay (0, 0) focus=Focused", dumps[3]);
+			Assert.Contains("Loading level 'end2'", dumps[3]);
 		}
 	}
 

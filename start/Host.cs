@@ -148,12 +148,16 @@ public class Host
 	}
 
 	// an NGUI button is clicked as NGUI does; a screen button by the mouse over it, pressed and let go
+	// "parent/name" takes the one under that parent (profile2/buttonSelect)
 	public bool Click(string _name)
 	{
+		int slash = _name.LastIndexOf('/');
+		string parent = slash < 0 ? null : _name.Substring(0, slash);
+		_name = _name.Substring(slash + 1);
 		List<ScreenButton> buttons = new List<ScreenButton>();
 		foreach (GameObject go in ActiveObjects())
 		{
-			if (go.name != _name)
+			if (go.name != _name || parent != null && (go.transform.parent == null || go.transform.parent.name != parent))
 				continue;
 			UIButton uiButton = go.GetComponent<UIButton>();
 			if (uiButton != null)
@@ -168,7 +172,7 @@ public class Host
 		}
 		// a screen button held by a field of that name (MenuChapterListButtons.buttonNextChapter, ...)
 		foreach (GameObject go in ActiveObjects())
-			foreach (BaseScreenButtonBehavior behaviour in go.GetComponents<BaseScreenButtonBehavior>())
+			foreach (BaseScreenButtonBehavior behaviour in parent == null || go.name == parent ? go.GetComponents<BaseScreenButtonBehavior>() : new BaseScreenButtonBehavior[0])
 			{
 				System.Reflection.FieldInfo f = behaviour.GetType().GetField(_name);
 				if (f != null && f.GetValue(behaviour) is ScreenButton button)

@@ -38,7 +38,7 @@ public static class Menus
 		EngineLoop.EndScene();
 	}
 
-	// a cinematic: one shot of a few seconds
+	// a cinematic: one shot of a few seconds, on an object of its own that the cinematic switches on and off
 	public static void Cinematic(string _name)
 	{
 		EngineLoop.BeginScene();
@@ -46,7 +46,7 @@ public static class Menus
 		Cinematic cinematic = Scene.Child(root, "cinematic").AddComponent<Cinematic>();
 		cinematic.sceneRoot = root.GetComponent<LoadableSceneRoot>();
 		cinematic.sceneRoot.registeredObjects = new Object[] { cinematic };
-		Cinematic.Shot shot = new Cinematic.Shot { clips = Animation(cinematic.gameObject, _name, 3f) };
+		Cinematic.Shot shot = new Cinematic.Shot { clips = Animation(Scene.Child(cinematic.gameObject, "shot"), _name, 3f) };
 		cinematic.shots = new[] { shot };
 		Scene.Wire(root);
 		EngineLoop.EndScene();
@@ -69,6 +69,9 @@ public static class Menus
 		_gallery.tabOptions = Tab<MenuTabOptions>(go, "tabOptions");
 		OptionPages((MenuTabOptions)_gallery.tabOptions.controller);
 		_gallery.tabHelp = Tab<MenuTab>(go, "tabHelp");
+		// the help: a page of blank art for each of the player's moves
+		MenuTab help = (MenuTab)_gallery.tabHelp.controller;
+		help.pages = Array.ConvertAll(new[] { "move", "collect", "reject" }, n => Scene.Blank(Scene.Child(help.gameObject, n)));
 	}
 
 	// The gallery's pages: a faceblock a block the palette shows (two to a spread), a picture of Maya a step of the

@@ -253,10 +253,11 @@ public static class Scene
 	private static int s_place;
 	private static readonly HashSet<object> s_wired = new HashSet<object>();
 
-	// each on a spot of its own inside the view, so that a mouse can point at one
+	// each on a spot of its own inside the view, so that a mouse can point at one: x from -6.25 to 5.5 lies inside
+	// the narrowest screen the options offer (4:3: x up to 6.67 under a camera of size 5)
 	public static void Place(GameObject _go)
 	{
-		_go.transform.position = new Vector3(-8f + (s_place % 64) * 0.25f, 4.5f - (s_place / 64 % 36) * 0.25f, 0f);
+		_go.transform.position = new Vector3(-6.25f + (s_place % 48) * 0.25f, 4.5f - (s_place / 48 % 36) * 0.25f, 0f);
 		s_place++;
 	}
 

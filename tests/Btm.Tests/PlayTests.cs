@@ -107,7 +107,7 @@ public class PlayTests
 		for (int i = 1; i <= 5; i++)
 			Assert.Matches("levelName \\([^)]*\\) text=\"1-" + i + "\"", menu);
 		string dump = LastDump(output);
-		Assert.Contains("levelTitle (-5.25, 4) text=\"1-1 First steps\"", dump);
+		Assert.Matches("levelTitle \\(.*\\) text=\"1-1 First steps\"", dump);
 		Assert.Equal("4.5, 4.5", Psychobot(dump));
 		Assert.Equal(new[] { "Wood(Clone) (8.5, 4.5)" }, Blocks(dump));
 		Assert.Empty(Inventory(dump));

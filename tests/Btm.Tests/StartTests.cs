@@ -37,6 +37,23 @@ public class StartTests
 		}
 	}
 
+	[Fact]
+	public void TheCreditsOfTheChapterListPlayToTheirEndAndUnload()
+	{
+		using (Game game = new Game())
+		{
+			string output = game.Run("args -unlock-all; wait 200; click buttonSelect; wait 60; click buttonPlay; wait 300; "
+				+ "click buttonNextChapter; wait 100; click buttonNextChapter; wait 100; click buttonNextChapter; wait 100; "
+				+ "click buttonNextChapter; wait 100; click buttonCurrentChapter; wait 400; dump; quit");
+			Assert.DoesNotContain("\nException:", output);
+			Assert.Contains("scene 'Credits' activating", output);
+			Assert.Contains("onSequenceFinished cinematic", output);
+			string dump = output.Substring(output.LastIndexOf("MonoBehaviourProxy (0, 0)"));
+			Assert.DoesNotContain("\nCredits (0, 0)", dump);
+			Assert.Contains("screenPlay (0, 0) focus=Focused", dump);
+		}
+	}
+
 	const string ToOptions = "wait 200; click buttonSelect; wait 60; click buttonOptions; wait 60";
 
 	[Fact]

@@ -93,14 +93,36 @@ namespace Boomlagoon.Json
 			return _value.Type == JsonValueType.String ? _value.m_str : _value.ToString();
 		}
 
-		public static explicit operator double(JsonValue _value)
+		public static implicit operator double(JsonValue _value)
 		{
 			return _value.expect(JsonValueType.Number).m_number;
 		}
 
-		public static explicit operator bool(JsonValue _value)
+		public static implicit operator bool(JsonValue _value)
 		{
 			return _value.expect(JsonValueType.Boolean).m_boolean;
+		}
+
+		// a colour is an object of its channels; a missing channel is full
+		public static implicit operator JsonValue(UnityEngine.Color _color)
+		{
+			JsonObject json = new JsonObject();
+			json.Add("r", _color.r);
+			json.Add("g", _color.g);
+			json.Add("b", _color.b);
+			json.Add("a", _color.a);
+			return json;
+		}
+
+		public static explicit operator UnityEngine.Color(JsonValue _value)
+		{
+			JsonObject json = _value.expect(JsonValueType.Object).m_object;
+			float[] c = { 1f, 1f, 1f, 1f };
+			string[] keys = { "r", "g", "b", "a" };
+			for (int i = 0; i < 4; i++)
+				if (json.TryGetValue(keys[i], out JsonValue channel))
+					c[i] = (float)(double)channel;
+			return new UnityEngine.Color(c[0], c[1], c[2], c[3]);
 		}
 
 		public static explicit operator JsonObject(JsonValue _value)

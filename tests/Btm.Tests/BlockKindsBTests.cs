@@ -169,4 +169,23 @@ public class BlockKindsBTests
 		Assert.DoesNotContain("Paint(Clone)", dumps[1]);
 		Assert.Contains("\nPsychobot - P1 (3.5, 6.5)", dumps[1]);
 	}
+
+	// a paint block's colour is written to its level JSON and read back from the text
+	[Fact]
+	public void APaintBlocksColourComesBackFromTheLevelText()
+	{
+		BtmBlockPaint prefab = NewPaint(), painted = NewPaint(), loaded = NewPaint();
+		painted.MainColor = new UnityEngine.Color(0.25f, 0.5f, 0.75f, 0.5f);
+		Factory.Data.BtmBlockPaint.load(loaded, Boomlagoon.Json.JsonObject.Parse(Factory.Data.BtmBlockPaint.save(painted, prefab).ToString()));
+		Assert.Equal(painted.MainColor, loaded.MainColor);
+	}
+
+	// a paint block as the palette's prefab holds it
+	private static BtmBlockPaint NewPaint()
+	{
+		UnityEngine.GameObject go = new UnityEngine.GameObject("paint");
+		BtmBlockPaint paint = (BtmBlockPaint)Palettes.NewActor(go, typeof(BtmBlockPaint), eMaterial.None);
+		Scene.Wire(go);
+		return paint;
+	}
 }

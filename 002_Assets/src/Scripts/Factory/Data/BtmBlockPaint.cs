@@ -10,7 +10,7 @@ namespace Factory.Data
             JsonObject data = new JsonObject();
 
             if ( _actor.MainColor != _prefab.MainColor )
-                data.Add("ColorMain", _actor.MainColor.toJson() );
+                data.Add("ColorMain", _actor.MainColor );
 
             if ( _actor.Material != _prefab.Material )
                 data.Add("Material", _actor.Material );
@@ -29,7 +29,7 @@ namespace Factory.Data
         {
             JsonValue jValue;
             if ( _json.TryGetValue("ColorMain", out jValue) )
-                _actor.MainColor = ColorJson.fromJson(jValue);
+                _actor.MainColor = (Color)jValue;
 
             if ( _json.TryGetValue("Material", out jValue) )
                 _actor.Material = (eMaterial)(int)jValue;

@@ -52,12 +52,12 @@ public class AchievementSave : IAchievement
 
         if (_json.TryGetValue("completed", out val))
         {
-            completed = (bool)val;
+            completed = val;
         }
 
         if (_json.TryGetValue("percentCompleted", out val))
         {
-            percentCompleted = (double)val;
+            percentCompleted = val;
         }
     }
 

@@ -58,6 +58,8 @@ public static class Assets
 				chapter.unlockCondition = (ChapterUnlockCondition)Enum.Parse(typeof(ChapterUnlockCondition), (string)value);
 			if (c.TryGetValue("unlockCount", out value))
 				chapter.unlockItemCount = (int)(double)value;
+			if (c.TryGetValue("levelLabelFormat", out value))
+				chapter.levelLabelFormat = (string)value;
 			if (c.TryGetValue("scene", out value))
 				chapter.cinematicScene = new LoadableScene { name = (string)value };
 			if (chapter.isCinematic)

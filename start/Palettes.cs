@@ -188,7 +188,8 @@ public static class Palettes
 		foreach (BtmBoxCollider collider in actor.GetComponentsInChildren<BtmBoxCollider>(true))
 			if (collider.Actor == null)
 				collider.Actor = actor;
-		// Big Mama shrinks along a plain curve of a second
+		// Big Mama shrinks from one state's size to the next in a straight line over a second: her behaviour multiplies
+		// that line by the curve, so a curve that stays at 1 leaves it plain and ends on the next size
 		BtmBlockBigMama mama = actor as BtmBlockBigMama;
 		if (mama != null)
 		{

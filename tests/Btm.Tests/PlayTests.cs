@@ -140,23 +140,29 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void ReachingTheExitFinishesTheLevel()
+	public void OnANewProfileChapterTwoStaysHiddenUntilChapterOnesMemoryBlockIsBroughtToTheExit()
 	{
-		string output = Play(Open(1) + "; " + Cursor(5, 1) + "; key C; wait 100; " + Cursor(9, 1) + "; key Space; wait 300");
-		Assert.Equal("12.5, 4.5", Psychobot(LastDump(output)));
-		Assert.Contains("scene 'LevelEnd' loaded", output);
-	}
-
-	[Fact]
-	public void TheLastLevelTakesAMoveACollectARejectAndAFall()
-	{
-		string output = Play(Open(5) + "; " + Cursor(4, 1) + "; key C; wait 100; " + Cursor(0, 1) + "; key X; wait 100; "
-			+ Cursor(3, 1) + "; key Space; wait 150; " + Cursor(7, 1) + "; key C; wait 200; " + Cursor(9, 1) + "; key Space; wait 300");
-		string dump = LastDump(output);
-		Assert.Equal(new[] { "Iron(Clone)" }, Inventory(dump));
-		Assert.Equal(new[] { "Stone(Clone) (10.5, 4.5)", "Wood(Clone) (3.5, 4.5)" }, Blocks(dump));
-		Assert.Equal("12.5, 4.5", Psychobot(dump));
-		Assert.Contains("scene 'LevelEnd' loaded", output);
+		string next = "; click buttonNext; wait 300; key Z; wait 10; ";
+		string output = Play("wait 200; click buttonSelect; wait 60; click buttonPlay; wait 300; click buttonNextChapter; wait 100; dump; "
+			+ "click buttonCurrentChapter; wait 100; click buttonPrevChapter; wait 100; click buttonCurrentChapter; wait 200; click level1; wait 300; key Z; wait 10; "
+			+ Cursor(5, 1) + "; key C; wait 100; " + Cursor(9, 1) + "; key Space; wait 300" + next
+			+ Cursor(3, 1) + "; key C; wait 100; " + Cursor(0, 1) + "; key X; wait 100; " + Cursor(6, 1) + "; key C; wait 100; " + Cursor(9, 1) + "; key Space; wait 300" + next
+			+ Cursor(10, 1) + "; hold RightArrow; wait 30; release RightArrow; key Space; wait 200; " + Cursor(7, 3) + "; key Space; wait 150; "
+			+ Cursor(8, 3) + "; hold Space; wait 5; hold RightArrow; wait 30; release Space; wait 2; release RightArrow; wait 150; " + Cursor(8, 1) + "; key Space; wait 300" + next
+			+ Cursor(5, 1) + "; key C; wait 200; " + Cursor(9, 1) + "; key Space; wait 300" + next
+			// level 1-5: its memory block (column 6) collected on the way to the exit
+			+ Cursor(4, 1) + "; key C; wait 100; " + Cursor(0, 1) + "; key X; wait 100; " + Cursor(3, 1) + "; key Space; wait 150; "
+			+ Cursor(6, 1) + "; key C; wait 100; " + Cursor(7, 1) + "; key C; wait 200; " + Cursor(9, 1) + "; key Space; wait 300; "
+			+ "click buttonNext; wait 600; click buttonNextChapter; wait 100; click buttonCurrentChapter; wait 200");
+		// hidden with its condition, a memory block: a click does not open it
+		string menu = output.Substring(0, output.IndexOf("Loading level 'level1'", StringComparison.Ordinal));
+		Assert.Contains("onCurrentChapter 2 : chapter2 (Hidden)", menu);
+		Assert.Matches(@"hiddenRobotPrefab\(Clone\) .*\n( +.*\n)*? +unlockLabel .* text=""x 1""", menu);
+		Assert.DoesNotContain("unlock chapter chapter2", menu);
+		// the five levels played, the memory block brought to the last exit: it shows, then opens on a click
+		Assert.Equal(5, Regex.Matches(output, "scene 'LevelEnd' loaded").Count);
+		Assert.Contains("show chapter chapter2", output.Substring(menu.Length));
+		Assert.Contains("unlock chapter chapter2", output);
 	}
 
 	// ---- the rules the jobs rest on

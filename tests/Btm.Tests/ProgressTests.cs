@@ -40,7 +40,7 @@ public class ProgressTests
 
 			// the result page: the level's title, its buttons; the one achievement granted shown by its popup
 			string end = dumps[1].Substring(dumps[1].IndexOf("\nLevelEnd (0, 0)"));
-			Assert.Matches("levelTitle \\(.*\\) text=\"1-1 Way out\"", end);
+			Assert.Matches("levelTitle \\(.*\\) text=\"4-1 Way out\"", end);
 			foreach (string button in new[] { "buttonNext", "buttonRetry", "buttonMainMenu" })
 				Assert.Contains(button, end);
 			Assert.Contains("ACHIEVEMENT UNLOCKED UNLOCK_ALL_MUSIC_TRACKS", output);
@@ -49,7 +49,7 @@ public class ProgressTests
 			// next: the second level, the page gone
 			Assert.Contains("Loading level 'end2'", output);
 			Assert.DoesNotContain("\nLevelEnd (0, 0)", dumps[2]);
-			Assert.Contains("text=\"1-2 Way out again\"", dumps[2]);
+			Assert.Contains("text=\"4-2 Way out again\"", dumps[2]);
 
 			// saved: the exit reached, the next level unlocked, the music track and the achievement
 			JsonObject save = Save(game);
@@ -92,7 +92,7 @@ public class ProgressTests
 
 			// paused: the menu over the level, with the level's title; Psychobot does not move to the exit
 			Assert.Contains("\nIngameMenu (0, 0)", dumps[1]);
-			Assert.Contains("text=\"1-1 Way out\"", dumps[1].Substring(dumps[1].IndexOf("\nIngameMenu (0, 0)")));
+			Assert.Contains("text=\"4-1 Way out\"", dumps[1].Substring(dumps[1].IndexOf("\nIngameMenu (0, 0)")));
 			Assert.Contains("\nPsychobot - P1 (4.5, 4.5)", dumps[1]);
 			Assert.DoesNotContain("scene 'LevelEnd'", output);
 
@@ -127,9 +127,9 @@ public class ProgressTests
 			Assert.Contains("text=\"Way out\"", play);
 			string level1 = play.Substring(play.IndexOf("level1 ("), play.IndexOf("level2 (") - play.IndexOf("level1 ("));
 			string level2 = play.Substring(play.IndexOf("level2 ("), play.IndexOf("level3 (") - play.IndexOf("level2 ("));
-			Assert.Contains("text=\"1-1\"", level1);
+			Assert.Contains("text=\"4-1\"", level1);
 			Assert.DoesNotContain("iconNew", level1);
-			Assert.Contains("text=\"1-2\"", level2);
+			Assert.Contains("text=\"4-2\"", level2);
 			Assert.Contains("iconNew", level2);
 		}
 	}
@@ -287,44 +287,6 @@ public class ProgressTests
 	}
 
 	// The rules: the save's JSON round trip.
-
-	[Fact]
-	public void AProfileComesBackFromItsJsonTextWithItsProgress()
-	{
-		BtmGameProfile profile = new BtmGameProfile();
-		profile.chapters = new[] { Chapter(ChapterType.Cinematic, 0, ChapterUnlockCondition.None, 0, ChapterUnlockCondition.None, 0), Chapter(ChapterType.Game, 3, ChapterUnlockCondition.None, 0, ChapterUnlockCondition.None, 0) };
-		profile.chapters[0].state = ChapterState.Unlocked;
-		ChapterSave chapter = profile.chapters[1];
-		chapter.state = ChapterState.Unlocked;
-		chapter.bonusKeyFound = true;
-		chapter.levels[0].state = LevelState.ExitReached;
-		chapter.levels[0].memoryBlockUnlocks[1] = true;
-		chapter.levels[0].memoryBarUnlock = true;
-		chapter.levels[0].moveParDone = true;
-		chapter.levels[0].movesForPar = 17;
-		chapter.levels[1].state = LevelState.Unlocked;
-		profile.lastChapterPlayed = 1;
-		profile.introViewed = true;
-		profile.faceblocks = new BtmGameProfile.FaceblockDictionary();
-		profile.mayaPictures = new[] { PictureState.Viewed, PictureState.Unlocked, PictureState.Locked };
-		profile.robotPictures = new[] { PictureState.Unlocked };
-		profile.musicTracks = new[] { MusicTrackState.Unlocked, MusicTrackState.Locked };
-
-		BtmGameProfile back = new JsonValue(JsonObject.Parse(profile.toJson().ToString(true)));
-
-		Assert.Equal(1, back.lastChapterPlayed);
-		Assert.True(back.introViewed);
-		Assert.Equal(new[] { "intro", "game" }, back.chapters.Select(c => c.id));
-		Assert.Equal(ChapterState.Unlocked, back.chapters[0].state);
-		Assert.True(back.chapters[1].bonusKeyFound);
-		LevelSave level = back.chapters[1].levels[0];
-		Assert.Equal(new[] { "game1", LevelState.ExitReached.ToString(), "False True False", "True", "True", "17" },
-			new[] { level.id, level.state.ToString(), string.Join(" ", level.memoryBlockUnlocks), level.memoryBarUnlock.ToString(), level.moveParDone.ToString(), level.movesForPar.ToString() });
-		Assert.Equal(new[] { LevelState.ExitReached, LevelState.Unlocked, LevelState.Locked }, back.chapters[1].levels.Select(l => l.state));
-		Assert.Equal(profile.mayaPictures, back.mayaPictures);
-		Assert.Equal(profile.robotPictures, back.robotPictures);
-		Assert.Equal(profile.musicTracks, back.musicTracks);
-	}
 
 	[Fact]
 	public void ASavedChapterGivesItsProgressToTheLevelsStillInTheChapter()

@@ -172,12 +172,16 @@ public class Host
 		}
 		// a screen button held by a field of that name (MenuChapterListButtons.buttonNextChapter, ...)
 		foreach (GameObject go in ActiveObjects())
-			foreach (BaseScreenButtonBehavior behaviour in parent == null || go.name == parent ? go.GetComponents<BaseScreenButtonBehavior>() : new BaseScreenButtonBehavior[0])
+		{
+			if (parent != null && go.name != parent)
+				continue;
+			foreach (BaseScreenButtonBehavior behaviour in go.GetComponents<BaseScreenButtonBehavior>())
 			{
 				System.Reflection.FieldInfo f = behaviour.GetType().GetField(_name);
 				if (f != null && f.GetValue(behaviour) is ScreenButton button)
 					buttons.Add(button);
 			}
+		}
 		// several menu screens stand at once: the button of the screen in focus is the one that can be clicked
 		ScreenButton target = buttons.Find(b => b.enabled && b.screenFocused) ?? (buttons.Count > 0 ? buttons[0] : null);
 		return target != null && Press(target);

@@ -138,7 +138,7 @@ public static class Menus
 	public static void LevelEnd()
 	{
 		EngineLoop.BeginScene();
-		GameObject root = MenuRoot("LevelEnd");
+		GameObject root = new GameObject("LevelEnd");
 		GameObject go = Scene.Child(root, "screenLevelEnd");
 		ScreenLevelEnd screen = go.AddComponent<ScreenLevelEnd>();
 		go.AddComponent<ScreenLevelEndAnimationBridge>();
@@ -184,7 +184,7 @@ public static class Menus
 	public static void IngameMenu()
 	{
 		EngineLoop.BeginScene();
-		GameObject root = MenuRoot("IngameMenu");
+		GameObject root = new GameObject("IngameMenu");
 		IngameMenu menu = root.AddComponent<IngameMenu>();
 		menu.screen = Scene.Child(root, "screenGallery").AddComponent<MenuScreenGallery>();
 		Tabs(menu.screen);
@@ -216,12 +216,6 @@ public static class Menus
 		button.button = go.AddComponent<SimpleScreenButton>();
 		button.button.button = new AnimatedScreenButton();
 		return button;
-	}
-
-	// the root of a menu scene that unloads itself
-	private static GameObject MenuRoot(string _name)
-	{
-		return new GameObject(_name);
 	}
 
 	// a row of numbered children with that component

@@ -117,12 +117,8 @@ namespace Boomlagoon.Json
 		public static explicit operator UnityEngine.Color(JsonValue _value)
 		{
 			JsonObject json = _value.expect(JsonValueType.Object).m_object;
-			float[] c = { 1f, 1f, 1f, 1f };
-			string[] keys = { "r", "g", "b", "a" };
-			for (int i = 0; i < 4; i++)
-				if (json.TryGetValue(keys[i], out JsonValue channel))
-					c[i] = (float)(double)channel;
-			return new UnityEngine.Color(c[0], c[1], c[2], c[3]);
+			float channel(string _key) => json.TryGetValue(_key, out JsonValue value) ? (float)(double)value : 1f;
+			return new UnityEngine.Color(channel("r"), channel("g"), channel("b"), channel("a"));
 		}
 
 		public static explicit operator JsonObject(JsonValue _value)

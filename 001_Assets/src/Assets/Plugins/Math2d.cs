@@ -44,7 +44,7 @@ public static class Math2d
 
 
     public static float GetAngle(Vector2 _normalizedDir){
-        return Mathf.Atan2(_normalizedDir.x, _normalizedDir.y);
+        return Mathf.Atan2(_normalizedDir.y, _normalizedDir.x);
     }
 
     public static Vector2 GetVector(float _angle){

@@ -143,6 +143,8 @@ public class BtmGrid<T> : IEnumerable<T>, IEnumerable
 		if (_li > 0 || _co > 0)
 		{
 			BtmUtil.ResizeArray(ref m_regularGrid, m_li + _li, m_co + _co, true);
+			m_li += _li;
+			m_co += _co;
 		}
 	}
 }

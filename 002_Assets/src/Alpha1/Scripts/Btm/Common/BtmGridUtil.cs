@@ -130,8 +130,8 @@ public class BtmGridUtil
 		{
             if (_bExcludeCorners)
             {
-                // Top & right
-                if ((liID >= limax) && (coID >= comax))
+                // Any corner: top or bottom, and left or right
+                if (((liID >= limax) || (liID < _level.ScreenVoidHeight)) && ((coID >= comax) || (coID < _level.ScreenVoidWidth)))
                 {
                     return false;
                 }

@@ -162,6 +162,10 @@ public class BtmEditor
 		                           int _globalLi, int _globalCo)
 	{
 		ActorBase created = _createActor(_screen, _model.ID, _level, _layer, _x, _y, _globalLi, _globalCo);
+		if (created == null)
+		{
+			return null;
+		}
 		ActorBase.CopyParams(_model, created);
 		created.OnEditiorInstanciated();
 		return created;

@@ -599,8 +599,8 @@ public class BtmBlockPipe : BtmBlockBase
 
     public bool CanConnectWith(BtmBlockPipe _other)
     {
-        int dirx = GlobalCoID - _other.GlobalCoID;
-        int diry = GlobalLiID - _other.GlobalLiID;
+        int dirx = _other.GlobalCoID - GlobalCoID;
+        int diry = _other.GlobalLiID - GlobalLiID;
         int dirid = DirIdFromDirxDiry(dirx, diry);
 
         return CanConnectFromDir(dirid) && _other.CanConnectFromDir( OppositeDirId(dirid) );

@@ -56,7 +56,6 @@ public class RejectCanonShieldManager
         if (tmpShield != null)
         {
             activeCanonShieldsPool.Remove(tmpShield);
-            canonShieldsPool.Push(tmpShield);
             tmpShield.Stop(_onCanonShieldDone, main.Rewinding);
             Manager.feedback.play(FeedbackBank.block.canonShieldDisapear, _actorToUnfollow.getScreen(), _actorToUnfollow.position);
         }

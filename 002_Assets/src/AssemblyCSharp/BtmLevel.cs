@@ -690,7 +690,11 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
                 BtmLevelScreen screen = m_screenGrid.GetElemAt(i, j);
                 if (screen != null)
                     return screen;
+                if (_dirx == 0)
+                    break;
             }
+            if (_diry == 0)
+                break;
         }
         return null;
     }
@@ -1146,7 +1150,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         
         if(minLi != int.MaxValue)
         {
-            float newMinBoundY = minLi * 1.0f;
+            float newMinBoundY = minLi * 1.0f * FullScreenH;
             if (newMinBoundY > _minBounds.y)
                 _minBounds.y = newMinBoundY;
         }
@@ -1158,7 +1162,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         }
         if (minCo != int.MaxValue)
         {
-            float newMinBoundX = minCo * 1.0f;
+            float newMinBoundX = minCo * 1.0f * FullScreenW;
             if (newMinBoundX > _minBounds.x)
                 _minBounds.x = newMinBoundX;
         }

@@ -20,7 +20,7 @@ public class CircleTrailItem : BaseMonoBehaviour
 	{
 		if (OverrideMaterial != null && m_overrideMaterialInstance == null)
 		{
-			m_overrideMaterialInstance = OverrideMaterial;
+			m_overrideMaterialInstance = new Material(OverrideMaterial);
 			m_overrideMaterialInstance.mainTexture = Sprite.renderer.material.mainTexture;
 		}
 	}

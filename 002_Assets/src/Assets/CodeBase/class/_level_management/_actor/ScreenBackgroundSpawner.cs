@@ -68,7 +68,7 @@ public class ScreenBackgroundSpawner : ActorBase
 
   protected void _spawnBackground()
   {
-    if (null != m_background) return;
+    if (null != m_background || null == m_screen) return;
 
     ScreenBackground background = m_level.Main.GameplayTable.m_defaultBackgroundPalette.GetBackground(m_level.GroundSkin, m_level.SubSkinID, m_IDBackground);
 

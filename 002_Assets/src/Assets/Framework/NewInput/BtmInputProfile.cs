@@ -169,6 +169,9 @@ public class BtmInputProfile : BaseScriptableObject
     public void resetToDefaults()
     {
         mappings = defaultMappings;
+        mappings.init();
+        
+        setupMoveAxes();
     }
     
     //Apply a set of keymaps - may be custom or default, its properties are interpreted on assignment

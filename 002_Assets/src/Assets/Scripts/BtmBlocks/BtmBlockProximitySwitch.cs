@@ -126,7 +126,8 @@ public class BtmBlockProximitySwitch : BtmBlockSwitch {
         {
             if (m_bActivatedAtLeastOneTime[_dirId])
                 return;
-            m_bActivatedAtLeastOneTime[_dirId] = true;
+            if (_bActivate && !m_activatedDirs[_dirId])
+                m_bActivatedAtLeastOneTime[_dirId] = true;
         }
         if (_bForce || m_activatedDirs[_dirId] != _bActivate)
         {

@@ -297,7 +297,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 			return;
 		}
 		
-		float percDone = m_timeLeftInState / m_timeMaxInState;
+		float percDone = m_timeMaxInState > 0 ? m_timeLeftInState / m_timeMaxInState : 0.0f;
 		Color col = m_FadeSprite.renderer.material.color;
 		switch (m_fadeState)
 		{
@@ -334,6 +334,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		// no transition
 		if (_time <= 0)
 		{
+			this._goToState(eFadeState.FadingIn, true);
 			this._initFadingIn(_time, _fadeCallback, _color);
 			return;
 		}
@@ -369,6 +370,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		// no transition
 		if (_time <= 0)
 		{
+			this._goToState(eFadeState.FadingOut, true);
 			this._initFadingOut(_time, _fadeCallback, _color);
 			return;
 		}
@@ -1036,8 +1038,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 	
     protected float m_marginLeftRight;
     protected float m_marginUpDown;
-    protected float m_marginLeftRightPerc;
-    protected float m_marginUpDownPerc;
+    protected float m_marginLeftRightPerc = 1.0f;
+    protected float m_marginUpDownPerc = 1.0f;
     protected Transform m_mainTransform;
     protected Vector3 m_mainPosition;
     protected Vector3 m_mainPositionOffseted;
@@ -1249,6 +1251,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		FrameArchive fa = (FrameArchive)_frame;
 		
 		m_MainCamera.transform.position = fa.position;
+		m_mainPositionOffseted = fa.position;
+		m_mainPosition = fa.position - (Vector3)m_camOffset;
 
 		m_state = fa.m_state;
 		this._onEnterState(m_state);

@@ -211,7 +211,7 @@ public static class BtmUtil
 				float num13 = num9 * num11 + num10 * num12;
 				return num13 >= 1f;
 			}
-			if (_bIncludeExtermity)
+			if (_bIncludeExtermity && _ptx == _sx && _pty == _sy)
 			{
 				return true;
 			}

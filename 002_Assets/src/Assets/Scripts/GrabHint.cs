@@ -222,6 +222,8 @@ public class GrabHint : UnityEngine.MonoBehaviour
     if (_bForce || Visible == true)
     {
       Visible = false;
+      bForbiddenVisible = false;
+      _setCirclesActive(true);
       if (ForbiddenSprite != null)
         ForbiddenSprite.gameObject.SetActive(false);   
       gameObject.SetActive(false);

@@ -107,6 +107,11 @@ public class ProgressTests
 			Assert.DoesNotContain("Exit(Clone)", dumps[3]);
 			Assert.Contains("screenPlay (0, 0) focus=Focused", dumps[3]);
 			Assert.Contains("Loading level 'end2'", dumps[3]);
+
+			// the pad's Start (Escape) held: the menu opens once and stays open
+			output = game.Run("args -unlock-all; " + ToWayOut + "; click level1; wait 300; hold Escape; wait 100; dump; quit");
+			Assert.Equal(1, output.Split("scene 'IngameMenu' loaded").Length - 1);
+			Assert.Contains("\nIngameMenu (0, 0)", output.Split("MonoBehaviourProxy (0, 0)")[1]);
 		}
 	}
 

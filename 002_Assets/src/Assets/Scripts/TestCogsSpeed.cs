@@ -22,7 +22,7 @@ public class TestCogsSpeed : MonoBehaviour
 	void Update ()
     {
         Vector3 eulerAngle = m_cogsPrefab.CogCentral.transform.eulerAngles;
-        float deltaAngle = m_lastEurlerAngle.z - eulerAngle.z;
+        float deltaAngle = Mathf.DeltaAngle(eulerAngle.z, m_lastEurlerAngle.z);
 
         m_lastEurlerAngle = eulerAngle;
 

@@ -85,7 +85,7 @@ public class BtmBlockCollectorFX : MonoBehaviour {
             sprite.transform.localPosition = v;
         }
 
-        _show(false);
+        _show(false, true);
     }
 
     void _show(bool _bVisible, bool _bForced = false)

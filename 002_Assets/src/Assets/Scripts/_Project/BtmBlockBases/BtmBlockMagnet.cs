@@ -82,7 +82,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler {
 			{
 				bIsInArea = true;
 			}
-			else
+			else if( m_areaTargetActor != null )
 			{
 				int targetx = m_areaTargetActor.GlobalCoID - GlobalCoID;
 				int targety = m_areaTargetActor.GlobalLiID - GlobalLiID;

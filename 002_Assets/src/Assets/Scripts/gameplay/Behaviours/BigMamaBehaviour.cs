@@ -15,6 +15,7 @@ public class BigMamaEyeItem
     const float eyeDistTargetSpeed = 0.1f;
     float       eyeDistTarget;
     Vector3     dirTarget;
+    Vector3     dirVelocity;
     Transform   eyInTransform;
     Transform   eyeOutTransform;
 
@@ -27,6 +28,7 @@ public class BigMamaEyeItem
         opened = true ;
         eyeDistTarget = 0;
         dirTarget = Vector3.zero;
+        dirVelocity = Vector3.zero;
     }
 
     public void Close()
@@ -47,7 +49,7 @@ public class BigMamaEyeItem
             dir.z = 0;
             dir.Normalize();
 
-            Vector3.SmoothDamp(dirTarget, dir, ref dirTarget, 1.5f, 0.5f, Time.deltaTime);
+            dirTarget = Vector3.SmoothDamp(dirTarget, dir, ref dirVelocity, 1.5f, 0.5f, Time.deltaTime);
             eyInTransform.localPosition = dirTarget * eyeDistTarget;
 
             // Ramp size

@@ -1343,6 +1343,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
     public virtual void DestroyImmediate()
     {
         Unregister();
+        unregisterTacUpdate();
         if (m_materialBehavior != null)
         {
             m_materialBehavior.DestroyImmediate();

@@ -84,7 +84,10 @@ public class WindTrail
 		if( m_offset != _offset )
 		{
 			m_offset = _offset;
-			Join(m_lastJoinStart.x, m_lastJoinStart.y, m_lastJoinEnd.x, m_lastJoinEnd.y, m_lastMaxDist, true);
+			float endx = m_lastJoinEnd.x;
+			if (m_owner.transform.localScale.x < 0f)
+				endx = m_owner.x + (m_owner.x - endx);
+			Join(m_lastJoinStart.x, m_lastJoinStart.y, endx, m_lastJoinEnd.y, m_lastMaxDist, true);
 		}
 	}
 

@@ -90,12 +90,12 @@ public class PaletteTemplate<Type,Enum> : ScriptableObject
 		if( nextItem < 0 )
 		{
 			nextItem = -nextItem - 1;
-			nextItem %= len-1;
+			nextItem %= len;
 			nextItem = len-1 - nextItem;
 		}
 		else if( nextItem >= len )
 		{ 
-			nextItem %= len-1;
+			nextItem %= len;
 		}
 		
 		return nextItem;

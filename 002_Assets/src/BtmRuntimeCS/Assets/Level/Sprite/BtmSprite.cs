@@ -367,7 +367,10 @@ public class BtmSprite : MonoBehaviour
 
 		m_mesh.RecalculateBounds();
 		m_meshFilter.mesh = m_mesh;
-		m_meshRenderer.material = m_SharedMaterial;
+		if ( m_meshRenderer.sharedMaterial == null )
+		{
+			m_meshRenderer.material = m_SharedMaterial;
+		}
 	}
 	
 	protected virtual void _setColor( Color _color )

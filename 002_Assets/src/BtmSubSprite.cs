@@ -49,10 +49,10 @@ public class BtmSubSprite : BtmSprite
 		if (meshes.Count == 0)
 			return;
 		
-		BtmLevel Level = BtmMain.Instance.Level;
+		BtmLevel Level = BtmMain.Instance != null ? BtmMain.Instance.Level : null;
 		
 		// Avoid "flickering" with missing debug lasers
-		if (Level.GroundSkin != BtmBlockPalette.PaletteSlot.VoidWater && !this.gameObject.activeInHierarchy)
+		if (Level != null && Level.GroundSkin != BtmBlockPalette.PaletteSlot.VoidWater && !this.gameObject.activeInHierarchy)
 			return;
 		
 		_updateScaleWidth ();
@@ -454,7 +454,6 @@ public class BtmSubSprite : BtmSprite
 			mesh.normals = normals;
 		}
 		
-		if (!bExistingMesh)
 		{
 			for(int i = 0; i < colors.Length; i++)
 			{

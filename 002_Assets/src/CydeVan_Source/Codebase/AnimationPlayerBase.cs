@@ -137,8 +137,9 @@ public class AnimationPlayerBase : MonoBehaviour
 	{
 		if (animDoneCallback != null && !IsPlaying(nodeToWatchForCallback))
 		{
-			animDoneCallback();
+			OnAnimDone callback = animDoneCallback;
 			animDoneCallback = null;
+			callback();
 		}
 
 		if (animDoneCallback == null)

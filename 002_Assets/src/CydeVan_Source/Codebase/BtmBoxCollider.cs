@@ -65,7 +65,7 @@ public class BtmBoxCollider : MonoBehaviour {
 
 		if (horizontal == false)
 		{
-			if (myMinBounds.x <= otherMaxBounds.x && otherMaxBounds.x <= myMaxBounds.x)
+			if (myMinBounds.x <= otherMaxBounds.x && otherMinBounds.x <= myMaxBounds.x)
 			{
 				return true;
 			}
@@ -76,7 +76,7 @@ public class BtmBoxCollider : MonoBehaviour {
 		}
 		else
 		{
-			if (myMinBounds.y <= otherMaxBounds.y && otherMaxBounds.y <= myMaxBounds.y)
+			if (myMinBounds.y <= otherMaxBounds.y && otherMinBounds.y <= myMaxBounds.y)
 			{
 				return true;
 			}

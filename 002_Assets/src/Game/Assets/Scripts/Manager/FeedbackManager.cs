@@ -552,6 +552,17 @@ public class FeedbackManager : MonoBehaviour
 				}
 			}
 		}
+
+		for(int i = 0; i < noScreenLoop.Count; ++i)
+		{
+			LoopInstance loop = noScreenLoop[i];
+			if(loop.asset == _loop)
+			{
+				loop.stop(false);
+				noScreenLoop.RemoveAt(i);
+				--i;
+			}
+		}
 	}
 
 	public void								stopAllImmediate()

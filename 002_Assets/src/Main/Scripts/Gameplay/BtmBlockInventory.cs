@@ -32,7 +32,7 @@ public class BtmBlockInventory
 
     public bool IsFull()
     {
-        return (m_itemIDs.Count >= m_owner.MaxItemInInventory);
+        return (m_owner.MaxItemInInventory != 0 && m_itemIDs.Count >= m_owner.MaxItemInInventory);
     }
 
     public bool CanAddItem(int _ID)

@@ -238,7 +238,7 @@ public class BtmHudAlimentaryStack : BtmHudItem {
 	
 	private void _checkUpdateBlinks()
 	{
-		if (BtmMain.Instance.Level.IsInEditMode())
+		if (BtmMain.Instance.Level == null || BtmMain.Instance.Level.IsInEditMode())
 			return;
 
 		if (Controller.IsFull())
@@ -263,7 +263,7 @@ public class BtmHudAlimentaryStack : BtmHudItem {
 			
 			bool fullFlick = false;
 			
-			if (!BtmMain.Instance.Level.IsInEditMode())
+			if (BtmMain.Instance.Level != null && !BtmMain.Instance.Level.IsInEditMode())
 			{
                 fullFlick = m_dockBar.Full;
 			}

@@ -25,6 +25,8 @@ public class SlimeMaterialBehavior : MaterialBehavior {
 	// INIT
 	protected override void Init () { 
 		
+		m_splashRewindMask = 0f;
+		
 		// Initialise Element
 		if (m_owner.Material == eMaterial.SlimeFire) {
 			Element = eElement.Fire;

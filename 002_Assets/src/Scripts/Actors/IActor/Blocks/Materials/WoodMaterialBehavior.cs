@@ -55,7 +55,7 @@ public class WoodMaterialBehavior : MaterialBehavior {
 			return;
 		}
 		if (!m_bFire) { 
-			if (_element == eElement.Fire && _sourceOrNil.ID == m_owner.ID) {
+			if (_element == eElement.Fire && _sourceOrNil != null && _sourceOrNil.ID == m_owner.ID) {
 				_startFire();
 			}
 		}

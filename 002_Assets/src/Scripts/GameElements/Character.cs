@@ -175,7 +175,7 @@ public abstract class Character : ActorBase {
     public void ChangeWalkingDir(int _dir) {
         if(_dir != 0) {
             m_factorMoves = Vector2.one;
-            m_factorMoves.x = _dir > 0 ? 1 : -1;
+            m_factorDirectionMoves.x = _dir > 0 ? 1 : -1;
             _checkOrientationScale();
         }
     }

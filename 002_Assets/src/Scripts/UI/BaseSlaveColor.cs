@@ -55,6 +55,7 @@ public abstract class BaseSlaveColor : BaseMonoBehaviour {
 	}
 
 	public void fade(float _duration, float _fromAlpha, float _toAlpha) {
+		StopAllCoroutines();
 		StartCoroutine(fadeCoroutine(_duration, _fromAlpha, _toAlpha));
 	}
 

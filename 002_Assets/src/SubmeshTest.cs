@@ -82,6 +82,9 @@ public class SubmeshTest : MonoBehaviour
 	
 	public void _updateOrientation()
 	{
+		if (subSprite == null)
+			return;
+		
 		Vector2 direction = end - start;
 		
 		direction.Normalize();

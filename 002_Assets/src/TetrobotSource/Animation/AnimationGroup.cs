@@ -150,8 +150,6 @@ public class AnimationGroupWithDelay : AnimationGroup
 	public bool waitForEnd;
 	public float delay;
 
-	private static AnimationNode[] nodesByLength;
-
 	public WaitForSeconds playAndWait(bool _reverse = false)
 	{
 		play(_reverse);
@@ -178,7 +176,7 @@ public class AnimationGroupWithDelay : AnimationGroup
 		if (nodes.Length == 0)
 			yield break;
 
-		nodesByLength = (AnimationNode[])nodes.Clone();
+		AnimationNode[] nodesByLength = (AnimationNode[])nodes.Clone();
 		Array.Sort(nodesByLength, (_a, _b) => -_a.length.CompareTo(_b.length));
 
 		AnimationNode n0 = nodesByLength[0];

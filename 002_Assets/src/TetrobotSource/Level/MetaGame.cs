@@ -61,7 +61,10 @@ public class LevelInfo
 
 	public LevelInfo clone ()
 	{
-		return new LevelInfo(chapterIndex, chapterSave, levelIndex, levelSave);
+		LevelInfo copy = (LevelInfo)MemberwiseClone();
+		copy.mayaPicturesUnlocked = new List<int>(mayaPicturesUnlocked);
+		copy.achievementsUnlocked = new List<int>(achievementsUnlocked);
+		return copy;
 	}
 }
 

@@ -107,7 +107,7 @@ public class InGameCursor : BaseMonoBehaviour {
         bool showMouseCursor = Manager.input.isInMenu;
         mouseCursorVisible = showMouseCursor;
         classicCursorVisible = !showMouseCursor;
-        classicCellVisible = (showMouseCursor && !Manager.input.classicPaused);
+        classicCellVisible = (!showMouseCursor && !Manager.input.classicPaused);
     }
 
     private void updateClassicCellPosition(float _smooth) {

@@ -527,7 +527,10 @@ public class BtmBlockManager : IDisposable
                 }
                 if(stopper == _block)
                 {
-                    _releaseMoveInfo( ref info );
+                    if( toAdd == true )
+                        _releaseMoveInfo( ref info );
+                    else
+                        _removeMovingBlockDeferred( _block );
                     return;
                 }
             }

@@ -136,6 +136,10 @@ public class AudioManager : MonoBehaviour
         {
             slot.update();
         }
+        foreach (AudioSlot slot in slotsBgm)
+        {
+            slot.update();
+        }
         updateVolume();
 
         audioLoopPlayingThisFrame.Clear();
@@ -679,8 +683,15 @@ public class AudioManager : MonoBehaviour
                 NodeInstance nodeData = nodeInstances[i];
                 if (nodeData.asset == audioNode)
                 {
-                    nodeData.copySlotAndClip(out sharedSlot, out sharedClip);
-                    return true;
+                    AudioSlot candidateSlot;
+                    AudioClip candidateClip;
+                    nodeData.copySlotAndClip(out candidateSlot, out candidateClip);
+                    if (null != candidateSlot && candidateSlot.isUsed)
+                    {
+                        sharedSlot = candidateSlot;
+                        sharedClip = candidateClip;
+                        return true;
+                    }
                 }
             }
 

@@ -22,9 +22,9 @@ public class MergedMesh
 
     public void clear()
     {
-        vertices = null;
-        uvs = null;
-        triangles = null;
+        vertices = new Vector3[0];
+        uvs = new Vector2[0];
+        triangles = new int[0];
     }
 
     public void append(Vector3[] _addedVertices, Vector2[] _addedUVs, int[] _addedTriangles, Vector3 _offset)

@@ -13,6 +13,9 @@ public class EditorButtonManager : BaseButtonManager {
     public float notMouseOverAlpha = 0.5f;
     public float classicSchemeAlpha = 0.5f;
 
+    // Whether the gamepad Start button was held during the previous check.
+    private bool startWasPressed;
+
     protected void Awake() {
         for (int i = 0; i < buttons.Length; i++) {
             buttons[i].manager = this;
@@ -38,7 +41,10 @@ public class EditorButtonManager : BaseButtonManager {
         }
         if (!show) return;
 
-        if (Input.GetKeyUp(KeyCode.Escape) || Manager.action.isPressed(XboxInput.ButtonStart) && !MenuManager.popupVisible) {
+        bool startPressed = Manager.action.isPressed(XboxInput.ButtonStart);
+        bool startJustPressed = startPressed && !startWasPressed;
+        startWasPressed = startPressed;
+        if (Input.GetKeyUp(KeyCode.Escape) || startJustPressed && !MenuManager.popupVisible) {
             main.toggleIngameMenu();
         }
 

@@ -174,12 +174,12 @@ public class BtmBlockPalette : ScriptableObject
         if (nextItem < 0)
         {
             nextItem = -nextItem - 1;
-            nextItem %= len - 1;
+            nextItem %= len;
             nextItem = len - 1 - nextItem;
         }
         else if (nextItem >= len)
         {
-            nextItem %= len - 1;
+            nextItem %= len;
         }
 
         return nextItem;

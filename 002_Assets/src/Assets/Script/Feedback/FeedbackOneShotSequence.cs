@@ -24,14 +24,14 @@ public class FeedbackOneShotSequence : BaseScriptableObject
         }
     }
 
-    public static void IncreaseShaderCounter(eSequenceID _id)
+    public static void IncreaseSharedCounter(eSequenceID _id)
     {
         int count;
         SequenceSharedCounter.TryGetValue(_id, out count);
         SequenceSharedCounter[_id] = count + 1;
     }
 
-    public static int GetShaderCounter(eSequenceID _id)
+    public static int GetSharedCounter(eSequenceID _id)
     {
         int count;
         SequenceSharedCounter.TryGetValue(_id, out count);
@@ -40,11 +40,11 @@ public class FeedbackOneShotSequence : BaseScriptableObject
 
     public void Play()
     {
-        int count = GetShaderCounter(sequenceID);
+        int count = GetSharedCounter(sequenceID);
         if (count < sequence.Length)
         {
             Manager.feedback.play(sequence[count]);
         }
-        IncreaseShaderCounter(sequenceID);
+        IncreaseSharedCounter(sequenceID);
     }
 }

@@ -157,10 +157,10 @@ public class ParticleManager : MonoBehaviour
         if (_oneshot.particleSystem)
         {
             ParticleSystem part = null;
-            Stack<OneshotInstance> pullInstance;
-            if(particlesOneshotPools.TryGetValue(_oneshot, out pullInstance) && pullInstance.Count > 0)
+            Stack<OneshotInstance> poolInstances;
+            if(particlesOneshotPools.TryGetValue(_oneshot, out poolInstances) && poolInstances.Count > 0)
             {
-                instance = pullInstance.Pop();
+                instance = poolInstances.Pop();
                 part = instance.particle;
                 Transform tr = part.gameObject.transform;
                 tr.position = _position;
@@ -187,10 +187,10 @@ public class ParticleManager : MonoBehaviour
     public LoopInstance play(ParticleLoop _loop, Vector3 _position, Quaternion _rotation, int _layer)
     {
         LoopInstanceInternal instance = null;
-        Stack<LoopInstanceInternal> pullInstance;
-        if (particlesLoopPools.TryGetValue(_loop, out pullInstance) && pullInstance.Count > 0)
+        Stack<LoopInstanceInternal> poolInstances;
+        if (particlesLoopPools.TryGetValue(_loop, out poolInstances) && poolInstances.Count > 0)
         {
-            instance = pullInstance.Pop();
+            instance = poolInstances.Pop();
         }
         if (instance == null)
         {
@@ -285,16 +285,16 @@ public class ParticleManager : MonoBehaviour
                 {
                     LoopInstanceInternal inst = toPoolLoop[i];                   
                     playingLoops.Remove(inst);
-                    Stack<LoopInstanceInternal> pullInstance;
-                    if (particlesLoopPools.TryGetValue(inst.asset, out pullInstance))
+                    Stack<LoopInstanceInternal> poolInstances;
+                    if (particlesLoopPools.TryGetValue(inst.asset, out poolInstances))
                     {
-                        pullInstance.Push(inst);
+                        poolInstances.Push(inst);
                     }
                     else
                     {
-                        pullInstance = new Stack<LoopInstanceInternal>(10);
-                        pullInstance.Push(inst);
-                        particlesLoopPools.Add(inst.asset, pullInstance);
+                        poolInstances = new Stack<LoopInstanceInternal>(10);
+                        poolInstances.Push(inst);
+                        particlesLoopPools.Add(inst.asset, poolInstances);
                     }
                 }
                 toPoolLoop.Clear();
@@ -322,17 +322,17 @@ public class ParticleManager : MonoBehaviour
                 {
                     OneshotInstance inst = toPoolOneshot[i];
                     playingParticlesOneshot.Remove(inst);
-                    Stack<OneshotInstance> pullInstance;
+                    Stack<OneshotInstance> poolInstances;
 
-                    if (particlesOneshotPools.TryGetValue(inst.asset, out pullInstance))
+                    if (particlesOneshotPools.TryGetValue(inst.asset, out poolInstances))
                     {
-                        pullInstance.Push(inst);
+                        poolInstances.Push(inst);
                     }
                     else
                     {
-                        pullInstance = new Stack<OneshotInstance>(10);
-                        pullInstance.Push(inst);
-                        particlesOneshotPools.Add(inst.asset,pullInstance);
+                        poolInstances = new Stack<OneshotInstance>(10);
+                        poolInstances.Push(inst);
+                        particlesOneshotPools.Add(inst.asset,poolInstances);
                     }          
                 }
                 toPoolOneshot.Clear();

@@ -56,28 +56,28 @@ public class FireDecorator : MonoBehaviour
 
     public void UpdateCursor(float t)
     {
-        float num = Mathf.Clamp(t * 3f, 0f, 1f);
-        float num2 = Mathf.Clamp((t - 0.33333334f) * 3f, 0f, 1f);
-        float num3 = Mathf.Clamp((t - 0.6666667f) * 3f, 0f, 1f);
+        float t1 = Mathf.Clamp(t * 3f, 0f, 1f);
+        float t2 = Mathf.Clamp((t - _1over3) * 3f, 0f, 1f);
+        float t3 = Mathf.Clamp((t - _2over3) * 3f, 0f, 1f);
         Color color = this.S1.color;
-        color.a = num;
+        color.a = t1;
         this.S1.color = color;
         color = this.S2.color;
-        color.a = Mathf.Lerp(this.S2startAlpha, 1f, num2) * ((!((double)num2 <= 0.0)) ? 1f : 0f);
+        color.a = Mathf.Lerp(this.S2startAlpha, 1f, t2) * ((!((double)t2 <= 0.0)) ? 1f : 0f);
         this.S2.color = color;
         color = this.S3.color;
-        color.a = Mathf.Lerp(this.S3startAlpha, 1f, num3) * ((!((double)num3 <= 0.0)) ? 1f : 0f);
+        color.a = Mathf.Lerp(this.S3startAlpha, 1f, t3) * ((!((double)t3 <= 0.0)) ? 1f : 0f);
         this.S3.color = color;
         Vector3 scale = this.S1.scale;
-        scale.x = Mathf.Lerp(this.S1startScale, 1f, num);
+        scale.x = Mathf.Lerp(this.S1startScale, 1f, t1);
         scale.y = scale.x;
         this.S1.scale = scale;
         scale = this.S2.scale;
-        scale.x = Mathf.Lerp(this.S2startScale, 1f, num2);
+        scale.x = Mathf.Lerp(this.S2startScale, 1f, t2);
         scale.y = scale.x;
         this.S2.scale = scale;
         scale = this.S3.scale;
-        scale.x = Mathf.Lerp(this.S3startScale, 1f, num3);
+        scale.x = Mathf.Lerp(this.S3startScale, 1f, t3);
         scale.y = scale.x;
         this.S3.scale = scale;
     }

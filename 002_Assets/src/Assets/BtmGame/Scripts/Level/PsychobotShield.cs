@@ -19,24 +19,24 @@ public class PsychobotShield : BaseMonoBehaviour
         {
             PsychobotShieldItem psychobotShieldItem = UnityEngine.Object.Instantiate(this.ItemPrefab) as PsychobotShieldItem;
             psychobotShieldItem.transform.parent = base.transform;
-            Vector3 zero = Vector3.zero;
+            Vector3 localEulers = Vector3.zero;
             switch (i)
             {
             case 0:
-                zero = new Vector3(0f, 0f, -90f);
+                localEulers = new Vector3(0f, 0f, -90f);
                 break;
             case 1:
-                zero = new Vector3(0f, 0f, 90f);
+                localEulers = new Vector3(0f, 0f, 90f);
                 break;
             case 2:
-                zero = new Vector3(0f, 0f, 0f);
+                localEulers = new Vector3(0f, 0f, 0f);
                 break;
             case 3:
-                zero = new Vector3(0f, 0f, 180f);
+                localEulers = new Vector3(0f, 0f, 180f);
                 break;
             }
             psychobotShieldItem.transform.localPosition = Vector3.zero;
-            psychobotShieldItem.transform.localEulerAngles = zero;
+            psychobotShieldItem.transform.localEulerAngles = localEulers;
             psychobotShieldItem.shield = this;
             psychobotShieldItem.dirId = i;
             this.shields[i] = psychobotShieldItem;
@@ -56,31 +56,31 @@ public class PsychobotShield : BaseMonoBehaviour
     {
         if (_block != null)
         {
-            int num = 4;
-            float num2 = _block.x - this.Owner.x;
-            float num3 = _block.y - this.Owner.y;
-            if (Mathf.Abs(num2) > Mathf.Abs(num3))
+            int dirId = 4;
+            float dx = _block.x - this.Owner.x;
+            float dy = _block.y - this.Owner.y;
+            if (Mathf.Abs(dx) > Mathf.Abs(dy))
             {
-                if (num2 < 0f)
+                if (dx < 0f)
                 {
-                    num = 2;
+                    dirId = 2;
                 }
-                else if (num2 > 0f)
+                else if (dx > 0f)
                 {
-                    num = 3;
+                    dirId = 3;
                 }
             }
-            else if (num3 < 0f)
+            else if (dy < 0f)
             {
-                num = 1;
+                dirId = 1;
             }
-            else if (num3 > 0f)
+            else if (dy > 0f)
             {
-                num = 0;
+                dirId = 0;
             }
-            if (num != 4)
+            if (dirId != 4)
             {
-                this.shields[num].impulseBlock(_block, _splashImpulse);
+                this.shields[dirId].impulseBlock(_block, _splashImpulse);
             }
         }
     }

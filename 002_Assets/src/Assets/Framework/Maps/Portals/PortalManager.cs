@@ -117,8 +117,8 @@ public class BtmPortalManager
 
             int affectedLen = m_level.GetActorGridAlignedThisFrameListCount();
             ActorBase affectedActor;
-            int affectedGlobalLi;
-            int affectedGlobalCo;
+            int affectedDirx;
+            int affectedDiry;
             BtmBlockBase.eBlockState affectedState;
 
             // re-send feedback for obtrused every frame until its resolved, that or ad a callback here.
@@ -138,12 +138,12 @@ public class BtmPortalManager
                 Portal sourcePortal;
                 for (int a = 0; a < affectedLen; a++)
                 {
-                    m_level.GetActorGridAlignedThisFrameList(a, out affectedActor, out affectedGlobalLi, out affectedGlobalCo, out affectedState);
+                    m_level.GetActorGridAlignedThisFrameList(a, out affectedActor, out affectedDirx, out affectedDiry, out affectedState);
                     sourcePortal = _getPortalAt(affectedActor.GlobalLiID, affectedActor.GlobalCoID);
 
                     if (sourcePortal)
                     {
-                        sourcePortal.TryAbsorb(affectedActor, affectedGlobalLi, affectedGlobalCo, affectedState);
+                        sourcePortal.TryAbsorb(affectedActor, affectedDirx, affectedDiry, affectedState);
                     }
                 }
             }

@@ -89,7 +89,7 @@ public class LaserTrail
                 if (this.m_bActive)
                 {
                     this._setReachedActor(null);
-                    this.m_glowTime = Random.value * 2f * 3.1415927f;
+                    this.m_glowTime = Random.value * 2f * Mathf.PI;
                     this.m_trail.SetScaleWidthTarget(1f, BtmMain.Instance.GameplayTable.LaserScaleSpeedAppearing, this.EditorPreview);
                     this.m_trail.Show();
                 }
@@ -184,11 +184,11 @@ public class LaserTrail
         {
             return true;
         }
-        if (_actor.ID == 30)
+        if (_actor.ID == (int)BtmBlockPalette.PaletteSlot.Portal)
         {
             return true;
         }
-        if (_actor.ID == 16)
+        if (_actor.ID == (int)BtmBlockPalette.PaletteSlot.Psychobot)
         {
             _actor.OnElementContact(this.m_blockStart ?? this.m_owner, eElement.LaserBeam, this.m_dirx, this.m_diry);
             return true;
@@ -202,13 +202,13 @@ public class LaserTrail
         {
             if (this.m_trail != null && this.m_trail.Visible)
             {
-                bool flag = this.m_trail.AutoHide();
-                if (this.m_parent == null && flag)
+                bool bHidden = this.m_trail.AutoHide();
+                if (this.m_parent == null && bHidden)
                 {
                     this._setReachedActor(null);
                     this._hideChildRecurse(true);
                 }
-                return !flag;
+                return !bHidden;
             }
             if (this.m_parent != null)
             {
@@ -290,9 +290,9 @@ public class LaserTrail
             this.m_trail.SetColor(this.m_color);
             this.m_uvOffset += Time.deltaTime * this.m_uvScrollSpeed;
             this.m_trail.SetUVoffset(this.m_uvOffset);
-            float num3;
-            float num4;
-            BeamImpact beamImpact = (this.m_parent == null) ? this.m_startImpact : null;
+            float endx;
+            float endy;
+            BeamImpact startImpact = (this.m_parent == null) ? this.m_startImpact : null;
             BeamImpact endImpact = this.m_endImpact;
             this.m_trail.CheckVoidOffset(this.goThroughWater);
             this.m_trail.SetCustomEndingDepth(0f);
@@ -325,10 +325,10 @@ public class LaserTrail
                     this.m_trail.SetCustomEndingDepth(firstActorInDirection.VisualBase.position.z - 0.01f);
                     if (_bEditorUpdate && this.m_child != null)
                     {
-                        int num = 0;
-                        int num2 = 0;
-                        ((BtmBlockLaserMirror)firstActorInDirection).Reflect(this.m_dirx, this.m_diry, ref num, ref num2, true);
-                        this.m_child.CheckEditorOrientation(num, num2);
+                        int outDirx = 0;
+                        int outDiry = 0;
+                        ((BtmBlockLaserMirror)firstActorInDirection).Reflect(this.m_dirx, this.m_diry, ref outDirx, ref outDiry, true);
+                        this.m_child.CheckEditorOrientation(outDirx, outDiry);
                     }
                 }
                 else
@@ -338,30 +338,30 @@ public class LaserTrail
                 }
                 cx = Mathf.Abs(this.m_blockStart.x - cx);
                 cy = Mathf.Abs(this.m_blockStart.y - cy);
-                num3 = this.m_blockStart.x + (float)this.m_dirx * cx;
-                num4 = this.m_blockStart.y + (float)this.m_diry * cy;
+                endx = this.m_blockStart.x + (float)this.m_dirx * cx;
+                endy = this.m_blockStart.y + (float)this.m_diry * cy;
             }
             else
             {
                 BtmLevelScreen lastScreenInDirection = this.m_owner.Level.GetLastScreenInDirection(this.m_blockStart.GlobalLiID, this.m_blockStart.GlobalCoID, this.m_dirx, this.m_diry);
-                float num5;
-                float num6;
-                float num7;
+                float bound;
+                float dx;
+                float dy;
                 if (lastScreenInDirection != null)
                 {
-                    num5 = lastScreenInDirection.GetBoundInDirID(ActorBase.DirIdFromDirxDiry(this.m_dirx, this.m_diry));
-                    num6 = (num5 - this.m_blockStart.x) * Mathf.Abs((float)this.m_dirx);
-                    num7 = (num5 - this.m_blockStart.y) * Mathf.Abs((float)this.m_diry);
-                    num3 = this.m_blockStart.x + num6;
-                    num4 = this.m_blockStart.y + num7;
+                    bound = lastScreenInDirection.GetBoundInDirID(ActorBase.DirIdFromDirxDiry(this.m_dirx, this.m_diry));
+                    dx = (bound - this.m_blockStart.x) * Mathf.Abs((float)this.m_dirx);
+                    dy = (bound - this.m_blockStart.y) * Mathf.Abs((float)this.m_diry);
+                    endx = this.m_blockStart.x + dx;
+                    endy = this.m_blockStart.y + dy;
                 }
                 else
                 {
-                    num3 = this.m_blockStart.x + (float)this.m_dirx * 1f * (float)this.m_owner.Level.FullScreenW;
-                    num4 = this.m_blockStart.y + (float)this.m_diry * 1f * (float)this.m_owner.Level.FullScreenH;
+                    endx = this.m_blockStart.x + (float)this.m_dirx * 1f * (float)this.m_owner.Level.FullScreenW;
+                    endy = this.m_blockStart.y + (float)this.m_diry * 1f * (float)this.m_owner.Level.FullScreenH;
                 }
             }
-            this.m_trail.Join(this.m_blockStart.x, this.m_blockStart.y, num3, num4, 0f, false, endImpact, beamImpact);
+            this.m_trail.Join(this.m_blockStart.x, this.m_blockStart.y, endx, endy, 0f, false, endImpact, startImpact);
             if (this.m_reachedActor != firstActorInDirection || this._reachedActorNeedReflect(firstActorInDirection))
             {
                 this._setReachedActor(firstActorInDirection);
@@ -371,16 +371,16 @@ public class LaserTrail
                 }
                 else
                 {
-                    if (this.m_reachedActor.ID == 8)
+                    if (this.m_reachedActor.ID == BlockMirrorID)
                     {
                         BtmBlockLaserMirror reachedActor = (BtmBlockLaserMirror)this.m_reachedActor;
-                        int num = 0;
-                        int num2 = 0;
-                        if (reachedActor.Reflect(this.m_dirx, this.m_diry, ref num, ref num2, false))
+                        int outDirx = 0;
+                        int outDiry = 0;
+                        if (reachedActor.Reflect(this.m_dirx, this.m_diry, ref outDirx, ref outDiry, false))
                         {
                             this._checkChildCreated();
                             this._hideChildRecurse(false);
-                            this.m_child.Attach(reachedActor, num, num2);
+                            this.m_child.Attach(reachedActor, outDirx, outDiry);
                             this.m_child.Trail.AddStartOffset(true);
                             this.m_child.Trail.SetCustomStartingDepth(reachedActor.VisualBase.position.z - 0.01f);
                             this.m_child.Active = true;
@@ -418,18 +418,18 @@ public class LaserTrail
 
     protected bool _reachedActorNeedReflect(ActorBase _actor)
     {
-        if (_actor != null && _actor.ID == 8)
+        if (_actor != null && _actor.ID == BlockMirrorID)
         {
             BtmBlockLaserMirror btmBlockLaserMirror = (BtmBlockLaserMirror)_actor;
-            bool flag = btmBlockLaserMirror.CanReflect(this.m_dirx, this.m_diry, false);
+            bool bCanReflect = btmBlockLaserMirror.CanReflect(this.m_dirx, this.m_diry, false);
             if (this.m_child == null || !this.m_child.Trail.Visible)
             {
-                if (flag)
+                if (bCanReflect)
                 {
                     return true;
                 }
             }
-            if (this.m_child != null && this.m_child.Trail.Visible && !flag)
+            if (this.m_child != null && this.m_child.Trail.Visible && !bCanReflect)
             {
                 return true;
             }
@@ -505,29 +505,29 @@ public class LaserTrail
     {
         if (this.m_owner.Level == null)
         {
-            return 3.40282347E+38f;
+            return float.MaxValue;
         }
-        if (!this.m_owner.Level.CurrentScreen.Contains((float)this.m_owner.x, (float)this.m_owner.y))
+        if (!this.m_owner.Level.CurrentScreen.Contains(this.m_owner.x, this.m_owner.y))
         {
-            return 3.40282347E+38f;
+            return float.MaxValue;
         }
         Psychobot mainPlayer = this.m_owner.Level.Main.MainPlayer;
-        float num = 3.40282347E+38f;
+        float minDist = float.MaxValue;
         for (LaserTrail laserTrail = this; laserTrail != null && laserTrail.Trail != null && laserTrail.Trail.Visible; laserTrail = laserTrail.m_child)
         {
             WindTrail trail = laserTrail.Trail;
-            float num2 = ActorBase.DistanceFromTrail(_node, trail.StartX, trail.StartY, trail.EndX, trail.EndY, laserTrail.AttachDirection, mainPlayer);
-            if (num2 < num)
+            float dist = ActorBase.DistanceFromTrail(_node, trail.StartX, trail.StartY, trail.EndX, trail.EndY, laserTrail.AttachDirection, mainPlayer);
+            if (dist < minDist)
             {
-                num = num2;
+                minDist = dist;
             }
         }
-        return num;
+        return minDist;
     }
 
     public int GetBeamCount()
     {
-        int num = 0;
+        int count = 0;
         LaserTrail laserTrail = this;
         if (!laserTrail.Active)
         {
@@ -535,7 +535,7 @@ public class LaserTrail
         }
         do
         {
-            num++;
+            count++;
             laserTrail = laserTrail.m_child;
             if (laserTrail != null && !laserTrail.Active)
             {
@@ -543,7 +543,7 @@ public class LaserTrail
             }
         }
         while (laserTrail != null);
-        return num;
+        return count;
     }
 
     public LaserTrail GetChildBeamFromId(int _beamId)
@@ -552,13 +552,13 @@ public class LaserTrail
         {
             return this;
         }
-        int num = 0;
+        int index = 0;
         LaserTrail laserTrail = this;
         do
         {
-            num++;
+            index++;
             laserTrail = laserTrail.m_child;
-            if (num == _beamId)
+            if (index == _beamId)
             {
                 return laserTrail;
             }

@@ -30,30 +30,30 @@ public class BtmParticleEmitter : MonoBehaviour
             this.position = new Vector2(UnityEngine.Random.Range(this.emitter.bounds.min.x, this.emitter.bounds.max.x), UnityEngine.Random.Range(this.emitter.bounds.min.y, this.emitter.bounds.max.y));
             this.radius = UnityEngine.Random.Range(this.emitter.MinRadius, this.emitter.MaxRadius);
             this.velocity = new Vector2(UnityEngine.Random.Range(this.emitter.minVelocity.x, this.emitter.maxVelocity.x), UnityEngine.Random.Range(this.emitter.minVelocity.y, this.emitter.maxVelocity.y));
-            int num = id * 4;
-            int num2 = id * 4 + 1;
-            int num3 = id * 4 + 2;
-            int num4 = id * 4 + 3;
-            this.emitter.vertices[num].x = this.position.x - this.radius;
-            this.emitter.vertices[num].y = this.position.y - this.radius;
-            this.emitter.vertices[num2].x = this.position.x + this.radius;
-            this.emitter.vertices[num2].y = this.position.y - this.radius;
-            this.emitter.vertices[num3].x = this.position.x + this.radius;
-            this.emitter.vertices[num3].y = this.position.y + this.radius;
-            this.emitter.vertices[num4].x = this.position.x - this.radius;
-            this.emitter.vertices[num4].y = this.position.y + this.radius;
-            this.emitter.uvs[num].x = 0f;
-            this.emitter.uvs[num].y = 0f;
-            this.emitter.uvs[num2].x = 1f;
-            this.emitter.uvs[num2].y = 0f;
-            this.emitter.uvs[num3].x = 1f;
-            this.emitter.uvs[num3].y = 1f;
-            this.emitter.uvs[num4].x = 0f;
-            this.emitter.uvs[num4].y = 1f;
-            this.emitter.colors[num] = Color.white;
-            this.emitter.colors[num2] = Color.white;
-            this.emitter.colors[num3] = Color.white;
-            this.emitter.colors[num4] = Color.white;
+            int v0 = id * 4;
+            int v1 = id * 4 + 1;
+            int v2 = id * 4 + 2;
+            int v3 = id * 4 + 3;
+            this.emitter.vertices[v0].x = this.position.x - this.radius;
+            this.emitter.vertices[v0].y = this.position.y - this.radius;
+            this.emitter.vertices[v1].x = this.position.x + this.radius;
+            this.emitter.vertices[v1].y = this.position.y - this.radius;
+            this.emitter.vertices[v2].x = this.position.x + this.radius;
+            this.emitter.vertices[v2].y = this.position.y + this.radius;
+            this.emitter.vertices[v3].x = this.position.x - this.radius;
+            this.emitter.vertices[v3].y = this.position.y + this.radius;
+            this.emitter.uvs[v0].x = 0f;
+            this.emitter.uvs[v0].y = 0f;
+            this.emitter.uvs[v1].x = 1f;
+            this.emitter.uvs[v1].y = 0f;
+            this.emitter.uvs[v2].x = 1f;
+            this.emitter.uvs[v2].y = 1f;
+            this.emitter.uvs[v3].x = 0f;
+            this.emitter.uvs[v3].y = 1f;
+            this.emitter.colors[v0] = Color.white;
+            this.emitter.colors[v1] = Color.white;
+            this.emitter.colors[v2] = Color.white;
+            this.emitter.colors[v3] = Color.white;
         }
 
         public void Update(float _dt)
@@ -75,19 +75,19 @@ public class BtmParticleEmitter : MonoBehaviour
             {
                 this.position.y = this.emitter.bounds.max.y;
             }
-            int num = this.id * 4;
-            int num2 = this.id * 4 + 1;
-            int num3 = this.id * 4 + 2;
-            int num4 = this.id * 4 + 3;
-            float num5 = this.radius * this.emitter.nextRandomValue();
-            this.emitter.vertices[num].x = this.position.x - num5;
-            this.emitter.vertices[num].y = this.position.y - num5;
-            this.emitter.vertices[num2].x = this.position.x + num5;
-            this.emitter.vertices[num2].y = this.position.y - num5;
-            this.emitter.vertices[num3].x = this.position.x + num5;
-            this.emitter.vertices[num3].y = this.position.y + num5;
-            this.emitter.vertices[num4].x = this.position.x - num5;
-            this.emitter.vertices[num4].y = this.position.y + num5;
+            int v0 = this.id * 4;
+            int v1 = this.id * 4 + 1;
+            int v2 = this.id * 4 + 2;
+            int v3 = this.id * 4 + 3;
+            float scaledRadius = this.radius * this.emitter.nextRandomValue();
+            this.emitter.vertices[v0].x = this.position.x - scaledRadius;
+            this.emitter.vertices[v0].y = this.position.y - scaledRadius;
+            this.emitter.vertices[v1].x = this.position.x + scaledRadius;
+            this.emitter.vertices[v1].y = this.position.y - scaledRadius;
+            this.emitter.vertices[v2].x = this.position.x + scaledRadius;
+            this.emitter.vertices[v2].y = this.position.y + scaledRadius;
+            this.emitter.vertices[v3].x = this.position.x - scaledRadius;
+            this.emitter.vertices[v3].y = this.position.y + scaledRadius;
         }
     }
 
@@ -365,12 +365,12 @@ public class BtmParticleEmitter : MonoBehaviour
 
     private void Update()
     {
-        float num = Time.deltaTime;
-        float num2 = num * this.speedMoveFactor;
-        float num3 = num * this.speedScaleFactor;
+        float dt = Time.deltaTime;
+        float moveDt = dt * this.speedMoveFactor;
+        float scaleDt = dt * this.speedScaleFactor;
         for (int i = 0; i < this.randomizerTime.Length; i++)
         {
-            this.randomizerTime[i] += num3;
+            this.randomizerTime[i] += scaleDt;
             this.randomizerValue[i] = Mathf.Lerp(this.MinMaxScaleFactor.x, this.MinMaxScaleFactor.y, Mathf.Sin(this.randomizerTime[i]) * 0.5f + 0.5f);
         }
         if (this.particles != null)
@@ -379,7 +379,7 @@ public class BtmParticleEmitter : MonoBehaviour
             {
                 if (this.particles[j] != null)
                 {
-                    this.particles[j].Update(num2);
+                    this.particles[j].Update(moveDt);
                 }
             }
             this.mesh.vertices = this.vertices;

@@ -26,7 +26,7 @@ public static class InputUtility
     {
         for(int i = 0; i < 20; i++)
         {
-            KeyCode input = (KeyCode)(330 + i);
+            KeyCode input = KeyCode.JoystickButton0 + i;
             if(Input.GetKeyDown(input)) 
             {
                 return input;

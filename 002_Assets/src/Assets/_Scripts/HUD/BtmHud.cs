@@ -24,7 +24,7 @@ public class BtmHud
 		_camera.AddChildHud(m_hudRootTR);
 		m_hudRootTR.localPosition = Vector3.zero;
 		
-		m_hudRoot.layer = 8;
+		m_hudRoot.layer = BtmGlobalValues.LayerHUD;
 		
 		m_camera = _camera;
 	}

@@ -183,7 +183,7 @@ public class BtmGameProfile {
     }
 
     var memoryBarUnlock = true;
-    for ( int i = 0; i < 3; ++i ) {
+    for ( int i = 0; i < MetaGame.memoryBlocksPerLevel; ++i ) {
       if ( _inventory.GetMemoryBlock( i ) ) {
         levelSave.memoryBlockUnlocks[ i ] = true;
       } else {
@@ -412,7 +412,7 @@ public class BtmGameProfile {
     }
 
     public void synchronize() {
-      Array.Resize( ref this.array, 63 );
+      Array.Resize( ref this.array, BtmBlockPalette.NumSlots );
 
       var blockPalette = MetaGame.blockPalette;
       for ( int i = 0; i < this.array.Length; ++i ) {

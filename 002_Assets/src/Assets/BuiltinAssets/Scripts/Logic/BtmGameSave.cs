@@ -172,7 +172,7 @@ public static class BtmGameSave {
     if ( level == null ) {
       level = new LevelSave();
       level.id  = _id;
-      level.memoryBlockUnlocks = new bool[3];
+      level.memoryBlockUnlocks = new bool[MetaGame.memoryBlocksPerLevel];
       communityLevels.Add( level );
     }
 
@@ -189,7 +189,7 @@ public static class BtmGameSave {
       } break;
     case LevelGoal.MemoryBlocks : {
         var memoryBarUnlock = true;
-        for ( int i = 0; i < 3; ++i ) {
+        for ( int i = 0; i < MetaGame.memoryBlocksPerLevel; ++i ) {
           if ( _inventory.GetMemoryBlock( i ) ) {
             levelSave.memoryBlockUnlocks[ i ] = true;
           } else {
@@ -205,13 +205,13 @@ public static class BtmGameSave {
         if ( _inventory.HasBonusKey() ) {
           levelSave.memoryBarUnlock = true;
         }
-        for ( int i = 0; i < 3; ++i ) {
+        for ( int i = 0; i < MetaGame.memoryBlocksPerLevel; ++i ) {
           levelSave.memoryBlockUnlocks[ i ] = false;
         }
       } break;
     case LevelGoal.BigMama      : {
         levelSave.memoryBarUnlock = true;
-        for ( int i = 0; i < 3; ++i ) {
+        for ( int i = 0; i < MetaGame.memoryBlocksPerLevel; ++i ) {
           levelSave.memoryBlockUnlocks[ i ] = false;
         }
       } break;

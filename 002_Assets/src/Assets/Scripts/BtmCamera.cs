@@ -818,13 +818,13 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 	{
 		if (_speed > 0)
 		{
-			m_helperPosTo = m_mainPosition;
-			m_helperPosFrom = m_helperPosTo;
+			m_helperPosFrom = m_mainPosition;
+			m_helperPosTo = m_helperPosFrom;
 			
-			m_helperPosFrom.x = _x;
-			m_helperPosFrom.y = _y;
+			m_helperPosTo.x = _x;
+			m_helperPosTo.y = _y;
 			
-			float lengthTo = Vector3.Distance(m_helperPosFrom, m_helperPosTo);
+			float lengthTo = Vector3.Distance(m_helperPosTo, m_helperPosFrom);
 			float timeTransition = lengthTo * _speed;
 			m_helperTimeStart = timeTransition;
 			m_helperTimeLeft = timeTransition;
@@ -835,7 +835,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 				m_helperAmbiantTo = targetScreen.AmbiantColor;
 			}
 			
-			if(m_helperPosFrom != m_helperPosTo)
+			if(m_helperPosTo != m_helperPosFrom)
             {
                 BtmLevel.onScreenChanging(BtmMain.Instance.Level.CurrentScreen, targetScreen);
                 this._playMoveFeedback();
@@ -843,7 +843,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
             }
             else
             {
-                this._centerCamera(m_helperPosTo.x, m_helperPosTo.y);
+                this._centerCamera(m_helperPosFrom.x, m_helperPosFrom.y);
 			}
 		}
 		else
@@ -881,11 +881,11 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 			_nextScreen.GetCenterPos(out cx, out cy);
 			
 			Transform mainTransform = m_MainCamera.transform;
-			m_helperPosTo = mainTransform.position;
-			m_helperPosFrom = m_helperPosTo;
+			m_helperPosFrom = mainTransform.position;
+			m_helperPosTo = m_helperPosFrom;
 			
-			m_helperPosFrom.x = cx;
-			m_helperPosFrom.y = cy;
+			m_helperPosTo.x = cx;
+			m_helperPosTo.y = cy;
 			
 			m_helperTimeStart = _time;
 			m_helperTimeLeft = _time;
@@ -941,7 +941,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 			case CameraState.CS_ScreenTransition:
 				if (m_main.Level != null)
 				{
-					BtmLevelScreen screen = m_main.Level.GetScreenAtSafe(m_helperPosFrom.x, m_helperPosFrom.y);
+					BtmLevelScreen screen = m_main.Level.GetScreenAtSafe(m_helperPosTo.x, m_helperPosTo.y);
 					m_main.Level.ChangeScreen(screen, false);
 				}
 				break;
@@ -963,8 +963,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 	
     protected float m_helperTimeLeft = 0;
     protected float m_helperTimeStart = 0;
-    protected Vector3 m_helperPosFrom = Vector3.zero;
     protected Vector3 m_helperPosTo = Vector3.zero;
+    protected Vector3 m_helperPosFrom = Vector3.zero;
     protected Color m_helperAmbiantFrom = Color.white;
     protected Color m_helperAmbiantTo = Color.white;
     protected void _updateFollow()
@@ -1002,7 +1002,7 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		float perc = m_helperTimeLeft / m_helperTimeStart;
 		perc = Mathf.Sin(perc * 0.5f * Mathf.PI);
 		float acceleratedPerc = m_animCurve != null?m_animCurve.Evaluate(perc):perc;
-		this._setMainPosition(Vector3.Lerp(m_helperPosFrom, m_helperPosTo, acceleratedPerc));
+		this._setMainPosition(Vector3.Lerp(m_helperPosTo, m_helperPosFrom, acceleratedPerc));
 		this.AmbiantColor = Color.Lerp(m_helperAmbiantTo, m_helperAmbiantFrom, perc);
 		if (m_helperTimeLeft <= 0)
 		{
@@ -1217,8 +1217,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		internal CameraState m_state;
 		internal float m_helperTimeLeft;
 		internal float m_helperTimeStart;
-		internal Vector3 m_helperPosFrom;
 		internal Vector3 m_helperPosTo;
+		internal Vector3 m_helperPosFrom;
 		internal Color m_helperAmbiantFrom;
 		internal Color m_helperAmbiantTo;
 		internal BtmLevelScreen curScreen;
@@ -1231,8 +1231,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		fa.m_state = m_state;
 		fa.m_helperTimeLeft = m_helperTimeLeft;
 		fa.m_helperTimeStart = m_helperTimeStart;
-		fa.m_helperPosFrom = m_helperPosFrom;
 		fa.m_helperPosTo = m_helperPosTo;
+		fa.m_helperPosFrom = m_helperPosFrom;
 		fa.m_helperAmbiantFrom = m_helperAmbiantFrom;
 		fa.m_helperAmbiantTo = m_helperAmbiantTo;
 		fa.curScreen = m_main.Level.CurrentScreen;
@@ -1259,8 +1259,8 @@ public class BtmCamera : MonoBehaviour, IInputBlocker, IArchivable
 		
 		m_helperTimeLeft = fa.m_helperTimeLeft;
 		m_helperTimeStart = fa.m_helperTimeStart;
-		m_helperPosFrom = fa.m_helperPosFrom;
 		m_helperPosTo = fa.m_helperPosTo;
+		m_helperPosFrom = fa.m_helperPosFrom;
 		m_helperAmbiantFrom = fa.m_helperAmbiantFrom;
 		m_helperAmbiantTo = fa.m_helperAmbiantTo;
 		

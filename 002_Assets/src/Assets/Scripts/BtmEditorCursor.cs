@@ -310,26 +310,26 @@ public class BtmEditorCursor : BtmInputListener
 					{
 						// interp from cell to cell with an algo to obtain cells from the path between cell and cell
 
-						int liInterp = m_lastCellID.x;
-						int coInterp = m_lastCellID.y;
+						int coInterp = m_lastCellID.x;
+						int liInterp = m_lastCellID.y;
 						do
 						{
-							int l = m_cellID.x - liInterp;
-							int c = m_cellID.y - coInterp;
-							if (l != 0 || c != 0)
+							int c = m_cellID.x - coInterp;
+							int l = m_cellID.y - liInterp;
+							if (c != 0 || l != 0)
 							{
-								if (Mathf.Abs(l) >= Mathf.Abs(c))
-                                    liInterp += (l > 0) ? 1 : -1;
-								else
+								if (Mathf.Abs(c) >= Mathf.Abs(l))
                                     coInterp += (c > 0) ? 1 : -1;
+								else
+                                    liInterp += (l > 0) ? 1 : -1;
 							}
 
 							if (bDragInstanciate)
-								_instanciateAt(coInterp, liInterp, false);
+								_instanciateAt(liInterp, coInterp, false);
 							else
-								_deleteAt(coInterp, liInterp);
+								_deleteAt(liInterp, coInterp);
 						}
-						while (liInterp != m_cellID.x || coInterp != m_cellID.y);
+						while (coInterp != m_cellID.x || liInterp != m_cellID.y);
 					}
 
 					if (bInput && m_lastFirstActorInstanciated != null && m_lastFirstActorInstanciated.IsEditorOrientable())

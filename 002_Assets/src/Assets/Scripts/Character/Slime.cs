@@ -79,9 +79,9 @@ public class Slime : Character, IBlockMoveHandler, IArchivable
 		_diry = 0;
 		if(Visible)
 		{
-			int dist_li = _block.GlobalCoID - GlobalCoID;
-			int dist_co = _block.GlobalLiID - GlobalLiID;
-			if (dist_li*dist_li < 2 && dist_co*dist_co < 2 && _block.Overlap(this, 0.9f, 0.9f))
+			int dist_co = _block.GlobalCoID - GlobalCoID;
+			int dist_li = _block.GlobalLiID - GlobalLiID;
+			if (dist_co*dist_co < 2 && dist_li*dist_li < 2 && _block.Overlap(this, 0.9f, 0.9f))
 			{
 				_crushByActor(_block, _moveInfo);
 			}

@@ -476,14 +476,14 @@ public class InventoryBar:MonoBehaviour
 				Vector3 halo=new Vector3(haloScale,haloScale,haloScale);
 				halo=halo.mult(root.lossyScale);
 				//amplitude
-				float α=Mathf.Sin(hilightTime*HilighOffsetSpeed)*.5f+.5f;
-				HilighOffset.x=Mathf.Lerp(MinHilightScaleOffset.x,MaxHilightScaleOffset.x,α);
-				HilighOffset.y=Mathf.Lerp(MinHilightScaleOffset.y,MaxHilightScaleOffset.y,α);
+				float a=Mathf.Sin(hilightTime*HilighOffsetSpeed)*.5f+.5f;
+				HilighOffset.x=Mathf.Lerp(MinHilightScaleOffset.x,MaxHilightScaleOffset.x,a);
+				HilighOffset.y=Mathf.Lerp(MinHilightScaleOffset.y,MaxHilightScaleOffset.y,a);
 				hilightTime+=Time.deltaTime;
 				halo+=HilighOffset;
 				//add inverted halo
 				Color haloColBack=SelectionBack.Sprite.color;
-				haloColBack.a=Mathf.Lerp(0.5f,1,α);
+				haloColBack.a=Mathf.Lerp(0.5f,1,a);
 				haloColBack.r*=haloColBack.a;
 				haloColBack.g*=haloColBack.a;
 				haloColBack.b*=haloColBack.a;
@@ -609,12 +609,12 @@ public class InventoryBar:MonoBehaviour
 				}
 				break;
 			case BlinkType.FullShake:
-				float α=supportEmptyToFullColorCurve.Evaluate(blinkTime);
-				SupportColor=Color.Lerp(SupportEmptyColor,SupportFullColor,α);
+				float a1=supportEmptyToFullColorCurve.Evaluate(blinkTime);
+				SupportColor=Color.Lerp(SupportEmptyColor,SupportFullColor,a1);
 				blinkTime+=Time.deltaTime*SupportEmptyToFullColorCurveSpeed*_dtFactor;
-				SupportColor=Color.Lerp(SupportEmptyColor,SupportFullColor,α);
+				SupportColor=Color.Lerp(SupportEmptyColor,SupportFullColor,a1);
 				Color lightColor1=SupportColor;
-				lightColor1.a=α;
+				lightColor1.a=a1;
 				DeviceLeftLight.color=lightColor1;
 				DeviceRightLight.color=lightColor1;
 				Vector3 pos=transform.localPosition;
@@ -627,13 +627,13 @@ public class InventoryBar:MonoBehaviour
 				}
 				break;
 			case BlinkType.Added:
-				float β=addItemColorCurve.Evaluate(blinkTime);
+				float a2=addItemColorCurve.Evaluate(blinkTime);
 				blinkTime+=Time.deltaTime*AddItemColorCurveSpeed*_dtFactor;
 				Color curColor=Color.white;
-				curColor.a=β;
+				curColor.a=a2;
 				DeviceLeftLight.color=curColor;
 				DeviceRightLight.color=curColor;
-				SupportColor=SupportColor.a(Mathf.Lerp(SupportEmptyColor.a,SupportEmptyColor.a+0.15f,β));
+				SupportColor=SupportColor.a(Mathf.Lerp(SupportEmptyColor.a,SupportEmptyColor.a+0.15f,a2));
 				if(blinkTime>addItemColorCurve.keys[addItemColorCurve.length-1].time)
 				{
 					//end blinking

@@ -33,13 +33,13 @@ public class IngameLabelManager:BaseMonoBehaviour
 	{
 		if(ingameCamera.Contains(_x,_y))
 		{
-			UILabel prfbLabel=_getLabel();
+			UILabel label=_getLabel();
 			Vector3 screenPos=ingameCamera.m_MainCamera.WorldToScreenPoint(new Vector3(_x,_y,0));
 			screenPos=GUICamera.ScreenToWorldPoint(screenPos);
 			screenPos.z=100;
-			prfbLabel.gameObject.transform.position=screenPos;
-			prfbLabel.color=_color;
-			prfbLabel.text=_text;
+			label.gameObject.transform.position=screenPos;
+			label.color=_color;
+			label.text=_text;
 		}
 	}
 

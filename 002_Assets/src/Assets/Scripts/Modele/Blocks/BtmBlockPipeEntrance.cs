@@ -215,16 +215,16 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 	{
 		ActorBase actor;
 		BtmBlockPipe pipe;
-		int x;
-		int y;
+		int li;
+		int co;
 		for (int i = 0; i < 4; ++i)
 		{
 			if (_origin.CanConnectFromDir(i))
 			{
-				x = _origin.GlobalLiID + ActorBase.Neighbour[i, 1];
-				y = _origin.GlobalCoID + ActorBase.Neighbour[i, 0];
+				li = _origin.GlobalLiID + ActorBase.Neighbour[i, 1];
+				co = _origin.GlobalCoID + ActorBase.Neighbour[i, 0];
 				
-				actor = m_level.GetActorAt(m_layer, x, y);
+				actor = m_level.GetActorAt(m_layer, li, co);
 				if (actor != null)
 				{
 					pipe = actor as BtmBlockPipe;
@@ -337,13 +337,13 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 	{
 		base.OnEditiorInstanciated();
 
-		int x, y;
+		int li, co;
 		for (int i=0;i<4;i++)
 		{
-			x = GlobalLiID+ActorBase.Neighbour[i,1];
-			y = GlobalCoID+ActorBase.Neighbour[i,0];
+			li = GlobalLiID+ActorBase.Neighbour[i,1];
+			co = GlobalCoID+ActorBase.Neighbour[i,0];
 			
-			BtmBlockPipe pipe = m_level.GetActorAt(m_layer, x, y) as BtmBlockPipe;
+			BtmBlockPipe pipe = m_level.GetActorAt(m_layer, li, co) as BtmBlockPipe;
 			if (pipe != null && pipe.CanConnectFromDir(ActorBase.OppositeDirId(i)))
 			{
 				EndDirection = (eDirection) ActorBase.OppositeDirId(i);
@@ -379,12 +379,12 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 		if (toEntrance != null)
 		{
 			int exitDirId = (int)toEntrance.EndDirection;
-			int x = toEntrance.GlobalLiID + ActorBase.Neighbour[exitDirId, 1];
-			int y = toEntrance.GlobalCoID + ActorBase.Neighbour[exitDirId, 0];
+			int li = toEntrance.GlobalLiID + ActorBase.Neighbour[exitDirId, 1];
+			int co = toEntrance.GlobalCoID + ActorBase.Neighbour[exitDirId, 0];
 			
 			//snap pos on grid
 			float posXSnap, posYSnap;
-			BtmGridUtil.SnapToGrid(x, y, out posXSnap, out posYSnap);
+			BtmGridUtil.SnapToGrid(li, co, out posXSnap, out posYSnap);
 			_actor.x = posXSnap;
 			_actor.y = posYSnap;
 			

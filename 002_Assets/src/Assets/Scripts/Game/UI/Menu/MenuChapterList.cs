@@ -175,9 +175,9 @@ public class MenuChapterList : BaseAnimationPlayer {
             levelList.show();
             int currChapMinHalf = currentChapterIndex + slotHalfCount;
             for (int i = slotCount - 2; i >= 0; --i) {
-                MenuChapterSlot taker = chapterSlots[i];
-                MenuChapterSlot giver = chapterSlots[i+1];
-                giver.takeRobot(taker, currChapMinHalf--);
+                MenuChapterSlot giver = chapterSlots[i];
+                MenuChapterSlot taker = chapterSlots[i+1];
+                taker.takeRobot(giver, currChapMinHalf--);
             }
             chapterSlots[0].chapterIndex = currentChapterIndex - slotHalfCount;
         } else {

@@ -434,13 +434,13 @@ public class BtmLayer
 	
 	public int GetAltitudeAt(int _li, int _co)
 	{
-		bool  keepSearching = false;
+		bool  blockFound = false;
 		int altitude = 0;
 		int li = _li;
 
 		if( m_actorGrid != null )
 		{
-			while( !keepSearching && li >= 0 )
+			while( !blockFound && li >= 0 )
 			{
 				if( m_actorGrid.GetElemAt(li, _co) == null )
 				{
@@ -449,7 +449,7 @@ public class BtmLayer
 				}
 				else
 				{
-					keepSearching = true;
+					blockFound = true;
 				}
 			}
 		}

@@ -35,10 +35,10 @@ public class BtmBlockDoorItem : BtmBlockBase
 		{
 			m_expandDir = _expandDir;
 
-			int anim = (int)_expandDir;
+			int dirId = (int)_expandDir;
 
-			m_expandDirx = Neighbour[anim, 0];
-			m_expandDiry = Neighbour[anim, 1];
+			m_expandDirx = Neighbour[dirId, 0];
+			m_expandDiry = Neighbour[dirId, 1];
 
 			Play(AnimLinkDictionnary[1 << (int)_expandDir]);
 		}

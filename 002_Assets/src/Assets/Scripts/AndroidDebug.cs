@@ -302,11 +302,11 @@ public class AndroidDebug : BaseMonoBehaviour
 	}
 	private int findNexFaceblockId()
 	{
-		int faceblockId = (this.faceblockId + 1)% 63;
+		int faceblockId = (this.faceblockId + 1)% BtmBlockPalette.NumSlots;
 		int i = 0;
 		while(!BtmGameplayTable.Current.m_defaultBlockPalette[(BtmBlockPalette.PaletteSlot)faceblockId].showInFaceblock)
 		{
-			faceblockId = (faceblockId + 1)%63;
+			faceblockId = (faceblockId + 1)%BtmBlockPalette.NumSlots;
 			++i;
 			if(i>100)
 			{

@@ -256,7 +256,7 @@ public class BtmBlockInventoryCleaner : OrientedBlockWithSwitchElectricBase, IBl
     _onActivatedChanged();
 
     if (m_level != null && ! m_level.IsInEditMode())
-      m_level.BlockManager.AddBlockMoveHandler((IBlockMoveHandler)this);
+      m_level.BlockManager.AddBlockMoveHandler(this);
   }
 
 

@@ -237,7 +237,7 @@ public class BtmEditorCursor : BtmInputListener
 		if (!m_editor.ShouldHideInventory)
 			bCheckDir = dir != eDirection.Unknown && dir != eDirection.South;	// when putting pipes in the air, preview is confusing about the orientation of the pipe when going down (we see bottom opening and it shouldn't be)
 
-		return ((Mode == eCursorMode.Add) && ( m_editor.BlockID == 32) && bCheckDir);
+		return ((Mode == eCursorMode.Add) && ( m_editor.BlockID == BtmBlockPalette.PipeID) && bCheckDir);
 	}
 
 	protected void _inputCheck()
@@ -488,7 +488,7 @@ public class BtmEditorCursor : BtmInputListener
 		if (BtmGridUtil.IsBorderVoidAt(m_editor.EditingLevel, _globalLi, _globalCo, false) )
 		{
 			ActorBase bbi = m_editor.EditingLevel.GetActorAt(m_editor.EditingLayer, _globalLi, _globalCo);
-			if (bbi == null || bbi.ID != 32)
+			if (bbi == null || bbi.ID != BtmBlockPalette.PipeID)
 				return ;	// do not allow deletion on void border block
 		}
 
@@ -582,7 +582,7 @@ public class BtmEditorCursor : BtmInputListener
 		if (_actor == null)
 			return false;
 
-		int index = m_inventoryController.FindActor(_actor, true, (_actor.ID == m_editor.EditingLevel.SkinID) ? 31 : -1);
+		int index = m_inventoryController.FindActor(_actor, true, (_actor.ID == m_editor.EditingLevel.SkinID) ? BtmBlockPalette.VoidID : -1);
         if (index > -1)
         {
             m_inventoryController.SelectedActor(index, false);
@@ -768,7 +768,7 @@ public class BtmEditorCursor : BtmInputListener
 
 	void _checkHideInventory(bool _bInputDown, bool _bInputAltDown)
 	{
-		if (Mode == eCursorMode.Delete || _bInputAltDown || (_bInputDown && Mode == eCursorMode.Add && m_editor.BlockID == 32))
+		if (Mode == eCursorMode.Delete || _bInputAltDown || (_bInputDown && Mode == eCursorMode.Add && m_editor.BlockID == BtmBlockPalette.PipeID))
 		{
 			if (BtmGridUtil.IsBorderVoidNearAt(m_editor.EditingLevel, m_cellID.y, m_cellID.x))
 			{

@@ -404,16 +404,14 @@ public class BtmMain :MonoBehaviour
 	{
 		forceHideMenu();
 
-		LevelContext context = _context;
-		LoadLevel(_file, _startMode, false, context);
+		LoadLevel(_file, _startMode, false, _context);
 	}
 	
 	public void forceLoadLevel(FileInfo _file, BtmLevel.LevelMode _startMode, LevelContext _context)
 	{
 		forceHideMenu();
 
-		LevelContext context = _context;
-		LoadLevel(_file, _startMode, false, context);
+		LoadLevel(_file, _startMode, false, _context);
 	}
 	
 	public void LoadLevel(TextAsset _file, BtmLevel.LevelMode _startMode, bool _bReloadFeedback = false, LevelContext _context = LevelContext.None)

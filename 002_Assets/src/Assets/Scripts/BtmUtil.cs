@@ -5,7 +5,7 @@ public static class BtmUtil
 {
 	private const string GameFolderName = "Tetrobot and Co";
 	private const string ResourceTag = "/Resources/";
-	public static readonly string AppdataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/" + "Tetrobot and Co";
+	public static readonly string AppdataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/" + GameFolderName;
 	public static readonly string projectPath;
 	public static readonly Vector2 MinVector2 = new Vector2(-3.40282347E+38f, -3.40282347E+38f);
 	public static readonly Vector2 MaxVector2 = new Vector2(3.40282347E+38f, 3.40282347E+38f);
@@ -100,11 +100,11 @@ public static class BtmUtil
 	}
 	public static float WrapAngleRad(float radians)
 	{
-		return ((radians * Mathf.Sign(radians) + 3.14159274f) % 6.28318548f - 3.14159274f) * Mathf.Sign(radians);
+		return ((radians * Mathf.Sign(radians) + Mathf.PI) % (2f * Mathf.PI) - Mathf.PI) * Mathf.Sign(radians);
 	}
 	public static void ArrayMakeRoom<T>(int _startIndex, int _endIndex, ref T[] _array) where T : class
 	{
-		T t = (T)((object)null);
+		T t = null;
 		int num = _endIndex - _startIndex + 1;
 		for (int i = _startIndex; i <= _endIndex; i++)
 		{
@@ -125,7 +125,7 @@ public static class BtmUtil
 				{
 					_array[num5] = _array[num4];
 				}
-				_array[num4] = (T)((object)null);
+				_array[num4] = null;
 			}
 			for (int k = _startIndex; k <= _endIndex; k++)
 			{
@@ -155,7 +155,7 @@ public static class BtmUtil
 	{
 		bool flag = false;
 		int num = 0;
-		T t = (T)((object)null);
+		T t = null;
 		do
 		{
 			flag = false;

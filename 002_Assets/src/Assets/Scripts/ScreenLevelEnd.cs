@@ -476,7 +476,7 @@ public class ScreenLevelEnd : BaseMonoBehaviour
 
   private void onButtonMainMenu()
   {
-    if (data.levelContext != 0)
+    if (data.levelContext != LevelContext.None)
     {
       goToMainMenuScreen(MainMenuScreen.Community);
     }

@@ -840,11 +840,11 @@ public class Slime : Character, IBlockMoveHandler, IArchivable
 				float deltaXLeft	= overlappingActor.x - x;
 				if(Math.Abs(deltaXRight) > Math.Abs(deltaXLeft))
 				{
-					dirID				= deltaXRight > 0 ? 3 : 2;
+					dirID				= deltaXRight > 0 ? E : W;
 				}
 				else
 				{
-					dirID				= deltaXLeft > 0 ? 0 : 1;
+					dirID				= deltaXLeft > 0 ? N : S;
 				}
 			}
 			
@@ -1002,7 +1002,7 @@ public class Slime : Character, IBlockMoveHandler, IArchivable
 			{
 				return true;
 			}
-			if(blockOrNull.ID != 34 && blockOrNull.IsMoving())
+			if(blockOrNull.ID != BtmBlockPalette.CanonID && blockOrNull.IsMoving())
 			{
 				return true;
 			}

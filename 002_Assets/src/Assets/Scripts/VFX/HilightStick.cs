@@ -9,7 +9,7 @@ public class HilightStick : MonoBehaviour
 	protected void onScaleUpdate()
 	{
 		Color color = this.HilightMiddle.color;
-		color.a = 1f - this.HilightMiddle.transform.localScale.x / 2.6f;
+		color.a = 1f - this.HilightMiddle.transform.localScale.x / ScaleTarget;
 		this.HilightMiddle.color = color;
 	}
 	protected void onScaleComplete()

@@ -87,7 +87,7 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour {
 		lastPlayingTrackH = Manager.audio.play(null, _track, false, null);
 		DebugExt.AssertError (lastPlayingTrackH != null, "Music tracks need to have at least a looping node");
 		
-		if ( BtmMain.Instance && BtmMain.Instance.Level != null && (int)BtmMain.Instance.Level.Mode == (int)BtmLevel.LevelMode.Play)
+		if ( BtmMain.Instance && BtmMain.Instance.Level != null && BtmMain.Instance.Level.Mode == BtmLevel.LevelMode.Play)
 			BtmGameProfile.current.unlockTrack( _track );
 	}
 	
@@ -98,9 +98,9 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour {
 		var chapters = gameplay.m_defaultChapters;
 		MusicTracklist track = null;
 
-		switch ( ((BtmLevel)_level).GroundSkin ) {
+		switch ( _level.GroundSkin ) {
 			case BtmBlockPalette.PaletteSlot.VoidMecanic: 
-				switch ( ((BtmLevel)_level).SubSkinID ) {
+				switch ( _level.SubSkinID ) {
 					case 0: track = chapters.AmbiantTrackListMeca; break;
 					case 1: track = chapters.AmbiantTrackListSlime; break;
 					case 2: track = chapters.AmbiantTrackListSlime; break;

@@ -57,7 +57,7 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 			}
 			else
 			{
-				BtmBlockBase ablock = (BtmBlockBase)(_actorOrNil as BtmBlockBase);
+				BtmBlockBase ablock = _actorOrNil as BtmBlockBase;
 				if (ablock != null)
 				{
 					int dirId = (int)m_endDirection;
@@ -234,8 +234,7 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 						
 						if (pipe.ID == ID)
 						{
-							BtmBlockPipeEntrance result = pipe as BtmBlockPipeEntrance;
-							return result;
+							return pipe as BtmBlockPipeEntrance;
 						}
 						else
 						{
@@ -254,16 +253,16 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
 		switch (m_endDirection)
 		{
 		case eDirection.North:
-			m_availableLinksMask = 2;
+			m_availableLinksMask = SMask;
 			break;
 		case eDirection.South:
-			m_availableLinksMask = 1;
+			m_availableLinksMask = NMask;
 			break;
 		case eDirection.East:
-			m_availableLinksMask = 4;
+			m_availableLinksMask = WMask;
 			break;
 		case eDirection.West:
-			m_availableLinksMask = 8;
+			m_availableLinksMask = EMask;
 			break;
 		default:
 			break;

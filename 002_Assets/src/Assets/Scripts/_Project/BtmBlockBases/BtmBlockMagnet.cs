@@ -364,7 +364,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler {
 			_actor.OnElementContact( this, eElement.MagnetBeam, m_trailDirX, m_trailDirY );			
 			return true;
 		}
-		else if( _actor.ID == 30 )
+		else if( _actor.ID == BtmBlockPalette.PortalID )
 		{
 			return true;
 		}

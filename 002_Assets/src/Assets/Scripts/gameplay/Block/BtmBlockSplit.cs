@@ -146,13 +146,13 @@ public class BtmBlockSplit : BtmBlockBase
         }
         if (!BtmBlockBase.IsStandingState(this.m_state) && this.m_stickBehavior == null && this.Diry != 0)
         {
-            BtmBlockBase actorAt = (BtmBlockBase)this.m_level.GetActorAt(this.m_layer, this.position.x + 0.75f, this.position.y + 0.75f, null);
+            BtmBlockBase actorAt = (BtmBlockBase)this.m_level.GetActorAt(this.m_layer, this.position.x + offset, this.position.y + offset, null);
             if (actorAt)
             {
                 if (actorAt.Group == null || actorAt.Group != this.Group)
                 {
                     BtmBlockBase btmBlockBase = (BtmBlockBase)this.m_level.GetActorAt(this.m_layer, actorAt.GlobalLiID, actorAt.GlobalCoID - 1, null);
-                    if (btmBlockBase != this && btmBlockBase != null && btmBlockBase.position.y - 0.75f <= this.position.y + 0.75f)
+                    if (btmBlockBase != this && btmBlockBase != null && btmBlockBase.position.y - offset <= this.position.y + offset)
                     {
                         this.All[this.indexTopRight].gameObject.transform.positionZ(btmBlockBase.VisualBase.positionZ() + 0.1f);
                     }
@@ -170,7 +170,7 @@ public class BtmBlockSplit : BtmBlockBase
             {
                 this.All[this.indexTopRight].gameObject.transform.localPositionZ(0f);
             }
-            actorAt = (BtmBlockBase)this.m_level.GetActorAt(this.m_layer, this.position.x - 0.75f, this.position.y - 0.75f, null);
+            actorAt = (BtmBlockBase)this.m_level.GetActorAt(this.m_layer, this.position.x - offset, this.position.y - offset, null);
             if (actorAt)
             {
                 if (actorAt.Group == null || actorAt.Group != this.Group)

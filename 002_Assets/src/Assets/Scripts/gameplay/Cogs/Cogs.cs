@@ -118,7 +118,7 @@ public class Cogs
     {
         if (this.m_bRotate && BtmTime.frozenDeltaTime > 0f)
         {
-            float num = BtmTime.frozenDeltaTime * 50f * this.m_rotateFactor;
+            float num = BtmTime.frozenDeltaTime * RotateSpeed * this.m_rotateFactor;
             Vector3 eulerAngles = this.m_centralCogsTR.eulerAngles;
             eulerAngles.z += num;
             this.m_lastEurlerAngle = eulerAngles;

@@ -74,7 +74,7 @@ public class SlimeStick : MonoBehaviour
             BtmBlockVoid btmBlockVoid = (BtmBlockVoid)_owner;
             if (btmBlockVoid.SpecialSorting)
             {
-                this._checkCropValue(_cropSprite, 0.25f, 0.24f);
+                this._checkCropValue(_cropSprite, upCropE, leftCropS);
             }
             else
             {
@@ -125,7 +125,7 @@ public class SlimeStick : MonoBehaviour
                 break;
         }
         Vector3 localPosition = tk2dSprite.transform.localPosition;
-        localPosition.z = 0.0002f + _offset;
+        localPosition.z = BaseOffset + _offset;
         tk2dSprite.transform.localPosition = localPosition;
     }
 }

@@ -95,7 +95,7 @@ public class SwitchIcon : MonoBehaviour
         if (SwitchIcon.CircleDotsLastFrameUpdated != Time.frameCount)
         {
             SwitchIcon.CircleDotsLastFrameUpdated = Time.frameCount;
-            float num = Time.deltaTime * 3f;
+            float num = Time.deltaTime * DecreaseAlphaSpeed;
             for (int i = 0; i < SwitchIcon.CircleDotsAlphaValues.Length; i++)
             {
                 float num2 = SwitchIcon.CircleDotsAlphaValues[i];
@@ -108,7 +108,7 @@ public class SwitchIcon : MonoBehaviour
             SwitchIcon.CircleDotsTimeUntilNextDot -= Time.deltaTime;
             if (SwitchIcon.CircleDotsTimeUntilNextDot < 0f)
             {
-                SwitchIcon.CircleDotsTimeUntilNextDot = 0.1f;
+                SwitchIcon.CircleDotsTimeUntilNextDot = TimeDot;
                 SwitchIcon.CircleDotsSelectedID = (SwitchIcon.CircleDotsSelectedID + 1) % SwitchIcon.CircleDotsAlphaValues.Length;
                 SwitchIcon.CircleDotsAlphaValues[SwitchIcon.CircleDotsSelectedID] = 1f;
             }

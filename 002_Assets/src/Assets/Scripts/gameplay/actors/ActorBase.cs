@@ -1796,12 +1796,12 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
             int actorId = actor.ID;
             switch (actorId)
             {
-                case 40:
-                case 42:
-                case 43:
-				case 13:
-				case 49:
-				case 53:
+                case BtmBlockPalette.VoidGlitchID:
+                case BtmBlockPalette.VoidSlimeID:
+                case BtmBlockPalette.VoidWaterID:
+				case BtmBlockPalette.DoorItemID:
+				case BtmBlockPalette.BlockCollectorID:
+				case BtmBlockPalette.MagnetID:
                     return false;
             }
             return true;

@@ -220,7 +220,7 @@ public class BtmLayer
 		float actorX = minBoundsX + posXInside * 1f + 0.5f;
 		float actorY = minBoundsY + posYInside * 1f + 0.5f;
 
-		ActorBase actor = BtmFactory.CreateActor(31, actorX, actorY, 
+		ActorBase actor = BtmFactory.CreateActor(BtmBlockPalette.VoidID, actorX, actorY, 
 		                                         m_screen.Level, this, true);
 
 		return actor;

@@ -181,7 +181,7 @@ public class BtmBlockDoorBase : OrientedBlockWithSwitchElectricBase, IPsychobotS
 
 	public override void EditorUpdate()
 	{
-		if (StartClosed || (int)SwitchID == (int)BtmBlockSwitch.SwitchIconID.None)
+		if (StartClosed || SwitchID == BtmBlockSwitch.SwitchIconID.None)
 			_expands(true);
 		else
 			CutLinkAt(0, true);

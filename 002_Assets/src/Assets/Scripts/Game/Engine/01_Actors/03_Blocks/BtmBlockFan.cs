@@ -180,7 +180,7 @@ public class BtmBlockFan : OrientedBlockWithSwitchElectricBase, IBlockMoveHandle
 
 		bool bLightOn = false;
 
-		if (StartClosed || (int)SwitchID == (int)BtmBlockSwitch.SwitchIconID.None)
+		if (StartClosed || SwitchID == BtmBlockSwitch.SwitchIconID.None)
 		{
 			m_windArea.EditorPreview = true;
 			m_windArea.Start();

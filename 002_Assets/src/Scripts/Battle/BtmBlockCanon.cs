@@ -1044,9 +1044,9 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
             !bDoRefresh &&
             m_canonState == eCanonState.Empty)
         {
-            int navti = (int)m_orientationInput;
-            int diry = ActorBase.Neighbour[navti, 1];
-            int dirx = ActorBase.Neighbour[navti, 0];
+            int dirId = (int)m_orientationInput;
+            int diry = ActorBase.Neighbour[dirId, 1];
+            int dirx = ActorBase.Neighbour[dirId, 0];
 
             ActorBase collider = m_level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, GlobalLiID + diry, GlobalCoID + dirx);
 
@@ -1080,11 +1080,11 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
 		}
 
         // Access data to get neighbour info
-        int targinfo = (int)m_tryRejectOrientation;
+        int rejectDirId = (int)m_tryRejectOrientation;
         
         // Get the blocking actor candidate
-        int targety = ActorBase.Neighbour[targinfo, 1] + GlobalLiID;
-        int targetx = ActorBase.Neighbour[targinfo, 0] + GlobalCoID;
+        int targety = ActorBase.Neighbour[rejectDirId, 1] + GlobalLiID;
+        int targetx = ActorBase.Neighbour[rejectDirId, 0] + GlobalCoID;
         
         ActorBase candidate = m_level.GetActorAt(m_layer, targety, targetx);
         
@@ -1103,15 +1103,15 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
             }
 
             // Try block directly to target location
-            _reject(targinfo, targety, targetx, true, true);
+            _reject(rejectDirId, targety, targetx, true, true);
         }
         else if (candidate != null)
         {
             // If the canon does not allow entering there, abort
-            if (!candidate.IsActorCanEnter(m_actorInside, targinfo))
+            if (!candidate.IsActorCanEnter(m_actorInside, rejectDirId))
                 return;
 
-            _reject(targinfo, targety, targetx, false, false);
+            _reject(rejectDirId, targety, targetx, false, false);
             candidate.HandleEnter(m_actorInside);
         }
     }
@@ -1129,8 +1129,8 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
             m_actorInside = null;
 
             // Teleport at next cell (assume it's free!!!)
-            float nlix, nlip;
-            BtmGridUtil.SnapToGrid(_li, _co, out nlix, out nlip);
+            float posx, posy;
+            BtmGridUtil.SnapToGrid(_li, _co, out posx, out posy);
 
             IActorHandler handler = inside.GetIActorHandler();
 
@@ -1139,7 +1139,7 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
             inside.AllowRegister(false);
 
             // Do not handle end here, but ask canon to force register new position
-            handler.OnHandlingMove(nlix, nlip);
+            handler.OnHandlingMove(posx, posy);
             
             handler.OnHandlingShow();
             handler.OnHandlingEnd(ActorBase.Neighbour[_dir, 0], ActorBase.Neighbour[_dir, 1]);
@@ -1195,14 +1195,14 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
                 if (m_level.Main.TempRejectArrows.IsBaseArrowVisible(i))
                 {
                     m_level.Main.TempRejectArrows.ActivateBaseArrow(i, true);
-                    ActorBase trailgate = m_level.GetActorAt(m_layer, GlobalLiID + ActorBase.Neighbour[i, 1], GlobalCoID + ActorBase.Neighbour[i, 0]);
+                    ActorBase candidate = m_level.GetActorAt(m_layer, GlobalLiID + ActorBase.Neighbour[i, 1], GlobalCoID + ActorBase.Neighbour[i, 0]);
 
                     // If cloud, try to keep searching a bit
-                    if (trailgate == null || trailgate.Material == eMaterial.Cloud)
+                    if (candidate == null || candidate.Material == eMaterial.Cloud)
                     {
-						trailgate = m_level.GetPlayerAt(GlobalLiID + ActorBase.Neighbour[i, 1], GlobalCoID + ActorBase.Neighbour[i, 0]);
+						candidate = m_level.GetPlayerAt(GlobalLiID + ActorBase.Neighbour[i, 1], GlobalCoID + ActorBase.Neighbour[i, 0]);
                     }
-					bool dirInvalid = trailgate == null || trailgate.IsActorCanEnter(null, i) || !trailgate.RetainCanonProjectile();
+					bool dirInvalid = candidate == null || candidate.IsActorCanEnter(null, i) || !candidate.RetainCanonProjectile();
                     m_level.Main.TempRejectArrows.ShowTrail(i, m_canonState == eCanonState.Loaded && dirInvalid, true, false);
                 }
                 else
@@ -1280,8 +1280,8 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
                 }
                 else
                 {
-                    Vector3 ascii = VisualBase.localEulerAngles;
-                    if (ascii.z != euler)
+                    Vector3 currentEuler = VisualBase.localEulerAngles;
+                    if (currentEuler.z != euler)
                     {
                         Manager.feedback.play (FeedbackBank.block.canonRotate, getScreen(), position, this);
 

@@ -401,8 +401,8 @@ public class BtmBlockBigMama : BtmBlockBase
 
             float xpos = x;
             float ypos = y;
-            int linpos = m_globalCellID.x;
-            int copos = m_globalCellID.y;
+            int oldCoId = m_globalCellID.x;
+            int oldLiId = m_globalCellID.y;
 
             for (int li_offset = li_start; li_offset <= li_end; li_offset++)
             {
@@ -421,8 +421,8 @@ public class BtmBlockBigMama : BtmBlockBase
                     // change test part
                     x = xpos + co_offset;
                     y = ypos + li_offset;
-                    m_globalCellID.x = (int)(linpos + co_offset);
-                    m_globalCellID.y = (int)(copos + li_offset);
+                    m_globalCellID.x = (int)(oldCoId + co_offset);
+                    m_globalCellID.y = (int)(oldLiId + li_offset);
 
                     if (_bRegister)
                     {
@@ -438,8 +438,8 @@ public class BtmBlockBigMama : BtmBlockBase
             }
 
             // restore test part for normal block !
-            m_globalCellID.x = linpos;
-            m_globalCellID.y = copos;
+            m_globalCellID.x = oldCoId;
+            m_globalCellID.y = oldLiId;
             x = xpos;
             y = ypos;
 

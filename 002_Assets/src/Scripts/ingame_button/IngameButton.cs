@@ -79,12 +79,12 @@ public abstract class IngameButton : BaseMonoBehaviour
 
     // Move the alpha toward its target, slower while becoming visible
     // than while losing visibility.
-    float duration = visible ? 0.1f : 0.3f;
-    float maxAlpha = visible ? manager.targetAlpha : 0f;
-    float deltaAlpha = maxAlpha - alphaController.color.a;
+    float lerpFactor = visible ? 0.1f : 0.3f;
+    float targetAlpha = visible ? manager.targetAlpha : 0f;
+    float deltaAlpha = targetAlpha - alphaController.color.a;
 
     // Set the button's alpha. This will actually displaying it.
-    alphaController.color.a += deltaAlpha * duration;
+    alphaController.color.a += deltaAlpha * lerpFactor;
   }
 
   // True if the button receives input.

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class BtmTickManager
 {
-	const float minDt = 1.28f;	//a custom signal tick is skipped above this dt, as a fix for too long dt might disturb the simulation
+	const float maxDt = 1.28f;	//a custom signal tick is skipped above this dt, as a fix for too long dt might disturb the simulation
 	BtmLevel m_level;
 	BtmTickManagerSettings m_settings;
 	int m_channelCount;
@@ -85,7 +85,7 @@ public class BtmTickManager
 		{
 			if (m_settings.channelInfos[i].useCustomSignal)
 			{
-				if (dt > minDt)
+				if (dt > maxDt)
 				{
 					UnityEngine.Debug.LogWarning("Skipping tick for custom signal");
 				}

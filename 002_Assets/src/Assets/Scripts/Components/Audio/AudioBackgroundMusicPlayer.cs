@@ -117,9 +117,9 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour {
 		AudioNodes ambiant = null;
 		if ( chapterIndex > -1 && levelInfo != null ) {
 			// synchro between each ambiant track and BGM on a level
-			if ( track.UserDataChapterId != chapterIndex || track.UserDataLevelrId != levelInfo.levelIndex ) {
+			if ( track.UserDataChapterId != chapterIndex || track.UserDataLevelId != levelInfo.levelIndex ) {
 				track.UserDataChapterId = chapterIndex;
-				track.UserDataLevelrId = levelInfo.levelIndex;
+				track.UserDataLevelId = levelInfo.levelIndex;
 				ambiant = (AudioNodes)track.GetNextAudioLoop();
 			} else 
 				ambiant = (AudioNodes)track.GetLastAudioLoop();

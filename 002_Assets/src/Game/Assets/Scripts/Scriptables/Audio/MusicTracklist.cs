@@ -84,10 +84,10 @@ public class MusicTracklist : ScriptableObject
 	}
 
 
-	private int userDataLevelrId = -1;
-	public int UserDataLevelrId
+	private int userDataLevelId = -1;
+	public int UserDataLevelId
 	{
-		get { return userDataLevelrId;  }
-		set { userDataLevelrId = value; }
+		get { return userDataLevelId;  }
+		set { userDataLevelId = value; }
 	}
 }

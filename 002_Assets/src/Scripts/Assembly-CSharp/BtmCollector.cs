@@ -637,7 +637,7 @@ public class BtmBlockCollector : BtmBlockBase, IAttractor, IBlockMoveHandler
 				int id = m_level.ActorPalette.GetFirstIDWithMaterial(WaitedMaterial);
 				if(id > -1)
 				{
-					ActorBase actor = BtmFactory.CreateActor(id, 0, 0, (BtmLevel)null, (BtmLayer)null, false);
+					ActorBase actor = BtmFactory.CreateActor(id, 0, 0, null, null, false);
 					actor.enabled = false;
 					m_visualActorWanted = actor;
 				}
@@ -659,7 +659,7 @@ public class BtmBlockCollector : BtmBlockBase, IAttractor, IBlockMoveHandler
 	{
 		if(m_linkedExit == null)
 		{
-			m_linkedExit = BtmFactory.CreateActor(45, x, y, m_level, BtmLayer.eBtmLayerType.BLT_Player, true);
+			m_linkedExit = BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.Exit, x, y, m_level, BtmLayer.eBtmLayerType.BLT_Player, true);
 		}
 		m_linkedExit.Visible = true;
 	}

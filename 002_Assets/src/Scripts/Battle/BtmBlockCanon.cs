@@ -5,7 +5,7 @@ using System;
 public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler
 {
 
-    private const int PsychobotID = 16;
+    private const int PsychobotID = BtmBlockPalette.PsychobotID;
 
     //Fields===================================================
     [HideInInspector]

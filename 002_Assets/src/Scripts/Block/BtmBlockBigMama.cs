@@ -3,8 +3,8 @@ using System;
 
 public class BtmBlockBigMama : BtmBlockBase
 {
-    private const int DoorItemID = 13;
-    private const int PsychobotID = 16;
+    private const int DoorItemID = BtmBlockPalette.DoorItemID;
+    private const int PsychobotID = BtmBlockPalette.PsychobotID;
 
     public BigMamaAnimationPlayer   anim = null;
     private FeedbackManager.LoopInstance m_loopHandler = null;
@@ -97,7 +97,7 @@ public class BtmBlockBigMama : BtmBlockBase
             _goToState(BigManaState.MaxSize);
 
             // create corresponding slime !
-            m_mamaSlime = BtmFactory.CreateActor(61, this.x, this.y, m_level, BtmLayer.eBtmLayerType.BLT_Player, true, false) as Slime;
+            m_mamaSlime = BtmFactory.CreateActor(BtmBlockPalette.SlimeMamaID, this.x, this.y, m_level, BtmLayer.eBtmLayerType.BLT_Player, true, false) as Slime;
             m_mamaSlime.isAlive = false;
             m_mamaSlime.RewindRegisterSelfAndBlock();
         }
@@ -214,7 +214,7 @@ public class BtmBlockBigMama : BtmBlockBase
         {
             if (m_loopHandler == null)
             {
-                m_loopHandler = Manager.feedback.play(FeedbackBank.block.bigMamaSleep, getScreen(), position, this) as FeedbackManager.LoopInstance;
+                m_loopHandler = Manager.feedback.play(FeedbackBank.block.bigMamaSleep, getScreen(), position, this);
             }
 
             if (m_loopHandler != null && m_loopHandler.audio != null && m_loopHandler.audio.needExternalPitchUpdate)
@@ -421,8 +421,8 @@ public class BtmBlockBigMama : BtmBlockBase
                     // change test part
                     x = xpos + co_offset;
                     y = ypos + li_offset;
-                    m_globalCellID.x = (int)(oldCoId + co_offset);
-                    m_globalCellID.y = (int)(oldLiId + li_offset);
+                    m_globalCellID.x = oldCoId + co_offset;
+                    m_globalCellID.y = oldLiId + li_offset;
 
                     if (_bRegister)
                     {

@@ -5,7 +5,7 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase
     public Material EletricMaterial;
     public Vector3 m_beamOriginOffset;
 
-    private static int PsychobotID = 16;
+    private static int PsychobotID = BtmBlockPalette.PsychobotID;
 
     protected ActorBase m_reachedActor;
 
@@ -352,7 +352,7 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase
         if ((m_feedbackInstance == null) && (m_level != null) && (m_level.IsInEditMode() == false))
         {
             Vector3 pos = transformPos(m_beamOriginOffset);
-            m_feedbackInstance = Manager.feedback.play(FeedbackBank.block.elecOrigin, this.getScreen(), pos, this.rotation, this as IAudioAttenuationSource);
+            m_feedbackInstance = Manager.feedback.play(FeedbackBank.block.elecOrigin, this.getScreen(), pos, this.rotation, this);
         }
     }
 

@@ -177,7 +177,7 @@ public class BtmEditorMiniMap : BaseMonoBehaviour {
 		screenh = screenLength;
 
 		//space
-		space = screenw * 0.5f;
+		space = screenw * spacePerc;
         bgw = (screenw * numScreenW) + space * (numScreenW + 1);
         bgh = (screenh * numScreenH) + space * (numScreenH + 1);
 

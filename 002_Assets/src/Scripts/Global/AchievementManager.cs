@@ -63,7 +63,7 @@ public class AchievementManager : BaseMonoBehaviour {
 
 		// 1 Memory Bar
 		bool hasAllBlocks = true;
-		for(int i = 0; i < 3; i++) {
+		for(int i = 0; i < MetaGame.memoryBlocksPerLevel; i++) {
 			if(!inventory.GetMemoryBlock(i)) {
 				hasAllBlocks = false;
 				break;
@@ -75,13 +75,13 @@ public class AchievementManager : BaseMonoBehaviour {
 
 		// 120 Memory Blocks
 		int memoryBlockCount = BtmGameProfile.current.memoryBlockCount;
-		if(memoryBlockCount >= 120) {
+		if(memoryBlockCount >= MetaGame.maxMemoryBlockCount) {
 			profile.collect120MemoryBlocks.achieve();
 		}
 
 		// 40 Memory Bars
 		int memoryBarCount = BtmGameProfile.current.memoryBarCount;
-		if(memoryBarCount >= 40) {
+		if(memoryBarCount >= MetaGame.maxMemoryBarCount) {
 			profile.collect40MemoryBars.achieve();
 		}
 

@@ -1,4 +1,4 @@
-#pragma warning disable C414
+#pragma warning disable CS0414
 
 using System;
 using UnityEngine;
@@ -150,8 +150,8 @@ public class MenuScreenGallery : MenuScreen {
 
 		//switch by keys
 		if (Manager.action.tabLeft.isJustUp) {
-			if (currentTab == GalleryTab.Block) {
-				goToTab(GalleryTab.Help);
+			if (currentTab == minTab) {
+				goToTab(maxTab);
 			} else {
 				goToTab(currentTab - 1);
 			}
@@ -159,8 +159,8 @@ public class MenuScreenGallery : MenuScreen {
 		}
 
 		if (Manager.action.tabRight.isJustUp) {
-			if (currentTab == GalleryTab.Help) {
-				goToTab(GalleryTab.Block);
+			if (currentTab == maxTab) {
+				goToTab(minTab);
 			} else {
 				goToTab(currentTab + 1);
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-#pragma warning disable C414
+#pragma warning disable CS0414
 
 public class MenuScreenMain : MenuScreen {
 	//set in editor

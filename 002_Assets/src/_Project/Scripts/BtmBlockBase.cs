@@ -56,7 +56,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
 
     // ------------------------------------------------------------------------- Fields
 
-    private const int PsychobotID = 16;
+    private const int PsychobotID = BtmBlockPalette.PsychobotID;
 
     protected BtmBlockGroup m_group;
     protected eBlockState m_state;
@@ -639,7 +639,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
         }
         if (Standing) {
             if (m_group != null) {
-                BtmBlockBase blockContactEnd = (object)_actorContactEnd as BtmBlockBase;
+                BtmBlockBase blockContactEnd = _actorContactEnd as BtmBlockBase;
                 if (blockContactEnd != null && blockContactEnd.Group == Group) {
                     m_group.CheckGroupSplitThisFrame( blockContactEnd );
                 }
@@ -1029,7 +1029,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
                     return true;
                 }
                 else {
-                    BtmBlockBase actorInFrontAsBlock = (object)actorInFront as BtmBlockBase;
+                    BtmBlockBase actorInFrontAsBlock = actorInFront as BtmBlockBase;
                     if (actorInFrontAsBlock != null) {
 						if (actorInFrontAsBlock.CanBeDestroyedBySlide( IsCanonState( State ) )) {
                             return previousState != State;
@@ -1091,8 +1091,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
     }
 
     public BtmBlockBase GetBlockInDir( int _dirx, int _diry ) {
-        BtmBlockBase actorInFront = (BtmBlockBase)m_level.GetActorAt( BtmLayer.eBtmLayerType.BLT_Physics, GlobalLiID + _diry, GlobalCoID + _dirx );
-        return actorInFront;
+        return (BtmBlockBase)m_level.GetActorAt( BtmLayer.eBtmLayerType.BLT_Physics, GlobalLiID + _diry, GlobalCoID + _dirx );
     }
 
     /// Returns either a Block, a Player(set as ActorBase)
@@ -1398,9 +1397,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
 
         eBlockState previous = m_state;
 
-		eBlockState nextState = _state;
-
-		playCollisionFeedback( previous, nextState );
+		playCollisionFeedback( previous, _state );
 
         m_state = _state;
         m_oldState = previous;
@@ -1408,16 +1405,16 @@ public class BtmBlockBase : ActorBase, IArchivable {
         // before new state
         _onLeaveState( previous );
 
-		_onEnterState( nextState );
+		_onEnterState( _state );
 
-        _onStateJustChanged( previous, nextState );
+        _onStateJustChanged( previous, _state );
 
         if (m_level != null) {
-            if (IsStandingState( previous ) && !IsStandingState( nextState )) {
+            if (IsStandingState( previous ) && !IsStandingState( _state )) {
                 // lose contact
                 PropagateContactEndMessage( 0, 0 );
             }
-            else if (IsStandingState( nextState )) {
+            else if (IsStandingState( _state )) {
                 if (!IsStandingState( previous ) && (lastDirx != 0 || lastDiry != 0)) {
                     PropagateContactBeginMessage( lastDirx, lastDiry );
                 }
@@ -1427,7 +1424,7 @@ public class BtmBlockBase : ActorBase, IArchivable {
             }
 
             // unparent if group and attraction
-            if (nextState == eBlockState.BS_MouthAttracting) {
+            if (_state == eBlockState.BS_MouthAttracting) {
                 _removeFromAnyGroup();
             }
         }
@@ -1439,8 +1436,8 @@ public class BtmBlockBase : ActorBase, IArchivable {
             }
         }
 
-        if (m_state == nextState) {
-			_onStateChange( previous, nextState );
+        if (m_state == _state) {
+			_onStateChange( previous, _state );
         }
     }
 
@@ -2066,10 +2063,10 @@ public class BtmBlockBase : ActorBase, IArchivable {
 
         [System.FlagsAttribute]
         public enum StickFlags : byte {
-            North = (byte)1,
-            East = (byte)2,
-            South = (byte)4,
-            West = (byte)8
+            North = 1,
+            East = 2,
+            South = 4,
+            West = 8
         }
 
         /// <summary>   Gets or sets a value indicating whether the stick flags contains North pole. </summary>

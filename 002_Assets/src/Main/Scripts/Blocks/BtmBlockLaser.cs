@@ -222,7 +222,7 @@ public class BtmBlockLaserBase : OrientedBlockWithSwitchElectricBase, IBlockMove
         }
 
         bool  active = false;
-        if(StartClosed || SwitchID == 0)
+        if(StartClosed || SwitchID == BtmBlockSwitch.SwitchIconID.None)
         {
             m_baseTrail.EditorPreview = true;
             m_baseTrail.Active = true;

@@ -72,7 +72,7 @@ public class BtmBlockLaserMirror : BtmBlockBase
                 {
                     BackSprite.Play(AnimLeftBottom);
                     FrontHideLaserBeamSprite.Play(AnimLeftBottom);
-                    FrontSprite.Play("LeftBottomGlass");
+                    FrontSprite.Play(AnimLeftBottom + GlassSuffix);
                     _setInputDirections(1, 0, 0, 1);
                 }
                 break;
@@ -81,7 +81,7 @@ public class BtmBlockLaserMirror : BtmBlockBase
                 {
                     BackSprite.Play(AnimLeftTop);
                     FrontHideLaserBeamSprite.Play(AnimLeftTop);
-                    FrontSprite.Play("LeftTopGlass");
+                    FrontSprite.Play(AnimLeftTop + GlassSuffix);
                     _setInputDirections(1, 0, 0, -1);
                 }
                 break;
@@ -90,7 +90,7 @@ public class BtmBlockLaserMirror : BtmBlockBase
                 {
                     BackSprite.Play(AnimRightBottom);
                     FrontHideLaserBeamSprite.Play(AnimRightBottom);
-                    FrontSprite.Play("RightBottomGlass");
+                    FrontSprite.Play(AnimRightBottom + GlassSuffix);
                     _setInputDirections(-1, 0,  0, 1);
                 }
                 break;
@@ -99,7 +99,7 @@ public class BtmBlockLaserMirror : BtmBlockBase
                 {
                     BackSprite.Play(AnimRightTop);
                     FrontHideLaserBeamSprite.Play(AnimRightTop);
-                    FrontSprite.Play("RightTopGlass");
+                    FrontSprite.Play(AnimRightTop + GlassSuffix);
                     _setInputDirections(-1, 0, 0, -1);
                 }
                 break;

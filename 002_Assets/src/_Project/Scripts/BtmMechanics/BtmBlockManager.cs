@@ -8,7 +8,7 @@ public class BtmBlockManager : IDisposable
     protected static Stack<Arrows> ArrowPool = new Stack<Arrows>(10);
     private static Vector3 StartShakeScale = Vector3.one;
     private static Vector3 AmplitudeShakeScale = Vector3.one;
-    private const int PsychobotID = 16;
+    private const int PsychobotID = BtmBlockPalette.PsychobotID;
     public static int BigMamaCount{ get; set;}
     
     // Tempo flag and var

@@ -418,9 +418,9 @@ public class FeedbackManager : MonoBehaviour
 			actor = reachedActor;
 		}
 
-		if ((bool)actor)
+		if (actor)
 		{
-			Manager.feedback.play(feedback, actor.getScreen(),actor.position, (IAudioAttenuationSource)origin);
+			Manager.feedback.play(feedback, actor.getScreen(),actor.position, origin);
 		}
 	}
 

@@ -30,7 +30,7 @@ public class CloudMaterialBehavior : MagnetCommonMaterialBehavior
 			if (LastFrameScaleUpdate != Time.frameCount) {
 				LastFrameScaleUpdate = Time.frameCount;
 				
-				s = Mathf.Sin(Time.time * 5f * SinSpeedFactor);
+				s = Mathf.Sin(Time.time * SinSpeed * SinSpeedFactor);
 				c = 1f - s;
 				
 				s *= SinAmplitude;

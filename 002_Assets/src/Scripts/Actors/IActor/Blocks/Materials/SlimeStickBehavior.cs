@@ -37,7 +37,7 @@ public class StickBehavior {
 	
 	public void SetStick (int _dir, bool _bValue) {
 		if (_bValue && m_visuals == null) {
-			GameObject _decorationPrefab = BtmMain.Instance.GameplayTable.m_decorationPalette.GetItem(2);
+			GameObject _decorationPrefab = BtmMain.Instance.GameplayTable.m_decorationPalette.GetItem((int)eDecorationSlot.SlimeStickPlayground);
 			if (_decorationPrefab != null) {
 				GameObject _decorationObject = Object.Instantiate(_decorationPrefab) as GameObject;
 				m_visuals = _decorationObject.GetComponent<SlimeStick>();

@@ -1336,30 +1336,30 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         bool bCollideXfound = false;
         bool bCollideYfound = false;
 
-        Vector2 dir = _actor.m_collider.minBounds;
-        Vector2 fir = _actor.m_collider.maxBounds;
+        Vector2 sweptMin = _actor.m_collider.minBounds;
+        Vector2 sweptMax = _actor.m_collider.maxBounds;
 
         if (_dx < 0)
         {
-            dir.x += _dx;
+            sweptMin.x += _dx;
         }
         else
         {
-            fir.x += _dx;
+            sweptMax.x += _dx;
         }
         if (_dy < 0)
         {
-            dir.y += _dy;
+            sweptMin.y += _dy;
         }
         else
         {
-            fir.y += _dy;
+            sweptMax.y += _dy;
         }
 
         BtmCellID tmpmax;
         BtmCellID tmpmin;
-        BtmGridUtil.GetCellID(dir.x, dir.y, out tmpmin);
-        BtmGridUtil.GetCellID(fir.x, fir.y, out tmpmax);
+        BtmGridUtil.GetCellID(sweptMin.x, sweptMin.y, out tmpmin);
+        BtmGridUtil.GetCellID(sweptMax.x, sweptMax.y, out tmpmax);
 
         ActorBase collideActor;
         

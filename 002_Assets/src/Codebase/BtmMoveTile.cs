@@ -318,11 +318,11 @@ public class BtmMoveTile : ActorBase
 		for (int i = 0; i < count; ++i) {
 			
 			var subitem			= _getSubItem(i);
-			var subEleTarget	= _getTargetScale(subitem);
+			var subitemTarget	= _getTargetScale(subitem);
 
-			var subitemAlpha	= subitem.scale.x;
+			var subitemScale	= subitem.scale.x;
 			
-			subitem.scale       = Vector3Extensions.uniform2d(subitemAlpha + (subEleTarget - subitemAlpha) * _targetSpeed);
+			subitem.scale       = Vector3Extensions.uniform2d(subitemScale + (subitemTarget - subitemScale) * _targetSpeed);
 		}
 	}
 	

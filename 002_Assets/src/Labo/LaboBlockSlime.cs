@@ -40,10 +40,10 @@ public class BtmBlockSlime : BtmBlockBase
 	// * FIELDS
 	//
 	private const int SlimeID = 17;
-	public const int EyeLeft_Neural = 3;
+	public const int EyeLeft_Neutral = 3;
 	public const int EyeLeft_Fire = 16;
 	public const int EyeLeft_Elec = 5;
-	public const int EyeRight_Neural = 13;
+	public const int EyeRight_Neutral = 13;
 	public const int EyeRight_Fire = 17;
 	public const int EyeRight_Elec = 1;
 
@@ -259,14 +259,14 @@ public class BtmBlockSlime : BtmBlockBase
             
             case eElement.Neutral:
 				Material			= eMaterial.Slime;
-				EyeLeft.spriteId	= EyeLeft_Neural;
-				EyeRight.spriteId	= EyeRight_Neural;
+				EyeLeft.spriteId	= EyeLeft_Neutral;
+				EyeRight.spriteId	= EyeRight_Neutral;
 			break;
             
             default:
                 SlimeElem			= eElement.Neutral;
-                EyeLeft.spriteId	= EyeLeft_Neural;
-				EyeRight.spriteId	= EyeRight_Neural;
+                EyeLeft.spriteId	= EyeLeft_Neutral;
+				EyeRight.spriteId	= EyeRight_Neutral;
             break;
 		}
         

@@ -810,12 +810,12 @@ public class BtmBlockPipe : BtmBlockBase
 
         if (we != null)
         {
-            ((BtmBlockPipe)we)._computeLinkMask(false);
+            we._computeLinkMask(false);
         }
 
         if (flow != null)
         {
-            ((BtmBlockPipe)flow)._computeLinkMask(false);
+            flow._computeLinkMask(false);
         }
     }
 

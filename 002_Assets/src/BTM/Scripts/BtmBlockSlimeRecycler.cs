@@ -397,16 +397,16 @@ public class BtmBlockSlimeRecycler : BtmBlockBase, IAttractor, IBlockMoveHandler
             float y = m_rejectDirOffset.y + this.y;
             if (SlimeBlockID == m_actorInside.ID)
             {
-                BtmBlockSlime bockSlime = m_actorInside as BtmBlockSlime;
+                BtmBlockSlime blockSlime = m_actorInside as BtmBlockSlime;
                 int dirx = (0 != m_rejectDirOffset.x) ? m_rejectDirOffset.x : m_rejectWalkingDir;
-                bockSlime.TransformIntoSlime(x, y, dirx);
-                m_avoidActor[(int)m_rejectDir] = bockSlime.AssociatedSlime;
+                blockSlime.TransformIntoSlime(x, y, dirx);
+                m_avoidActor[(int)m_rejectDir] = blockSlime.AssociatedSlime;
             }
             else if (SlimeID == m_actorInside.ID)
             {
-                Slime slimeBlock = m_actorInside as Slime;
-                slimeBlock.TransformIntoSlimeBlock(x, y);
-                m_avoidActor[(int)m_rejectDir] = slimeBlock.AssociatedBlockSlime;
+                Slime slime = m_actorInside as Slime;
+                slime.TransformIntoSlimeBlock(x, y);
+                m_avoidActor[(int)m_rejectDir] = slime.AssociatedBlockSlime;
             }
             Manager.feedback.play(FeedbackBank.block.slimeRecyclerReject, this.getScreen(), this.position, this);
             _goToState(BtmBlockSlimeRecycler.eRecyclerState.Cooldown);

@@ -573,7 +573,7 @@ public class AudioManager : MonoBehaviour
         
         public bool update()
         {
-            int aliveCount = 0;
+            int doneCount = 0;
             for (int i = 0; i < nodeInstances.Count; ++i)
             {
                 NodeInstance nodeData = nodeInstances[i];
@@ -585,11 +585,11 @@ public class AudioManager : MonoBehaviour
 
                 if (nodeData.done)
                 {
-                    ++aliveCount;
+                    ++doneCount;
                 }
             }
 
-            return aliveCount == nodeInstances.Count;
+            return doneCount == nodeInstances.Count;
         }
 
         protected void detectDependingStarts(AudioNode.AudioNodeType type)

@@ -149,7 +149,7 @@ public class BtmLevelScreen
 			int deltay = m_id.y - _newy; // old - new
 			m_screenRoot.name = "screen_" + _newx + "_" + _newy;
 			
-			_shitElem(deltax, deltay);
+			_shiftElem(deltax, deltay);
 			_changeID(_newx, _newy);
 		}
 	}
@@ -164,7 +164,7 @@ public class BtmLevelScreen
 	}
 
 	/*********************************************************************************/
-	protected void _shitElem(int _deltax, int _deltay)
+	protected void _shiftElem(int _deltax, int _deltay)
 	{
 		float deltaX = -1f * _deltax * Level.FullScreenW * 1f;
 		float deltaY = -1f * _deltay * Level.FullScreenH * 1f;

@@ -168,11 +168,11 @@ public class RejectArrows : MonoBehaviour {
     return this.IsBaseArrowVisible(_dirId) && this.m_arrows[_dirId].IsBasisActive();
   }
 
-  public void Hide(bool _baseArrow, bool _trails) {
-    if (_baseArrow) {
+  public void Hide(bool _trails, bool _baseArrow) {
+    if (_trails) {
       this.ShowTrails(0);
     }
-    if (_trails) {
+    if (_baseArrow) {
       this.ShowBaseArrows(null, 0, 0f);
     }
 

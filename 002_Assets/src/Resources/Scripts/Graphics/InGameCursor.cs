@@ -113,10 +113,10 @@ public class InGameCursor : BaseMonoBehaviour {
     private void updateClassicCellPosition(float _smooth) {
         Vector3 pos = Manager.input.InputWorldPosition;
         BtmCellID cellID = BtmGridUtil.GetCellID(pos.x, pos.y);
-        Vector2 cellHudPos = BtmGridUtil.SnapToGrid(cellID);
-        Vector2 cellWorldPos = worldToHud(cellHudPos);
+        Vector2 cellWorldPos = BtmGridUtil.SnapToGrid(cellID);
+        Vector2 cellHudPos = worldToHud(cellWorldPos);
         Vector2 currentPos = classicCell.position;
-        currentPos += (cellWorldPos - currentPos) * _smooth * Time.deltaTime * targetFramerate;
+        currentPos += (cellHudPos - currentPos) * _smooth * Time.deltaTime * targetFramerate;
         classicCell.position2d(currentPos);
     }
 

@@ -252,16 +252,16 @@ public class BtmMovesHandler : BtmInputListener
             float dirX = m_owner.MoveDx * m_owner.MoveDx > 0f ? Mathf.Sign(m_owner.MoveDx) : 0f;
             float dirY = m_owner.MoveDy * m_owner.MoveDy > 0f ? Mathf.Sign(m_owner.MoveDy) : 0f;
 
-            float posy = _fromDiry != 0 ? _fromActorOrNil.x - dirX * _fromDiry * 1f : m_owner.x;
-            float posx = _fromDirx != 0 ? _fromActorOrNil.y - dirY * _fromDirx * 1f : m_owner.y;
+            float posx = _fromDiry != 0 ? _fromActorOrNil.x - dirX * _fromDiry * 1f : m_owner.x;
+            float posy = _fromDirx != 0 ? _fromActorOrNil.y - dirY * _fromDirx * 1f : m_owner.y;
 
             int li, co;
-            BtmGridUtil.GetCellID(posy, posx, out li, out co);
+            BtmGridUtil.GetCellID(posx, posy, out li, out co);
             ActorBase helper = Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, li, co);
             if (helper == null)
             {
-                m_owner.x = posy;
-                m_owner.y = posx;
+                m_owner.x = posx;
+                m_owner.y = posy;
             }
         }
         else
@@ -1997,9 +1997,9 @@ public class BtmMovesHandler : BtmInputListener
             return;
         }
 
-        BtmLevelScreen l_level = Level.CurrentScreen;
+        BtmLevelScreen l_screen = Level.CurrentScreen;
 
-        BtmLayer layer = l_level.GetLayer(BtmLayer.eBtmLayerType.BLT_Physics);
+        BtmLayer layer = l_screen.GetLayer(BtmLayer.eBtmLayerType.BLT_Physics);
 
         foreach (ActorBase actor in layer.Grid)
         {
@@ -2023,7 +2023,7 @@ public class BtmMovesHandler : BtmInputListener
         for (int i = 0; i < 1; i++)
         {
             Psychobot player = Main.PlayerManager.GetPlayer(i);
-            if (player.getScreen() != l_level)
+            if (player.getScreen() != l_screen)
                 continue;
             if(player.NeedInputFocus())
             {

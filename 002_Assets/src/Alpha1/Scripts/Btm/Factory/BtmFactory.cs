@@ -81,23 +81,23 @@ public class BtmFactory
             BtmLayerPalette palette = _level.Main.m_editorLayerPalette;
             int id = (int)_layerType;
             int idRes = id;
-            int idddd = id;
+            int idNext = id;
             int totalLayerCount = Enum.GetNames(typeof(BtmLayer.eBtmLayerType)).Length;
             for (int c = totalLayerCount, i = 0; i < c; i++)
             {
-                idddd += _shift;
-                if (idddd < 0)
+                idNext += _shift;
+                if (idNext < 0)
                 {
-                    idddd = totalLayerCount - 1;
+                    idNext = totalLayerCount - 1;
                 }
-                else if (idddd >= totalLayerCount)
+                else if (idNext >= totalLayerCount)
                 {
-                    idddd = 0;
+                    idNext = 0;
                 }
-                LayerAttributes att = palette.m_layersAttributes[idddd];
+                LayerAttributes att = palette.m_layersAttributes[idNext];
                 if (att.Visible && att.AnyActorVisible)
                 {
-                    idRes = idddd;
+                    idRes = idNext;
                     break;
                 }
             }
@@ -318,13 +318,13 @@ public class BtmFactory
 				{
 					if (GetLayerAttributes(_level, eLayer, out att) && att.Visible && att.AnyActorVisible)
 					{
-                        foreach (int availableLayer in BtmBlockPalette.SlotIds)
+                        foreach (int slotId in BtmBlockPalette.SlotIds)
                         {
-                            if (att.m_actorVisibility[availableLayer] == true && elementsToCreate.ContainsKey(availableLayer) == false)
+                            if (att.m_actorVisibility[slotId] == true && elementsToCreate.ContainsKey(slotId) == false)
                             {
-                                ActorBase pActor = BtmFactory.CreateActor(availableLayer, x, y, _level, eLayer, false);
+                                ActorBase pActor = BtmFactory.CreateActor(slotId, x, y, _level, eLayer, false);
                                 pActor.enabled = false;
-                                elementsToCreate.Add(availableLayer, pActor);
+                                elementsToCreate.Add(slotId, pActor);
                                 _database.Add(pActor);
                             }
                         }

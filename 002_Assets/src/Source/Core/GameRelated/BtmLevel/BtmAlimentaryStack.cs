@@ -104,10 +104,10 @@ public class BtmAlimentaryStack : IArchivable
 
         if ( Manager.input.InputJustDown )
         {
-            ActorBase memoryActor = _getInventoryActor( m_slotUnderInput );
-            if ( memoryActor != null )
+            ActorBase actorUnderInput = _getInventoryActor( m_slotUnderInput );
+            if ( actorUnderInput != null )
             {
-                SelectedFirstActor( memoryActor );
+                SelectedFirstActor( actorUnderInput );
                 _editor.EnterAddMode(); // s'overrider sur la selection d'inventory... un comble.
             }    
         }
@@ -231,9 +231,9 @@ public class BtmAlimentaryStack : IArchivable
             {
                 if ( m_movingBlock != null && m_inventory[m_slotMoveDst] != null && m_inventory[m_slotMoveScr] != null )
                 {
-                    ActorBase memory = m_inventory[m_slotMoveDst];
+                    ActorBase swapped = m_inventory[m_slotMoveDst];
                     m_inventory[m_slotMoveDst] = m_inventory[m_slotMoveScr];
-                    m_inventory[m_slotMoveScr] = memory;
+                    m_inventory[m_slotMoveScr] = swapped;
                        
                     float mbX = m_movingBlock.x;
                     float mbY = m_movingBlock.y;

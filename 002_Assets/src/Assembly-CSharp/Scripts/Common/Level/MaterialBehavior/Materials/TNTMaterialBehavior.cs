@@ -141,17 +141,17 @@ public class TNTMaterialBehavior : MaterialBehavior
 
    protected void _propagateBlow()
    {
-      int cx = m_blockOwner.GlobalLiID;
-      int cy = m_blockOwner.GlobalCoID;
+      int li = m_blockOwner.GlobalLiID;
+      int co = m_blockOwner.GlobalCoID;
       int ir,ic;
       for(ir=-1; ir<=1; ++ir) {
          for(ic=-1; ic<=1; ++ic) {
             if(ir!=0 || ic!=0) {
-               BtmBlockBase actor = m_owner.Level.GetActorAt(m_owner.LayerID , cx+ir, cy+ic) as BtmBlockBase;
+               BtmBlockBase actor = m_owner.Level.GetActorAt(m_owner.LayerID , li+ir, co+ic) as BtmBlockBase;
                if(actor!=null) {
                   actor.OnElementContact(m_owner, eElement.TNTBlow, ic,ir);
                }
-               ActorBase player = m_owner.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player , cx+ir, cy+ic);
+               ActorBase player = m_owner.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player , li+ir, co+ic);
                if(player!=null) {
                   player.OnElementContact(m_owner, eElement.TNTBlow, ic,ir);
                }

@@ -51,8 +51,8 @@ public class BtmWindArea
         Stop();
     }
 
-    static int PsychobotID = 16;
-    static int SlimeID = 17;
+    static int PsychobotID = BtmBlockPalette.PsychobotID;
+    static int SlimeID = BtmBlockPalette.SlimeID;
     public bool Visible { get { return m_bVisible; } }
     public ActorBase ReachedActor { get { return m_reachedActor; } }
     public int Range { get { return m_range; } }
@@ -181,7 +181,7 @@ public class BtmWindArea
             return true;
         }
 
-        if(_actor.ID == 30)
+        if(_actor.ID == BtmBlockPalette.PortalID)
         {
             return true;
         }
@@ -284,7 +284,7 @@ public class BtmWindArea
             return true;
         }
 
-        if (_actor.ID == 30)
+        if (_actor.ID == BtmBlockPalette.PortalID)
         {
             return true;
         }

@@ -67,7 +67,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
     protected Vector2 m_boundMin = Vector2.zero;
     protected Vector2 m_boundMax = Vector2.zero;
     protected BtmBlockPalette.PaletteSlot m_groundSkin = BtmBlockPalette.PaletteSlot.VoidWater;
-    protected int m_groundSkinID = 43;
+    protected int m_groundSkinID = BtmBlockPalette.VoidWaterID;
     private int m_movePar = -1;
     private int m_inventoryMaxSize = 6;
     private int m_inventoryEditorSize = 10;
@@ -293,7 +293,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
                 m_screenVoidWidthForSave = m_screenVoidWidth;
             return m_screenVoidWidthForSave;
         }
-        set { m_screenVoidWidthForSave = (int)Mathf.Max(value, 0); }
+        set { m_screenVoidWidthForSave = Mathf.Max(value, 0); }
     }
     public int ScreenVoidHeightForSave
     {
@@ -303,11 +303,11 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
                 m_screenVoidHeightForSave = m_screenVoidHeight;
             return m_screenVoidHeightForSave;
         }
-        set { m_screenVoidHeightForSave = (int)Mathf.Max(value, 0); }
+        set { m_screenVoidHeightForSave = Mathf.Max(value, 0); }
     }
 
-    public int ScreenVoidWidth { get { return m_screenVoidWidth; } set { m_screenVoidWidth = (int)Mathf.Max(value, 0); ScreenVoidWidthForSave = m_screenVoidWidth; } }
-    public int ScreenVoidHeight { get { return m_screenVoidHeight; } set { m_screenVoidHeight = (int)Mathf.Max(value, 0); ScreenVoidHeightForSave = m_screenVoidHeight; } }
+    public int ScreenVoidWidth { get { return m_screenVoidWidth; } set { m_screenVoidWidth = Mathf.Max(value, 0); ScreenVoidWidthForSave = m_screenVoidWidth; } }
+    public int ScreenVoidHeight { get { return m_screenVoidHeight; } set { m_screenVoidHeight = Mathf.Max(value, 0); ScreenVoidHeightForSave = m_screenVoidHeight; } }
 
     public BtmCellID BoundMinID { get { _recomputeBounds(true, true); return m_boundMinID; } }
     public BtmCellID BoundMaxID { get { _recomputeBounds(true, true); return m_boundMaxID; } }
@@ -2150,8 +2150,7 @@ public class BtmLevel : IDisposable, Subject<BtmBlockSwitch>
         {
             foreach (Factory.Data.Screen sdata in _data.screens)
             {
-                BtmLevelScreen unused = _createScreenAt(sdata.co, sdata.li);
-                unused.CreateVoid();
+                _createScreenAt(sdata.co, sdata.li).CreateVoid();
             }
         }
 

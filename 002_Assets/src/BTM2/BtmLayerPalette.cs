@@ -129,7 +129,7 @@ public class BtmLayerPalette : ScriptableObject
             LayerAttributes attrib = m_layersAttributes[i];
             if (attrib.Visible && attrib.m_actorVisibility[intSlot])
             {
-                type = (BtmLayer.eBtmLayerType)(int)Enum.ToObject(typeof(BtmLayer.eBtmLayerType), i);
+                type = (BtmLayer.eBtmLayerType)i;
                 break;
             }
         }

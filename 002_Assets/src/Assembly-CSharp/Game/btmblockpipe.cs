@@ -5,7 +5,7 @@ using UnityEngine;
 public class BtmBlockPipe : BtmBlockBase
 {
     private const float tLeft = 0.23f;    
-    private const int PipeID = 32;
+    private const int PipeID = BtmBlockPalette.PipeID;
     private const int PipeEntranceID = 33;
 
     public tk2dAnimatedSprite AnimSprite;
@@ -474,7 +474,7 @@ public class BtmBlockPipe : BtmBlockBase
             float _x = x;
             float _y = y;
             DestroyEditor();
-            BtmFactory.CreateActor(31/*void*/, _x, _y, m_level, m_layer, true, false);
+            BtmFactory.CreateActor(BtmBlockPalette.VoidID, _x, _y, m_level, m_layer, true, false);
         }
     }
     
@@ -737,7 +737,7 @@ public class BtmBlockPipe : BtmBlockBase
             listpipe.Add(this);
 
             int lociY, locx, diry, dirx;
-            int dstActorID = 31;
+            int dstActorID = BtmBlockPalette.VoidID;
 
             for (int dirpipe = 0; dirpipe < 4; ++dirpipe)
             {

@@ -162,7 +162,7 @@ public class BtmBlockSlimeRecycler : BtmBlockBase, IAttractor, IBlockMoveHandler
             }
             else
             {
-                m_level.BlockManager.AddBlockMoveHandler(this as IBlockMoveHandler);
+                m_level.BlockManager.AddBlockMoveHandler(this);
             }
             _createCircleTrails();
             _checkSlimeInsideTexture();

@@ -1230,12 +1230,8 @@ public class AudioManager : MonoBehaviour
 
         protected AudioSlot chooseClipAndSlot()
         {
-            AudioSlot slot = null;
-
             clip = chooseClip();
-            slot = chooseSlot();
-
-            return slot;
+            return chooseSlot();
         }
 
         protected AudioClip chooseClip(bool _bDoNotConsiderSharedLoop = false)

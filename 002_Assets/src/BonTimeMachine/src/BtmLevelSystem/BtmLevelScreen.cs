@@ -465,7 +465,7 @@ public class BtmLevelScreen
 			float screenCenterY;
 			GetCenterPos(out screenCenterX, out screenCenterY);
 
-			m_backgroundSpawner = BtmFactory.CreateActor(35, 
+			m_backgroundSpawner = BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.BackgroundSpawn, 
 				screenCenterX, screenCenterY, m_level, 
 				BtmLayer.eBtmLayerType.BLT_Background1, true, false) as ScreenBackgroundSpawner;
 		}

@@ -161,7 +161,7 @@ public class BtmHudAlimentaryStack : BtmHudItem {
 		originPos.x -= (m_slotSize*(float)effectiveLen*0.5f);
 		originPos.x += delta;
 		
-		float currentDepth = -0.30f;
+		float currentDepth = ItemDepth;
 		float deltaz = 0.001f;
 		
     	for(int i=0;i<_len;++i)

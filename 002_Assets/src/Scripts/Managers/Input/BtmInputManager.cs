@@ -401,8 +401,7 @@ public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
         // center on cell
         BtmCellID cellID = BtmGridUtil.GetCellID(worldPos.x, worldPos.y);
         Vector2 cellPos = BtmGridUtil.SnapToGrid(cellID);
-        Vector2 targetPos = cellPos;
-        worldPos = worldPos + (targetPos - worldPos)*classicCenterOnCellSmooth*Time.deltaTime*targetFramerate;
+        worldPos = worldPos + (cellPos - worldPos)*classicCenterOnCellSmooth*Time.deltaTime*targetFramerate;
 
         return worldToScreen(worldPos);
     }

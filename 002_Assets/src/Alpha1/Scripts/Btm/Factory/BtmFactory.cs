@@ -12,7 +12,7 @@ public class BtmFactory
     {
     }
 
-    public static int SkinnedID = 31;
+    public static int SkinnedID = BtmBlockPalette.VoidID;
 
     protected static BtmBlockPalette GetDefaultgPalette()
     {

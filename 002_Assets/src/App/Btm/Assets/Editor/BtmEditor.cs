@@ -221,7 +221,7 @@ public class BtmEditor
 		ActorBase destroyed = m_level.GetActorAt(_layerType, _globalLi, _globalCo);
 		bool needExtraCheck = false;
 		if (destroyed != null && destroyed != _avoidDestroyOrNil) {
-			needExtraCheck = destroyed.ID == 32 && BtmGridUtil.IsBorderVoidAt(destroyed);
+			needExtraCheck = destroyed.ID == BtmBlockPalette.PipeID && BtmGridUtil.IsBorderVoidAt(destroyed);
 			// deleting a physics actor should also delete 1st layer actor on top of it ...
             if (_layerType != BtmLayer.eBtmLayerType.BLT_Foreground1)
             {
@@ -245,7 +245,7 @@ public class BtmEditor
 		if(needExtraCheck)
 		{
 			ActorBase destroyedAgain = m_level.GetActorAt(_layerType, _globalLi, _globalCo);
-			if(destroyedAgain != null && destroyedAgain.ID != 32)
+			if(destroyedAgain != null && destroyedAgain.ID != BtmBlockPalette.PipeID)
 			{
 				EditorDestroyAt(_layerType, _globalLi, _globalCo, _avoidDestroyOrNil);
 			}

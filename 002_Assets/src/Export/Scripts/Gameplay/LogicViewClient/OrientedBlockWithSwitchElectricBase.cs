@@ -328,7 +328,7 @@ public class OrientedBlockWithSwitchElectricBase : BlockSwitchObserver ,
 		{
 			if (ReactToSwitch)
 			{
-				m_level.RegisterObserver((Observer<BtmBlockSwitch>)this);
+				m_level.RegisterObserver(this);
 			}
 			if (TickChannel > 0
 				&& !m_level.IsInEditMode())
@@ -402,7 +402,7 @@ public class OrientedBlockWithSwitchElectricBase : BlockSwitchObserver ,
 		if (Activated
 			&& m_linksCentralSprite != null)
 		{
-			m_linksCentralSprite.color = (Color)m_linksCentralSprite.color.a(
+			m_linksCentralSprite.color = m_linksCentralSprite.color.a(
 				Mathf.Lerp(0.5f, 1.0f, Mathf.Sin(m_timeACtivated * 5.0f) * 0.5f + 0.5f));
 			m_timeACtivated += Time.deltaTime;
 		}

@@ -37,8 +37,7 @@ public class DigitSprite : BaseMonoBehaviour {
 		}
 		set
 		{
-			tk2dBaseSprite baseSprite = SpriteDigit as tk2dBaseSprite;
-			baseSprite.color = ColorExt.a(baseSprite.color, value);
+			SpriteDigit.color = ColorExt.a(SpriteDigit.color, value);
 		}
 	}
 	

@@ -805,17 +805,17 @@ public class BtmBlockPipe : BtmBlockBase
 
     protected void _recomputeLinkFromEntrance()
     {
-        BtmBlockPipeEntrance we = m_entrance1;
-        BtmBlockPipeEntrance flow = m_entrance2;
+        BtmBlockPipeEntrance entrance1 = m_entrance1;
+        BtmBlockPipeEntrance entrance2 = m_entrance2;
 
-        if (we != null)
+        if (entrance1 != null)
         {
-            we._computeLinkMask(false);
+            entrance1._computeLinkMask(false);
         }
 
-        if (flow != null)
+        if (entrance2 != null)
         {
-            flow._computeLinkMask(false);
+            entrance2._computeLinkMask(false);
         }
     }
 

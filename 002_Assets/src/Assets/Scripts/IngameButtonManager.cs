@@ -10,9 +10,6 @@ public class IngameButtonManager : BaseButtonManager
 
   private IngameButton[] buttons;
 
-  // Whether the gamepad Start button was held during the previous check.
-  private bool startWasPressed;
-
   // The achieved alpha reduction when the mouse isn't hovering over a button.
   public float notMouseOverAlpha = 0.5f;
 
@@ -61,9 +58,7 @@ public class IngameButtonManager : BaseButtonManager
     // If the Menu Key is pressed to close the menu or if the
     // the Start button is pressed on the gamepad, behave like
     // when the pause button is pressed.
-    bool startPressed = Manager.action.isPressed(XboxInput.ButtonStart);
-    bool startJustPressed = startPressed && !startWasPressed;
-    startWasPressed = startPressed;
+    bool startJustPressed = isStartJustPressed();
     if (Input.GetKeyUp(KeyCode.Escape) || 
       (startJustPressed && !MenuManager.popupVisible))
     {

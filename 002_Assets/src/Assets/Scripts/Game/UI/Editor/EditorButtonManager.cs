@@ -13,9 +13,6 @@ public class EditorButtonManager : BaseButtonManager {
     public float notMouseOverAlpha = 0.5f;
     public float classicSchemeAlpha = 0.5f;
 
-    // Whether the gamepad Start button was held during the previous check.
-    private bool startWasPressed;
-
     protected void Awake() {
         for (int i = 0; i < buttons.Length; i++) {
             buttons[i].manager = this;
@@ -41,9 +38,7 @@ public class EditorButtonManager : BaseButtonManager {
         }
         if (!show) return;
 
-        bool startPressed = Manager.action.isPressed(XboxInput.ButtonStart);
-        bool startJustPressed = startPressed && !startWasPressed;
-        startWasPressed = startPressed;
+        bool startJustPressed = isStartJustPressed();
         if (Input.GetKeyUp(KeyCode.Escape) || startJustPressed && !MenuManager.popupVisible) {
             main.toggleIngameMenu();
         }

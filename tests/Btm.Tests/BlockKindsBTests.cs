@@ -65,6 +65,17 @@ public class BlockKindsBTests
 	}
 
 	[Fact]
+	public void TheRewindToAMoveMadeWhileTheRecyclerTransformsKeepsTheTransformTimeLeft()
+	{
+		// Psychobot steps one cell east some frames after the slime went into the recycler, the block comes out, then Z
+		string[] dumps = Level(1, "key Z; wait 10; " + Cursor(1, 1, 7) + "wait 94; key Space; wait 70; key Z; wait 10; dump; wait 26; dump");
+		// back in its cell with the slime still inside the recycler, which throws it out in the time left, not a whole transform later
+		Assert.Contains("\nPsychobot - P1 (3.5, 4.5)", dumps[0]);
+		Assert.DoesNotContain("SlimeBlock(Clone) (5.5, 4.5)", dumps[0]);
+		Assert.Contains("SlimeBlock(Clone) (5.5, 4.5)", dumps[1]);
+	}
+
+	[Fact]
 	public void PipesBetweenTwoEntrancesLightUpAndAHangingCanonTakesInTheWoodFallingOnItsMouth()
 	{
 		string script = "wait 10; dump";

@@ -728,9 +728,9 @@ public class BtmBlockSlimeRecycler : BtmBlockBase, IAttractor, IBlockMoveHandler
         m_attractDeferred = frameArchive.m_attractDeferred;
         m_actorInside = frameArchive.m_actorInside;
         m_rejectWalkingDir = frameArchive.m_rejectWalkingDir;
-        m_coolDownRemaining = frameArchive.m_coolDownRemaining;
         _setRejectDir(frameArchive.m_rejectDir);
         _goToState(frameArchive.m_recyclerState);
+        m_coolDownRemaining = frameArchive.m_coolDownRemaining;
     }
 
 	#endregion

@@ -252,7 +252,7 @@ public class ParticleManager : MonoBehaviour
         return playingLoops.Count(ins => ins.asset == _loop);
     }
 
-    public System.Collections.Generic.IEnumerable<LoopInstance> getInstances(FeedbackLoop _loop)
+    public System.Collections.Generic.IEnumerable<LoopInstance> getInstances(ParticleLoop _loop)
     {
         var res = playingLoops.Where(ins => ins.asset == _loop);
         return res.Cast<LoopInstance>();
